@@ -1,0 +1,43 @@
+namespace FrogJump
+{
+    /// <summary>
+    /// Kinds of objects the frog level spawns.
+    /// </summary>
+    public enum FJObjectType
+    {
+        PLATFORM,
+        FLY,
+        ROCK,
+        REED,
+        MIDDLE_LILY,
+        FOREST,
+        CLOUD
+    }
+
+    public enum FrogAnimState
+    {
+        STATIC,
+        UPJUMP,
+        MIDJUMP,
+        LANDING,
+        SWIMMING,
+        IDLING
+    }
+
+    public enum FrogInputStyle
+    {
+        FREE,
+        SIMPLE
+    }
+
+    /// <summary>
+    /// FINISHED marks the end state after the other location states.
+    /// </summary>
+    public enum FrogLocationState
+    {
+        POND,
+        PLATFORM,
+        AIRBORNE,
+        FINISHED
+    }
+}

@@ -1,0 +1,14 @@
+using DG.Tweening;
+using MEC;
+using UnityEngine;
+
+namespace FrogJump
+{
+    /// <summary>
+    /// Keeps LoopingSprite behaviour unchanged under its own component type.
+    /// </summary>
+    public class SplashBehavior : LoopingSprite
+    {
+
+    }
+}

@@ -1,0 +1,104 @@
+namespace LivingRoom
+{
+    /// <summary>
+    /// NONE is last, so the default value is POSITION_AIM; set NONE explicitly when no minigame
+    /// applies.
+    /// </summary>
+    public enum ConsoleMinigameType
+    {
+        POSITION_AIM,
+        ANGLE_AIM,
+        BLOW_MIC,
+        NONE
+    }
+
+    public enum FurnitureSize
+    {
+        LARGE,
+        MEDIUM,
+        SMALL
+    }
+
+    /// <summary>
+    /// A room state module is started with the event that created it and told the next state type
+    /// when torn down.
+    /// </summary>
+    public interface IRoomModule
+    {
+        RoomStateEvent _event { get; set; }
+        UnityEngine.GameObject _go { get; set; }
+
+        /// <summary>
+        /// The debug flag is passed through for the module to choose its own behaviour.
+        /// </summary>
+        void Begin(RoomStateEvent e, bool debug);
+        void InModal(bool show);
+        /// <summary>
+        /// Receives the state being switched to, so cleanup can depend on the destination.
+        /// </summary>
+        void OnDestroyModule(RoomStateType newState);
+    }
+
+    public enum ObservableType
+    {
+        SHOP,
+        ITEM,
+        GAME,
+        SHORTCUT
+    }
+
+    public enum RoomItemAttachType
+    {
+        ATTACH_WALL,
+        ATTACH_FLOOR,
+        FLOOR,
+        TABLE,
+        WALL
+    }
+
+    public enum RoomStateType
+    {
+        VISITOR,
+        SHOP,
+        FURNITURE,
+        CONSOLE,
+        INTRO
+    }
+
+    /// <summary>
+    /// NONE is last, so a default value is SERIOUS, not NONE.
+    /// </summary>
+    public enum StartingFurnitureStyle
+    {
+        SERIOUS,
+        FUN,
+        FANCY,
+        NONE
+    }
+
+    public enum StartingWallStyle
+    {
+        GREEN,
+        GRAY,
+        PINK,
+        BLUE,
+        YELLOW,
+        BEIGE
+    }
+
+    public enum VisitorState
+    {
+        ON_TRACK,
+        OBSERVING_ITEM,
+        HEARING_EXCUSE,
+        IN_TUTORIAL
+    }
+
+    public enum WeatherDecorationStyle
+    {
+        RAINING,
+        SNOWING,
+        SUNNY,
+        AUTUMN
+    }
+}

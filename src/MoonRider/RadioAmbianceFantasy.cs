@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace MoonRider {
+	public class RadioAmbianceFantasy : RadioStemFantasy {
+		public AnimationCurve _volumeCurve;
+		private float _lerpAmount = 0.01f;
+
+		public override void Init() {
+			_source = gameObject.GetComponent<AudioSource>();
+			// The first update snaps straight to the target volume, and later ones ease in at 1%
+			// per call.
+			_lerpAmount = 1;
+
+			UpdateFantasyLevel(0);
+			_lerpAmount = 0.01f;
+			_source.mute = SoundLibrary.instance._mute;
+		}
+
+		public override void UpdateFantasyLevel(float level) {
+			float temp = _volumeRange.GetLerped(1 - _volumeCurve.Evaluate(level));
+			_source.volume = Mathf.Lerp(_source.volume, temp, _lerpAmount);
+			// The global volume scales the already-smoothed value, so it compounds on every call
+			// unless the global volume is 1.
+			_source.volume *= SoundLibrary.instance._globalVolume;
+		}
+
+	}
+}

@@ -1,0 +1,10 @@
+using Shared;
+using Shared.Features;
+using UnityEngine;
+
+namespace Shop {
+
+    public class AccordionCallback : UnityEngine.Events.UnityEvent< Accordion3DObject> {
+
+    }
+}

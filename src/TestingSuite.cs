@@ -1,0 +1,12 @@
+using MEC;
+using UnityEngine;
+
+/// <summary>
+/// Holds a test entry point whose body is empty.
+/// </summary>
+public class TestingSuite : SingletonKTBehavior<TestingSuite>
+{
+  public void PerformAllTests()
+  {
+  }
+}

@@ -1,0 +1,12 @@
+using Stores;
+using UnityEngine;
+
+namespace TroubleCat {
+	/// <summary>
+	/// Empty holder with no state.
+	/// </summary>
+	public class Fight
+{
+	public Fight() {}
+}
+}
