@@ -164,7 +164,7 @@ public class App : SingletonMonoBehavior<App> {
 		}
 		// Runs once the count reaches the number of tasks; every task must report exactly once, or
 		// the first scene is never opened or opens early.
-		if ( _tasksComplete >= _tasks.Count ) {
+		if ( _tasksComplete == _tasks.Count ) {
 			if ( _debugBoot ) {
 				Log("Setup: Took " + TimeUtils.GetDuration(_startTime) + "s. Going to " + _startScene.ToString() + ".");
 			}

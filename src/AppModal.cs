@@ -102,7 +102,7 @@ public abstract class AppModal : KTBehavior {
 	}
 
 	public void Enter(bool immediately = false) {
-		_baseCB(Response.ENTERING, this);
+		_baseCB.Invoke(Response.ENTERING, this);
 		_overlay.Fade();
 		if ( !_isMute ) {
 			SoundLibrary.instance.PlaySound("ModalDown", .1f);
@@ -134,7 +134,7 @@ public abstract class AppModal : KTBehavior {
 		_exiting = true;
 		_isShowing = false;
 		_overlay.FadeOut();
-		_baseCB(Response.EXITING, this);
+		_baseCB.Invoke(Response.EXITING, this);
 		if ( !_isMute ) {
 			SoundLibrary.instance.PlaySound("ModalUp", .1f);
 		}
@@ -142,12 +142,12 @@ public abstract class AppModal : KTBehavior {
 	}
 
 	void OnEntered() {
-		_baseCB(Response.FINISHED_ENTERING, this);
+		_baseCB.Invoke(Response.FINISHED_ENTERING, this);
 	}
 
 	public void OnExited() {
 		// Destroys only the AppOverlay component, not its GameObject.
 		Destroy(_overlay);
-		_baseCB(Response.COMPLETE, this);
+		_baseCB.Invoke(Response.COMPLETE, this);
 	}
 }

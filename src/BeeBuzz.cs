@@ -1,4 +1,3 @@
-using IXTADOR;
 using UnityEngine;
 using DG.Tweening;
 
@@ -11,7 +10,7 @@ public class BeeBuzz : KTBehavior
     void Start()
     {
         originalPos = transform.localPosition;
-        _tag = FrogJump.Routines.GetTag(this, "beebuzz");
+        _tag = Routines.GetTag(this, "beebuzz");
         Move();
     }
     /// <summary>

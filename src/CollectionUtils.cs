@@ -11,7 +11,7 @@ public static class CollectionUtils
     {
         for (int i = list.Count; i > 1; i--)
         {
-            int r = Mathf.FloorToInt(UnityEngine.Random.value * list.Count);
+            int r = Mathf.Min(Mathf.FloorToInt(UnityEngine.Random.value * i), i - 1);
             T temp = list[r];
             list[r] = list[i - 1];
             list[i - 1] = temp;
@@ -19,11 +19,11 @@ public static class CollectionUtils
         return list;
     }
 
-    public static T[] Shuffle<T>(T[] array)
+    public static T[] Shuffle<T>(this T[] array)
     {
         for (int i = array.Length; i > 1; i--)
         {
-            int r = Mathf.FloorToInt(UnityEngine.Random.value * array.Length);
+            int r = Mathf.Min(Mathf.FloorToInt(UnityEngine.Random.value * i), i - 1);
             T temp = array[r];
             array[r] = array[i - 1];
             array[i - 1] = temp;

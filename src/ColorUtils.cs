@@ -4,12 +4,12 @@ using UnityEngine.UI;
 using DG.Tweening;
 
 public static class ColorUtils {
-    public static Color Clarify(Color c) {
+    public static Color Clarify(this Color c) {
         c.a = 0;
         return c;
     }
 
-    public static Color SetAlpha(Color c, float newAlpha) {
+    public static Color SetAlpha(this Color c, float newAlpha) {
         c.a = newAlpha;
         return c;
     }
@@ -18,7 +18,7 @@ public static class ColorUtils {
     /// Each channel moves by up to half the aberration either way, with no clamping. E.g. 0.5 with
     /// aberration 0.2 lands in 0.4–0.6. Alpha is kept unless alpha is true.
     /// </summary>
-    public static Color Mutate(Color c, float aberration, bool alpha = false) {
+    public static Color Mutate(this Color c, float aberration, bool alpha = false) {
         float halfAb = aberration / 2f;
         return new Color(
             c.r + (halfAb - (UnityEngine.Random.value * aberration)),

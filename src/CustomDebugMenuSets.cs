@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using DefaultNamespace;
 using UnityEngine.Events;
 
 public static class CustomDebugMenuSets

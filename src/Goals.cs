@@ -166,8 +166,8 @@ public class Goals : SingletonMonoBehavior<Goals>
 			_currentGoalDisplaying._onComplete.Invoke(_currentGoalDisplaying);
 		}
 		
-		yield return float.NegativeInfinity;
 		_isInModalQueueRoutine = false;
+		yield return float.NegativeInfinity;
 		Log("Finished modal queue.");
 	}
 
@@ -212,8 +212,9 @@ public class Goals : SingletonMonoBehavior<Goals>
 		// If this goal tripped the total counter to equal the required count...
 		if (isComplete && !wasComplete)
 		{
-			Timing.KillCoroutines(_routineTag);
-			Timing.RunCoroutine(ModalQueueRoutine(g), _routineTag);
+			// A running queue takes the goal in turn; restarting it would drop the goal on screen.
+			if (_isInModalQueueRoutine) _achievementQueue.Add(g);
+			else Timing.RunCoroutine(ModalQueueRoutine(g), _routineTag);
 			return true;
 		}
 		else if (toAdd > 0 && !isComplete) // Otherwise - this goal's progress has changed so fire off event (but not if its already complete).

@@ -66,7 +66,7 @@ public class Jackhammer : SingletonMonoBehavior<Jackhammer> {
             // asserts.
             var prevErrors = errorCount;
             // The empty placeholder scene is never loaded or checked.
-            if (s == GameScene.Default_Empty) continue;
+            if (s == GameScene.NONE) continue;
             // A scene with no check is only warned about and never loaded, so it adds neither
             // asserts nor errors.
             if (!checkLookup.ContainsKey(s)) Debug.LogWarning("No check function for scene: " + s);

@@ -106,7 +106,7 @@ public class KTAnalytics : SingletonMonoBehavior <KTAnalytics> {
 		GameAnalytics.NewResourceEvent(GAResourceFlowType.Sink, _microCurrencyName, prod._coinPrice, _itemTypeName, prod._id.ToString());	
 	}
 	
-	public void Event(string location, string category, string action, int? value) {
+	public void Event(string location, string category, string action, int? value = null) {
         string raw = location + ":" + category + ":" + action;
         var sanitized = Sanitize(raw);
         if (sanitized != raw) {
@@ -119,13 +119,13 @@ public class KTAnalytics : SingletonMonoBehavior <KTAnalytics> {
         }
 		//If the event has a value, log it differently than a non-quanta-linked event.
 		if (!value.HasValue) {
-			GameAnalytics.NewDesignEvent(raw);
+			GameAnalytics.NewDesignEvent(sanitized);
 		} else {
-			GameAnalytics.NewDesignEvent(raw, (float)(value.Value));
+			GameAnalytics.NewDesignEvent(sanitized, (float)(value.Value));
 		}
 	}
 
-	public void Event(string category, string action, int? value) {
+	public void Event(string category, string action, int? value = null) {
 		var living = SingletonMonoBehavior<App>.instance._currentScene.ToString();
 
 		LivingRoomGame? i2 = LivingRoomUtils.GetLivingRoomGame(SingletonMonoBehavior<App>.instance._currentScene, false);
@@ -146,7 +146,7 @@ public class KTAnalytics : SingletonMonoBehavior <KTAnalytics> {
 	}
 
 	public void Event_GoalComplete(DBKey goalKey) {
-		const string SKIP = "GOAL_FJ_";
+		const string SKIP = "GOAL_";
 		var key = goalKey.ToString().Remove(0, SKIP.Length);
 		var mins = DB.GetPref<int>(DBKey.APP_MINUTES_OPEN, 0);
 		var pad = StringUtils.ZFillNumber(mins, "0", 2);

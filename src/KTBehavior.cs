@@ -1,5 +1,4 @@
 using UnityEngine;
-using CloudConnectorTools;
 
 public abstract class KTBehavior : MonoBehaviour {
 

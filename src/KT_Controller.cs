@@ -182,7 +182,7 @@ public class KTController<T> : SingletonKTBehavior<T>
             }
         });
 
-        ModalManager.instance.ShowModal(ModalType.SPOTLIGHT, cb, new Dictionary<string, object>()
+        ModalManager.instance.ShowModal(ModalType.TUTORIAL_SPOTLIGHT, cb, new Dictionary<string, object>()
         {
 		    {"stepKey", AppTutorialStep.TOUCH_PAUSE_MENU},
             {"camera", modalCam},
@@ -207,7 +207,7 @@ public class KTController<T> : SingletonKTBehavior<T>
 
         float secondsBeforePause = 15f;
 
-        ModalManager.instance.ShowModal(ModalType.DEMO_START, null, new Dictionary<string, object>()
+        ModalManager.instance.ShowModal(ModalType.DEMO_TIMER, null, new Dictionary<string, object>()
         {
             {"gameBeingDemoed", _game},
             {"timeRemainingInDemo",_timeLeftInDemo},

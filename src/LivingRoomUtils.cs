@@ -178,6 +178,7 @@ public static class LivingRoomUtils
 
 	public static GameScene GetReplayScene(GameScene replayingFrom)
 	{
+		if (replayingFrom == GameScene.CatchMe) return replayingFrom; // CatchMe is no LivingRoomGame
 		LivingRoomGame livingRoomGame = GetLivingRoomGame(replayingFrom);
 		return GetGameScene(livingRoomGame);
 	}

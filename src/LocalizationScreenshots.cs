@@ -52,6 +52,10 @@ public class LocalizationScreenshots : KTBehavior
 		// Yielding negative infinity in MEC waits a single frame, letting the deactivations take
 		// effect.
 		yield return float.NegativeInfinity;
+		yield return Timing.WaitUntilDone(MakeScreenshotsOfExcusesRoutine(root));
+		yield return Timing.WaitUntilDone(MakeScreenshotsOfModalsRoutine(root));
+		yield return Timing.WaitUntilDone(MakeScreenshotsOfFurnitureRoutine(root));
+		yield return Timing.WaitUntilDone(MakeScreenshotsOfBoxesRoutine(root));
 	}
 
 	/// <summary>

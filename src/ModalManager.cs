@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System.Linq;
-using IXTADOR.Publishing;
 
 /// <summary>
 /// Builds modals from prefabs, pairs each with a dimming overlay, and reacts to every modal's
@@ -153,7 +152,7 @@ public class ModalManager : SingletonMonoBehavior<ModalManager> {
 		_overlaysMade = new List<AppOverlay>();
 	}  
 	  
-	public AppModal ShowModal (ModalType modalType, ModalCallback cb, Dictionary<string, System.Object> parms) {
+	public AppModal ShowModal (ModalType modalType, ModalCallback cb = null, Dictionary<string, System.Object> parms = null) {
 		// A callback is always needed here because the manager's own listener is attached to it.
 		cb = (cb == null ? new ModalCallback () : cb);
 		parms = (parms == null ? new Dictionary<string, System.Object> () : parms);
@@ -248,13 +247,12 @@ public class ModalManager : SingletonMonoBehavior<ModalManager> {
 	
 	public void ListenerForAllModals(AppModal.Response response, AppModal modal) {
 		if (_debugModals) {
-			// modal is null for ERR_UNKNOWN_MODAL_TYPE, so this log and the analytics call would
-			// throw on that response.
+			// modal is null for ERR_UNKNOWN_MODAL_TYPE, so this log would throw on that response.
 			Debug.Log ("MODAL MANAGER: Got " + response + " response from " + modal.gameObject.name);
 		}
 
 		if (interestingResponsesForAnalytics.Contains(response)) {
-			KTAnalytics.instance.Event("modal", modal._modalType.ToString(), response.ToString(), modal.GetTimeSinceStart());
+			KTAnalytics.instance.Event("modal", modal == null ? "none" : modal._modalType.ToString(), response.ToString(), modal == null ? 0 : modal.GetTimeSinceStart());
 		}
 		
 		if (response == AppModal.Response.COMPLETE) {

@@ -43,8 +43,9 @@ public class Modal_HighScoreTable : AppModal {
     public override void Init (ModalType modalType, ModalCallback cb, Dictionary<string, object> parms, AppOverlay overlay) {
         _savedParms = parms;
         _cb = cb;
-        // Skipping reports completion right away and leaves the modal uninitialized.
+        // Skipping reports completion right away; only the overlay is kept, for ModalManager to fade out.
         if (SingletonMonoBehavior<App>.instance._skipModals) {
+            _overlay = overlay;
             _cb.Invoke(Response.COMPLETE, this);
             return;
         }

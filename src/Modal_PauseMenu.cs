@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using DG.Tweening;
 using TMPro;
 using MEC;
-using PagerState = HomePager.PagerState;
 
 public class Modal_PauseMenu : AppModal {
 

@@ -37,7 +37,7 @@ public class Modal_Purchases_Init_Messages : AppModal {
 	}
 
     public bool EverythingIsOK() {
-		if (SingletonMonoBehavior<Purchases>.instance._state == Purchases.State.IN_PROGRESS) {
+		if (SingletonMonoBehavior<Purchases>.instance._state == Purchases.State.READY) {
 		    return true;   
 		}
 		return false;
@@ -46,7 +46,7 @@ public class Modal_Purchases_Init_Messages : AppModal {
     private bool HaveInternet() { return !(Application.internetReachability == NetworkReachability.NotReachable); }
 
 	private string GetReasonPurchasesNotReady() {
-		if (SingletonMonoBehavior<Purchases>.instance._state == Purchases.State.IN_PROGRESS) {
+		if (SingletonMonoBehavior<Purchases>.instance._state == Purchases.State.READY) {
 		    Debug.LogError("Shouldn't be here if ready.");
 		}
 		return SingletonMonoBehavior<IAPService>.instance._lastInitFailReason.ToString();

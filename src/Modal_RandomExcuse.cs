@@ -29,7 +29,7 @@ public class Modal_RandomExcuse : AppModal {
 	public override void Init(ModalType modalType, ModalCallback cb, Dictionary<string, object> parms, AppOverlay overlay) {
 
 		// Low-density languages type out more slowly, 0.1 s per character instead of 0.03 s.
-		if (Translation.instance.GetCurrentDensity() == Translation.LanguageDensity.LOW) {
+		if (Translation.instance.GetCurrentDensity() == LangDensity.LOW) {
 			_delayPerCharacter = 0.1f;
 		}
 

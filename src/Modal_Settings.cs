@@ -94,7 +94,7 @@ public class Modal_Settings : AppModal
 			int ndx = i;
 			but.onClick.AddListener(() => {
 				_lastButtonHit = _itemsToMake[ndx];
-				_cb(_itemsToMake[ndx], this);
+				_cb.Invoke(_itemsToMake[ndx], this);
 				// Refreshes text and icons after each press, since a callback such as the music
 				// toggle changes the stored preference they show.
 				UpdateAllText(); 

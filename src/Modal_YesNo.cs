@@ -1,7 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.Events;
-using IXTADOR.Localization;
 
 /// <summary>
 /// Yes/no dialog whose confirm button pulses after an idle delay and whose Android back button

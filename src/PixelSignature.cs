@@ -10,7 +10,7 @@ public class PixelSignature : KTBehavior {
     public void Init (PixelCanvasState state, Texture2D bg) {
         bool[] on = Crypto.DecodeBools(state.hash, state.width * state.height);
         Color c = ColorUtils.HexToRGB(state.color);
-        Sprite s = PixelUtils.DrawFromBoolArray(on, state.width + 2, state.height + 2, c, bg);
+        Sprite s = PixelUtils.DrawFromBoolArray(on, state.width + 2, state.height + 2, c, bg, 1);
         GetComponent<SpriteRenderer>().sprite = s;
     }
 }
@@ -22,7 +22,7 @@ public class PixelSignatureUI : MonoBehaviour {
     public void Init (PixelCanvasState state, Texture2D bg) {
         bool[] on = Crypto.DecodeBools(state.hash, state.width * state.height);
         Color c = ColorUtils.HexToRGB(state.color);
-        Sprite s = PixelUtils.DrawFromBoolArray(on, state.width + 2, state.height + 2, c, bg);
+        Sprite s = PixelUtils.DrawFromBoolArray(on, state.width + 2, state.height + 2, c, bg, 1);
         GetComponent<Image>().sprite = s;
     }
 }

@@ -40,7 +40,7 @@ public static class PixelUtils {
 	/// <summary>
 	/// Copies only the sprite's rect from its texture, which must be readable for GetPixels.
 	/// </summary>
-	public static Texture2D Tex2DFromSprite( Sprite s )
+	public static Texture2D Tex2DFromSprite( this Sprite s )
     {
 		if(s == null) {
 			Debug.LogError("Sent nil sprite to Tex2DFromSprite");

@@ -2,7 +2,6 @@ using MEC;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
-using GSFU;
 using Newtonsoft.Json;
 using Shop;
 

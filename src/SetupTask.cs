@@ -1,4 +1,3 @@
-using DefaultNamespace;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

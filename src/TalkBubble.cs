@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using TMPro;
 using MEC;
 using Shop;
+using LivingRoom;
 
 /*
  * TalkBubble

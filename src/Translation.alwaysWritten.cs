@@ -1,7 +1,5 @@
 using UnityEngine;
 using MEC;
-using Atlas;
-using GSFU;
 using Newtonsoft.Json;
 
 public class LanguageInfo {

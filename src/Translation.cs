@@ -5,7 +5,6 @@ using UnityEngine;
 using MEC;
 using Newtonsoft.Json;
 using System.Linq;
-using GoogleSheetsForUnity;
 
 // References:
 // Unity 2018 Localization class overview:

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using DG.Tweening;
 using LivingRoom;
+using Shop;
 using MEC;
 using UnityEngine;
 

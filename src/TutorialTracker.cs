@@ -165,6 +165,6 @@ public class TutorialTracker : SingletonMonoBehavior<TutorialTracker>
 				return false;
 			}
 		}
-		return !DB.GetPref(GetKey(step), defaultVal: false);
+		return !DB.GetPref(GetKey(step), defaultValue: false);
 	}
 }

@@ -1,4 +1,3 @@
-using DefaultNamespace;
 using DG.Tweening;
 using UnityEngine;
 using DG.Tweening.Core;

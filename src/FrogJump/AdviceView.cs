@@ -6,7 +6,6 @@ using DG.Tweening;
 using UnityEngine.UI;
 using TMPro;
 using MEC;
-using IXTADOR;
 using FrogJump;
 
 namespace FrogJump

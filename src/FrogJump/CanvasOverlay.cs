@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using IXTADOR;
 using DG.Tweening;
 
 namespace FrogJump

@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using UnityEngine;
 using MEC;
-using Valteren.Util;
 using FrogJump;
-using Selmerix.UI;
 
 namespace FrogJump
 {
@@ -407,7 +405,7 @@ namespace FrogJump
 			// High scores show only on a win with a best score over 10. Otherwise the next scene
 			// loads after a further second, with the remaining demo time saved first.
 			if(won && FJGameModel.instance.HasBestScore() && FJGameModel.instance._bestScore > 10) {
-				yield return Timing.WaitUntilDone(ShowHighScores(FJGameModel.instance._bestScore, Valteren.Util.LivingRoomGame.FROGJUMP), _tag);
+				yield return Timing.WaitUntilDone(ShowHighScores(FJGameModel.instance._bestScore, LivingRoomGame.FROGJUMP), _tag);
 			}
 			else {
 				yield return Timing.WaitForSeconds(1);

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using doozyUI;
-using Stores;
 using MEC;
 
 namespace FrogJump

@@ -1,5 +1,4 @@
 using UnityEngine;
-using doozyUI;
 
 namespace FrogJump{
     [System.Serializable]

@@ -87,7 +87,7 @@ namespace LivingRoom
          gc.gameObject.transform.eulerAngles = RoomStackVO.instance._cartShelfRotation;
 
          Observable gcObservable = gc.gameObject.AddComponent<Observable>();
-         gcObservable.Init();
+         gcObservable.Init(null);
          gcObservable._gameCartridge = gc;
          return gcObservable;
       }

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Clover.UI.Core;
 using UnityEngine.Events;
 using DG.Tweening;
 using UnityEngine.EventSystems;

@@ -236,7 +236,7 @@ namespace LivingRoom
 		{
 			switch (t)
 			{
-			case ConsoleMinigameType.REACT_CURSOR:
+			case ConsoleMinigameType.POSITION_AIM:
 				Timing.RunCoroutine(PlayClicksForMovement(), _tickingTag);
 				break;
 			case ConsoleMinigameType.BLOW_MIC:

@@ -19,26 +19,6 @@ namespace LivingRoom
         SMALL
     }
 
-    /// <summary>
-    /// A room state module is started with the event that created it and told the next state type
-    /// when torn down.
-    /// </summary>
-    public interface IRoomModule
-    {
-        RoomStateEvent _event { get; set; }
-        UnityEngine.GameObject _go { get; set; }
-
-        /// <summary>
-        /// The debug flag is passed through for the module to choose its own behaviour.
-        /// </summary>
-        void Begin(RoomStateEvent e, bool debug);
-        void InModal(bool show);
-        /// <summary>
-        /// Receives the state being switched to, so cleanup can depend on the destination.
-        /// </summary>
-        void OnDestroyModule(RoomStateType newState);
-    }
-
     public enum ObservableType
     {
         SHOP,
@@ -62,7 +42,8 @@ namespace LivingRoom
         SHOP,
         FURNITURE,
         CONSOLE,
-        INTRO
+        INTRO,
+        INTRO_END
     }
 
     /// <summary>

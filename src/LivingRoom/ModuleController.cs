@@ -1,10 +1,5 @@
-using Frogjump;
 using MEC;
-using Shared;
-using Shared.Features;
 using Shop;
-using SimpleJSON;
-using Stores;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -116,8 +111,6 @@ namespace LivingRoom {
                 } else if (ModuleModel.instance._comingFromGameScene) {
 
                     // The intention tells INTRO_END whether the last game was a finished demo.
-                    // ModuleFactory has no branch for INTRO_END, so that switch takes its error
-                    // path.
                     string intention = ModuleModel.instance._returningFromCompletedDemoGame ?
                         "returningFromCompletedDemoGame" :
                         "returningFromGame";
@@ -245,9 +238,9 @@ namespace LivingRoom {
                 // attached to something to unlock the UI.
                 cb = cb == null ? new ModalCallback() : cb;
                 cb.AddListener(ReviewFunnelCallback);
-                Shared.Features.Promote.OnEnterReviewFunnel(cb);
+                Promote.OnEnterReviewFunnel(cb);
             } else {
-                Shared.Features.Promote.OnRateApp(false);
+                Promote.OnRateApp(false);
                 if (cb != null) {
                     cb.Invoke(AppModal.Response.COMPLETE, null);
                 }
@@ -283,6 +276,7 @@ namespace LivingRoom {
                 if (removed) {
                     Log("Removed demo cart for " + toAdd._game + " to make way for newly purchased game.");
                 }
+                RoomStackVO.instance._roomStack._ownedCartridges.Add(toAdd);
 
 
             }
@@ -317,7 +311,7 @@ namespace LivingRoom {
 
             // The list order here sets the order of the buttons in the settings modal.
             ModalManager.instance.ShowModal(
-                ModalType.QUESTION_CHOICES,
+                ModalType.SETTINGS_MENU,
                 cb,
                 new Dictionary<string, object>{
                     {"settingsButtons",  new List<AppModal.Response>{
@@ -412,7 +406,7 @@ namespace LivingRoom {
                     }
                 });
 
-                if (purchasesState != Purchases.PurchaseState.READY) {
+                if (purchasesState != Purchases.State.READY) {
 
                     ModalManager.instance.ShowModal(
                         ModalType.PURCHASE_INIT_MESSAGES,

@@ -1,5 +1,3 @@
-using SimpleJSON;
-using Stores;
 using UnityEngine;
 
 namespace LivingRoom {
@@ -25,7 +23,7 @@ namespace LivingRoom {
                 prefab = _visitorModule;
             } else if (t == RoomStateType.FURNITURE) {
                 prefab = _furnitureModule;
-            } else if (t == RoomStateType.CONSOLE) {
+            } else if (t == RoomStateType.CONSOLE || t == RoomStateType.INTRO_END) {
                 prefab = _consoleModule;
             } else if (t == RoomStateType.SHOP) {
                 prefab = _shopModule;

@@ -1,5 +1,3 @@
-using SimpleJSON;
-using Stores;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -63,7 +61,7 @@ namespace LivingRoom {
         /// </summary>
         public void InitializeRoomStack() {
 
-            RoomStackVO.instance.Init(_loadDebugSetup ? DBKey.ROOM_SETTINGS_DEBUG : DBKey.ROOM_STACK);
+            RoomStackVO.instance.Init(_loadDebugSetup ? DBKey.DEBUG_ROOM_STACK : DBKey.ROOM_STACK);
 
             //apply settings, if first run ever, i.e. emptyish room stack.
             if (RoomStackVO.instance._roomStack._worldSettings == null) {

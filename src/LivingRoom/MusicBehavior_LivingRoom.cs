@@ -77,9 +77,6 @@ namespace LivingRoom {
         }
 
         IEnumerator< float > ShopRoutine() {
-            // This sets the idling flag, so a later StartIdling does nothing until StopIdling
-            // clears it.
-            _isIdling = true;
             ChangePlayingTracks(0);
             SetGlobalVolume(1f);
             while (true) {

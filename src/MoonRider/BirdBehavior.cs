@@ -19,7 +19,7 @@ public class BirdBehavior : KTBehavior {
 		// This is a squared distance, so 0.8 means roughly 0.89 world units.
 		var dist = Mathf.Abs(Vector3.SqrMagnitude(_moon.position - transform.position));
 		if (dist < 0.8f) {
-			var doRandom = Random.Range(1, 2);
+			var doRandom = Random.Range(1, 3);
 			_animator.SetTrigger("do" + doRandom);
 			// Clearing _updatable marks that this bird has already reacted.
 			_updatable = false;

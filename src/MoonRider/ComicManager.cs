@@ -20,7 +20,7 @@ public class ComicManager : SingletonKTBehavior<ComicManager> {
 	public AppOverlay _skipOverlay;
 	// Use this for initialization
 	public void Init () {
-		_skipOverlay.Init(Color.black, fadeIn:true);
+		_skipOverlay.Init(Color.black, true);
 		_skipOverlay.FadeOut(0f);
 		_tag = Routines.GetTag(this, "comman");
 		_comicPanels = new List<Animator>();

@@ -2,16 +2,6 @@ using UnityEngine;
 
 namespace MoonRider
 {
-    public enum MRObjectType
-    {
-        NONE,
-        HOUSE,
-        FORE_HOUSE,
-        BG_HOUSE,
-        FLOOR,
-        TUTORIAL_BUILDING,
-        TREE
-    }
     public class HouseFactory : SingletonKTBehavior<HouseFactory>
     {
         public GameObject[] _forePrefabs;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
-using Fathom;
 using KT;
 using MoonRider;
 using TMPro;
@@ -117,6 +116,7 @@ namespace MoonRider
         /// </summary>
         public DBKey? GetCoverageTag(float coverage)
         {
+            _moonCoverageFilter.Filter(coverage);
             var isInDangerCoverage = coverage > .8f;
             if (!isInDangerCoverage) { return null; }
             DBKey? goal = null;

@@ -307,7 +307,7 @@ namespace MoonRider
                 _previousTelephonePole = null;
             }
             if (l._objTypesToUse.Contains(MRObjectType.TITLE_CAR)
-            || (l._objTypesToUse.Contains(MRObjectType.TITLE_CAR)))
+            || (l._objTypesToUse.Contains(MRObjectType.CAR)))
             {
                 Timing.RunCoroutine(LightEffectRoutine(), _lightTag);
             }
@@ -454,7 +454,7 @@ CalibrationGlow.instance.UpdateCloseness(closeness);
         {
             int numSuccessfulPlacements = 0;
             MRObject obj;
-            for (int i = 0; i < MRGameModel.instance._currentMoonRideLevel._objsToUse.Length; i++)
+            for (int i = 0; i < MRGameModel.instance._currentMoonRideLevel._objsToUse.Count; i++)
             {
                 obj = MRGameModel.instance._currentMoonRideLevel._objsToUse[i];
                 if (isPrewarming && obj._name == MRObjectType.CAR) { continue; }
@@ -525,7 +525,7 @@ CalibrationGlow.instance.UpdateCloseness(closeness);
             _moonManager.OnDie();
             foreach (var s in MRGameModel.instance._starsCollected)
             {
-                if (s.transform != null)
+                if (s != null)
                 {
                     s.OnMoonDeath();
                 }

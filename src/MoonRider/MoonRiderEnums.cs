@@ -15,7 +15,9 @@ namespace MoonRider
         TITLE_CLOUDS,
         TITLE_CAR,
         TUTORIAL_BUILDING,
-        BIG_CLOUD
+        BIG_CLOUD,
+        BENCH,
+        NULL
     }
 
     public enum MoonState

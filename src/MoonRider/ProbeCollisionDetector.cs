@@ -35,7 +35,7 @@ namespace MoonRider {
 			}
 			else {
 				if (distFromMoon < _detectionDistance) {
-					if (MRGameModel.instance._currMoonState == MoonState.IN_SKY) {
+					if (MRGameModel.instance._currMoonState == MoonState.ALIVE) {
 						_detected = true;
 						_action.Invoke();
 

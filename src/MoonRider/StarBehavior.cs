@@ -233,7 +233,7 @@ namespace MoonRider {
 
 			// Following and collecting pause while the moon is not in the sky, but colour and
 			// death drift continue.
-			if (MRGameModel.instance._currMoonState != MoonState.IN_SKY) {
+			if (MRGameModel.instance._currMoonState != MoonState.ALIVE) {
 				return;
 			}
 

@@ -133,10 +133,10 @@ namespace RaltaVex
             }
 
             // The server answers with a bare array, and JsonUtility needs it wrapped in an object
-            // first.
-            request._response = JSONUtils.WrapArray(request._response);
+            // first. A failed request has no response and leaves the table null.
+            if (request._response != null) request._response = JSONUtils.WrapArray(request._response);
             _latestTable = request.Parse<EDD_Table>();
-            for (int i = 0; i < _latestTable.values.Count; i++)
+            for (int i = 0; _latestTable != null && i < _latestTable.values.Count; i++)
             {
                 // Places are 1-based and follow the server's order: index 0 becomes place 1,
                 // "1st".
@@ -204,7 +204,7 @@ namespace RaltaVex
 
             _positionAdded = request.Parse<EDD_PositionAdded>();
             //+1 because server db starts at index 0, but the UI should start at index 1
-            _positionAdded.position++;
+            if (_positionAdded != null) _positionAdded.position++;
         }
 
 

@@ -1,8 +1,6 @@
 using System;
 
 
-namespace RaltaVex
-{
     public static class StringUtils
     {
         /// <summary>
@@ -160,5 +158,80 @@ namespace RaltaVex
 
             return number + returnString;
         }
+
+        static int tagCount = 0;
+
+        /// <summary>
+        /// A tag no other call has returned, e.g. "coin_12", for MEC coroutines and DOTween ids.
+        /// </summary>
+        static public string MakeTag(string prefix)
+        {
+            tagCount++;
+            return prefix + "_" + tagCount;
+        }
+
+        /// <summary>
+        /// The number with pad put in front until it is at least width long, e.g. 7, "0", 3
+        /// gives "007". Longer numbers are not cut.
+        /// </summary>
+        static public string ZFillNumber(int number, string pad, int width)
+        {
+            string s = number.ToString();
+            while (s.Length < width && !string.IsNullOrEmpty(pad))
+            {
+                s = pad + s;
+            }
+            return s;
+        }
+
+        /// <summary>
+        /// Replaces only the first occurrence of search; text without it comes back unchanged.
+        /// </summary>
+        static public string ReplaceFirst(string text, string search, string replace)
+        {
+            int pos = text.IndexOf(search, StringComparison.Ordinal);
+            if (pos < 0)
+            {
+                return text;
+            }
+            return text.Substring(0, pos) + replace + text.Substring(pos + search.Length);
+        }
+
+        static public string Reverse(string s)
+        {
+            char[] chars = s.ToCharArray();
+            Array.Reverse(chars);
+            return new string(chars);
+        }
+
+        /// <summary>
+        /// Rough English syllable count: each run of vowels (y included) is one syllable, a
+        /// silent final "e" is not, and a word with letters has at least one.
+        /// </summary>
+        static public int CountApproximateSyllables(string word)
+        {
+            string w = word.ToLowerInvariant();
+            int count = 0;
+            bool lastWasVowel = false;
+            bool hasLetter = false;
+            for (int i = 0; i < w.Length; i++)
+            {
+                bool isVowel = "aeiouy".IndexOf(w[i]) >= 0;
+                if (isVowel && !lastWasVowel)
+                {
+                    count++;
+                }
+                lastWasVowel = isVowel;
+                hasLetter |= char.IsLetter(w[i]);
+            }
+            if (w.EndsWith("e") && !w.EndsWith("le") && count > 1)
+            {
+                count--;
+            }
+            if (count == 0 && hasLetter)
+            {
+                count = 1;
+            }
+            return count;
+        }
     }
-}

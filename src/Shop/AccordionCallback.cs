@@ -1,5 +1,3 @@
-using Shared;
-using Shared.Features;
 using UnityEngine;
 
 namespace Shop {

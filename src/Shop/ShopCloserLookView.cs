@@ -1,7 +1,6 @@
 namespace Shop {
 	using System.Collections.Generic;
 	using DG.Tweening;
-	using KTUnityUtils;
 	using MEC;
 	using UnityEngine;
 

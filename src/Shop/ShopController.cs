@@ -112,11 +112,11 @@ namespace Shop {
 			ShopView.instance.CancelGreeting();
 
 			if (name == "coinShop") {
-				if (Purchases.instance._state == Purchases.State.INIT_SUCCESS) {
+				if (Purchases.instance._state == Purchases.State.READY) {
 					var parms = new Dictionary<string, object> {
 						{"showReason", Modal_CoinShop.ShowReason.SHOP_BUTT}
 					};
-					ModalManager.instance.ShowModal(ModalType.PURCHASE_COIN, null, parms);
+					ModalManager.instance.ShowModal(ModalType.COIN_SHOP, null, parms);
 					SoundLibrary.instance.PlaySound(new SoundParams(0.1f, 0.5f, "achievementClean"));
 				}
 				else {

@@ -63,6 +63,7 @@ namespace Shop
     public enum PurchaseRestoreResult
     {
         CONTINUING,
+        SUCCESS,
         FAILED_UNKNOWN,
         ERROR_UNAVAILABLE_PLATFORM
     }

@@ -54,7 +54,7 @@ namespace SignatureMaker
 		public void Reveal(bool state, bool immediate)
 		{
 			_button.interactable = state;
-			Welbenor.SoundParams soundParams = new Welbenor.SoundParams(1, 1, "zoomIn", 1, false);
+			SoundParams soundParams = new SoundParams(1, 1, "zoomIn", 1, false);
 			SingletonKTBehavior<SoundLibrary>.instance.PlaySound(soundParams);
 			// Hiding also disables the button, so it can't be clicked while it slides away.
 			var dest = state ? _showPos : _hidePos;

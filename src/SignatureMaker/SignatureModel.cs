@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Welbenor;
 using MEC;
 using Newtonsoft.Json;
 using UnityEngine;
@@ -33,11 +32,11 @@ namespace SignatureMaker
 			if(p.Has(DBKey.SIGNATURE_HS_SAVED_PARAMS))
 			{
 				_needToSubmitHighScore = true;
-				// Parameters arrive as JSON with "game" (an enum name) and "score"; the score is
+				// Parameters arrive as JSON with "tableName" (a LivingRoomGame name) and "score"; the score is
 				// read through a long so any JSON integer type converts.
 				string enumStr = p.Find(DBKey.SIGNATURE_HS_SAVED_PARAMS, string.Empty);
 				Dictionary<string, object> myDictionary = JsonConvert.DeserializeObject<Dictionary<string, object>>(enumStr);
-				_hsGame = EnumUtils.Parse<LivingRoomGame>((string)myDictionary["game"]);
+				_hsGame = EnumUtils.Parse<LivingRoomGame>((string)myDictionary["tableName"]);
 				_hsScore = (int)Mathf.Round((float)System.Convert.ToInt64(myDictionary["score"]));
 			}
 		}

@@ -1,11 +1,9 @@
-using Stores;
 using DG.Tweening;
 using MEC;
 using System.Collections.Generic;
 using System;
 using UnityEngine;
 using System.Collections;
-using ktMakeProcessed;
 using UnityEngine.UI;
 
 namespace TroubleCat

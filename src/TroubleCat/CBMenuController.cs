@@ -6,7 +6,6 @@ using UnityEngine.SceneManagement;
 
 namespace TroubleCat
 {
-	public enum LevelResult { LOST_CAT = 0, LOST_WOMAN, WON_GAME}
 	public class CBMenuController : SingletonKTBehavior<CBMenuController>
 	{
 		private string _tag;

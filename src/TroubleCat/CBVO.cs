@@ -1,6 +1,3 @@
-using Stores;
-using ktMakeProcessed;
-using MG_SDK;
 using UnityEngine;
 
 namespace TroubleCat {

@@ -1,0 +1,10 @@
+using System;
+
+namespace RaltaVex
+{
+    [Serializable]
+    public class EDD_Elegibility
+    {
+        public bool is_elegible;
+    }
+}
