@@ -21,7 +21,7 @@ namespace CatchMe
 
     public void OnForceResetLevel()
     {
-      CMModel.instance.OnForceResetLevel();
+      CMModel.instance.OnResetLevel(); // resets here once; a forced finger-up flag would reset the next attempt again
       Chasable c = CMView.instance.GetCurrentChasable();
       CMView.instance.OnResetLevel(c);
     }

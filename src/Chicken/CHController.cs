@@ -60,7 +60,7 @@ namespace Chicken
         public void Update()
         {
             //From beginning menu!
-            if (SingletonKTBehavior<CHModel>.instance._phase == Phase.BEFORE_BEGIN)
+            if (SingletonKTBehavior<CHModel>.instance._phase == GamePhase.MENU)
             {
                 // Space starts the game, so it is checked before it could be taken as a player
                 // key.
@@ -72,14 +72,14 @@ namespace Chicken
 
                 if (Input.anyKeyDown)
                 {
-                    // Keys that produce no text, such as arrows, are ignored.
-                    if (string.IsNullOrEmpty(Input.inputString))
+                    // Only a single typed letter names a player key; other text, such as digits,
+                    // punctuation or two keys in one frame, is ignored.
+                    if (!System.Text.RegularExpressions.Regex.IsMatch(Input.inputString, "^[a-zA-Z]$"))
                     {
                         return;
                     }
 
-                    // Upper-casing maps a typed letter to its KeyCode name. Characters that are
-                    // not KeyCode names go to EnumUtils.Parse as they are.
+                    // Upper-casing maps a typed letter to its KeyCode name.
                     KeyCode key = EnumUtils.Parse<KeyCode>(Input.inputString.ToUpper());
                     // Pressing an unused key adds a player and pressing a used key removes it.
                     PlayerArea pen = SingletonKTBehavior<CHModel>.instance.FindPlayer(key);

@@ -16,7 +16,7 @@ namespace Chicken
     public class CHModel : SingletonKTBehavior<CHModel>
     {
 		[Header("Internal")]
-		public GamePhase _phase = GamePhase.IDLE;
+		public GamePhase _phase = GamePhase.MENU;
 
 		public GameObject _areaPrefab;
 
@@ -62,13 +62,8 @@ namespace Chicken
 
 		public void RemovePlayer(PlayerArea c)
 		{
-			// This always drops the last area from the list, whichever area is passed in, and then
-			// also drops the first entry whose key matches; the passed area's GameObject is not
+			// Drops the first entry whose key matches; the passed area's GameObject is not
 			// destroyed here.
-			var lastPlayer = _areas[_areas.Count - 1];
-			
-			_areas.RemoveAt(_areas.Count - 1);
-			
 			for (var i = 0; i < _areas.Count; i++)
 			{
 				if (_areas[i]._usedCode == c._usedCode)

@@ -18,7 +18,7 @@ namespace Chicken
 
 		public void Init()
 		{
-			_counterTag = this.GetTag("chco");
+			_counterTag = Routines.GetTag(this, "chco");
 			var counter = GameObject.Find("Counter");
 			var text = counter.transform.Find("Text");
 			_counterText = text.GetComponent<TextMeshProUGUI>();

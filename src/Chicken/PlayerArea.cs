@@ -73,10 +73,10 @@ namespace Chicken
 			_eggImages = new List<Image>();
 
 
-			this._bgTag = this.GetTag("bgpa" + playerNdx);
-			this._moveTag = this.GetTag("pam" + playerNdx);
-			this._fillTag = this.GetTag("pafi" + playerNdx);
-			this._eggTag = this.GetTag("plar" + playerNdx);
+			this._bgTag = Routines.GetTag(this, "bgpa" + playerNdx);
+			this._moveTag = Routines.GetTag(this, "pam" + playerNdx);
+			this._fillTag = Routines.GetTag(this, "pafi" + playerNdx);
+			this._eggTag = Routines.GetTag(this, "plar" + playerNdx);
 			var layoutGroup = this.transform.Find("LayoutGroup");
 
 			this._name = StringUtils.RandomName() + "_area";
@@ -100,9 +100,9 @@ namespace Chicken
 
         public void Update()
         {
-			// Key presses are ignored only in IDLE, so they still register after the game is
+			// Key presses are ignored only in MENU, so they still register after the game is
 			// FINISHED.
-			if (SingletonKTBehavior<CHModel>.instance._phase == GamePhase.IDLE)
+			if (SingletonKTBehavior<CHModel>.instance._phase == GamePhase.MENU)
 			{
 				return;
 			}
@@ -184,7 +184,7 @@ namespace Chicken
         public IEnumerator<float> RegenerateEggsRoutine()
         {
 			if (SingletonKTBehavior<CHModel>.instance._phase == 
-				GamePhase.IDLE)
+				GamePhase.MENU)
 			{
 				yield break;
 			}

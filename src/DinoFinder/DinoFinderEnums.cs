@@ -5,6 +5,7 @@ namespace DinoFinder
         DINO,
         FISH,
         FLOWERS,
+        Snow,
         /// <summary>
         /// NONE is last rather than zero, so a default value is DINO, not NONE.
         /// </summary>

@@ -53,7 +53,7 @@ namespace FrogJump
 
             float desiredY = AdviceView.instance._showing ? _yWhenShowingAdvice : _yWhenNormal;
             newPos.y = desiredY;
-            if (FrogBehavior.instance._locationState == FrogBehavior.LocationState.InWater)
+            if (FrogBehavior.instance._locationState == FrogLocationState.POND)
             {
                 newPos.y += _yOffsetWhenSwimming;
             }

@@ -183,8 +183,8 @@ namespace FrogJump
 			FJGameModel.instance.CleanBuiltObjects();
 
 			foreach(FJObject obj in FJGameModel.instance._objectsCurrentlyUsing) {
-				// After the mission is finished this pass, no further end platforms are spawned.
-				if(obj._name == FJInPlaySpawning.Name.PLATFORM_END && FJGameModel.instance._finishedMissionThisTime) {
+				// After the mission is finished this pass, no further platforms are spawned.
+				if(obj._name == FJObjectType.PLATFORM && FJGameModel.instance._finishedMissionThisTime) {
 					continue;
 				}
 				while(obj.CanPlaceNext()) {
@@ -406,6 +406,7 @@ namespace FrogJump
 			// loads after a further second, with the remaining demo time saved first.
 			if(won && FJGameModel.instance.HasBestScore() && FJGameModel.instance._bestScore > 10) {
 				yield return Timing.WaitUntilDone(ShowHighScores(FJGameModel.instance._bestScore, LivingRoomGame.FROGJUMP), _tag);
+				GoToNextLevel(won);
 			}
 			else {
 				yield return Timing.WaitForSeconds(1);
@@ -415,7 +416,7 @@ namespace FrogJump
 
 		public void GoToNextLevel(bool won) {
 			SetRemainingDemoTime();
-			App.instance.ChangeScene(FJGameModel.instance.GetNextLevelParams(won ? MissionResult.WON : MissionResult.LOST));
+			App.instance.ChangeScene(FJGameModel.instance.GetNextLevelParams(won ? MissionResult.WIN : MissionResult.LOSE));
 		}
 
 		RoutineManager IControllable._routines {

@@ -368,10 +368,10 @@ namespace FrogJump
 
         public void PreventFrogFromLeavingIsland(float delay)
         {
-            // This uses Unity's string-based coroutine stop and start, so a new call restarts the
-            // timer rather than stacking a second one.
-            StopCoroutine("LeaveIslandRoutine");
-            StartCoroutine("LeaveIslandRoutine", delay);
+            // Killing the tagged routine first means a new call restarts the timer rather than
+            // stacking a second one.
+            Timing.KillCoroutines("LeaveIslandRoutine");
+            Timing.RunCoroutine(LeaveIslandRoutine(delay), "LeaveIslandRoutine");
         }
 
         IEnumerator<float> LeaveIslandRoutine(float delay)
@@ -626,8 +626,8 @@ namespace FrogJump
 
             // Only the highest tier reached counts for a goal, so 50 points does not also count as
             // a 20-point goal.
-            if (points >= 50) { SingletonMonoBehavior<Goals>.instance.Consume(DBKey.GOAL_FJ_50_POINTS, 1); }
-            else if (points >= 20) { SingletonMonoBehavior<Goals>.instance.Consume(DBKey.GOAL_FJ_20_POINTS, 1); }
+            if (_currentScore >= 50) { SingletonMonoBehavior<Goals>.instance.Consume(DBKey.GOAL_FJ_50_POINTS, 1); }
+            else if (_currentScore >= 20) { SingletonMonoBehavior<Goals>.instance.Consume(DBKey.GOAL_FJ_20_POINTS, 1); }
 
             if (_currentScore > _bestScore)
             {

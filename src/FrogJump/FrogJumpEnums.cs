@@ -35,6 +35,7 @@ namespace FrogJump
     /// </summary>
     public enum FrogLocationState
     {
+        STARTING,
         POND,
         PLATFORM,
         AIRBORNE,

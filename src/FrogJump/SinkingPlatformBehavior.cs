@@ -170,7 +170,7 @@ namespace FrogJump
 
             // The frog being a child of this pad means it was still standing here when it went
             // under.
-            if(transform.Find("Frog"))
+            if(transform.Find("Platform").Find("Frog"))
             {
                 print("FELL OFF");
                 SingletonKTBehavior<FJGameController>.instance.FellOffSinkingPlatform();

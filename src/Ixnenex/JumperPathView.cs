@@ -32,11 +32,12 @@ namespace Ixnenex
             if (_points.Length == 0)
             {
                 Debug.LogWarning("Tried to get landing position when there were no points.");
+                return transform.position;
             }
             // Three quarters of the way along the arc counts as the landing point; with 100 points
             // that is index 75.
             var _landingPointIndex = Mathf.RoundToInt(_points.Length * 0.75f);
-            _landingPointIndex = Mathf.Clamp(_landingPointIndex, 0, _points.Length);
+            _landingPointIndex = Mathf.Clamp(_landingPointIndex, 0, _points.Length - 1);
             return _points[_landingPointIndex];
         }
 

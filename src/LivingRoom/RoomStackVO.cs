@@ -69,6 +69,14 @@ namespace LivingRoom {
 				_roomStack._ownedItems = furnitureList;
 			}
 			Shop.IAPProducts.SetFurnitureModelNames(RoomStackVO.instance._allModelNames.ToArray());
+			// The shop's view of each model, keyed by its full furniture id and measured from the
+			// factory's templates, so RoomItemFactory.Init must have run.
+			_allItemShopInfo = new Dictionary<string, RoomItemShopInfo>();
+			foreach (string model in _allModelNames) {
+				RoomItemAttachType type = RoomItemFactory.instance.GetAttachType(model);
+				Vector2 dims = RoomItemFactory.instance.GetDimensionsForShopInfo(model, type);
+				_allItemShopInfo[LivingRoomUtils.GetIDFromFurnitureModel(model)] = new RoomItemShopInfo { _type = type, _dimensions = dims, _modelName = model, _size = RoomItemUtils.GetFurnitureSize(dims) };
+			}
 
 
 			// Cast assumes EnumUtils.GetValues returns a LivingRoomGame[]; otherwise this throws

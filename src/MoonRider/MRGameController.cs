@@ -34,7 +34,11 @@ namespace MoonRider
             MRGameView v = MRGameView.instance;
 
             // The comic ends when it is played through or tapped away; both clear _isInComic.
-            if (!m._skipTitle)
+            if (m._skipTitle)
+            {
+                v.SkipComicIntro(true);
+            }
+            else
             {
                 Timing.RunCoroutine(v.ShowComicIntro(), _tag);
                 while (m._isInComic) { yield return Timing.WaitForOneFrame; }

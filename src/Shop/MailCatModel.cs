@@ -106,9 +106,8 @@ namespace Shop
 		public MailcatAnim GetPersonalCommentAnimation()
 		{
 			var anims = new[] { MailcatAnim.laughshy, MailcatAnim.sad, MailcatAnim.sleepy };
-			// Random.Range with int arguments excludes the upper bound, so with Length - 1 only
-			// indices 0 and 1 can be picked.
-			return anims[UnityEngine.Random.Range(0, anims.Length - 1)];
+			// Random.Range with int arguments excludes the upper bound.
+			return anims[UnityEngine.Random.Range(0, anims.Length)];
 		}
 
 		public string GetMailcatDialogue(MailcatTopic topic)
@@ -127,8 +126,8 @@ namespace Shop
 		public MailcatAnim GetGuidedTourAnimation()
 		{
 			var anims = new[] { MailcatAnim.laughshy, MailcatAnim.love, MailcatAnim.takegame };
-			// The int upper bound is exclusive, so only the first two entries are ever returned.
-			return anims[UnityEngine.Random.Range(0, anims.Length - 1)];
+			// The int upper bound is exclusive.
+			return anims[UnityEngine.Random.Range(0, anims.Length)];
 		}
 
 		List<string> FindMailCatKeys(MailcatTopic searchTerm)

@@ -220,7 +220,7 @@ namespace Shop {
 			ShopView.instance.AdjustUIForState(ShopModel.instance._viewingMode, "modal");
 			TreasureBox.instance.SpendCoins(gbm._product._coinPrice, Wallet.instance._coinsInWallet);
 
-			if (ShopModel.instance._currentCategory == ProductCategory.VIDEO_GAMES) {
+			if (ShopModel.instance._currentCategory == ProductCategory.GAMES) {
 				LivingRoomGame log = LivingRoomUtils.GetLivingRoomGameFromID(gbm._product._id);
 				OwnedCartridge cart = new OwnedCartridge(log);
 				Timing.RunCoroutine(ShopView.instance.BuyProductRoutine(gbm, cart), _tag);
@@ -247,7 +247,7 @@ namespace Shop {
 				cb.AddListener(PlaceNewFurnitureCallback);
 				ModalManager.instance.ShowModal(ModalType.PLACE_FURNITURE_NOW_YES_NO, cb);
 			}
-			else if (ShopModel.instance._currentCategory == ProductCategory.VIDEO_GAMES) {
+			else if (ShopModel.instance._currentCategory == ProductCategory.GAMES) {
 				ShopModel.instance._isInShopModal = true;
 				ShopModel.instance._mostRecentlyPurchasedGame = gbm;
 				KTAnalytics.instance.Event_BoughtGame(gbm._product._id);

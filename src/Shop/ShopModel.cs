@@ -201,11 +201,11 @@ namespace Shop
                 }
             }
 
-            // Steps until the category matches; if _currentCategory is not among _categories this
-            // never ends.
-            while( SingletonKTBehavior<ShopModel>.instance._currentCategory != _currentCategory )
+            // Moves the index onto the chosen category, so the first GetNextCategory goes on from
+            // it.
+            while( _categories[ _categoryIndex ] != _currentCategory )
             {
-                SingletonKTBehavior<ShopModel>.instance.GetNextCategory();
+                _categoryIndex++;
             }
         }
 

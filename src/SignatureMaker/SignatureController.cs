@@ -27,9 +27,6 @@ namespace SignatureMaker
       else
         SingletonKTBehavior<SignatureView>.instance.ForceState( savedState );
 
-      // The high-score modal reply leads to the exit routine.
-      _highScoreCallback.AddListener( HighScoreCallback );
-
       // The magic happens here:
       if( SingletonKTBehavior<SignatureModel>.instance.CanShowTutorial() )
         Timing.RunCoroutine( TutorialRoutine( scp ), _tutorialTag );
@@ -119,11 +116,12 @@ namespace SignatureMaker
       SingletonKTBehavior<SignatureController>.Done( buttonName ); // Else if you do a mode switch in tutorial.
     }
 
-    // Returned from score modal.
-    public void HighScoreCallback( AppModal.Response response, AppModal modal )
+    // Leaves whatever ended the high-score flow: a COMPLETE or INELIGIBLE reply, remote scores
+    // off, or a running demo timer (the last two show no modal).
+    IEnumerator<float> HighScoresThenExit()
     {
-      if( response == AppModal.Response.COMPLETE )
-        Timing.RunCoroutine( ExitRoutine(), _tag );
+      yield return Timing.WaitUntilDone( ShowHighScores( SingletonKTBehavior<SignatureModel>.instance._hsScore, SingletonKTBehavior<SignatureModel>.instance._hsGame ), _tag );
+      yield return Timing.WaitUntilDone( ExitRoutine(), _tag );
     }
 
     public void EnterDrawMode()
@@ -176,10 +174,9 @@ namespace SignatureMaker
 
       if( SingletonKTBehavior<SignatureModel>.instance._needToSubmitHighScore )
       {
-        // Drawing is locked while the high-score flow runs, then that flow's callback leads to the
-        // exit.
+        // Drawing is locked while the high-score flow runs, then the exit follows.
         SingletonKTBehavior<SignatureView>.instance.EnableCanvasDrawing( false );
-        Timing.RunCoroutine( ShowHighScores( SingletonKTBehavior<SignatureModel>.instance._hsScore, SingletonKTBehavior<SignatureModel>.instance._hsGame ), _tag );
+        Timing.RunCoroutine( HighScoresThenExit(), _tag );
       }
       else
         Timing.RunCoroutine( ExitRoutine(), _tag );

@@ -21,9 +21,9 @@ namespace TroubleCat
 		Begin(SceneChangeParams s)
 		{
 			base.Begin(s);
-			// A WIN or other override writes the stored completion flag, replacing the saved value
+			// A YES or NO override writes the stored completion flag, replacing the saved value
 			// for this and later runs.
-			if (_beatenGame != ForceBeaten.FROM_DB) DB.SetPref(DBKey.TC_FinishedGameBefore, _beatenGame == ForceBeaten.WIN ? true : false);
+			if (_beatenGame != ForceBeaten.FROM_DB) DB.SetPref(DBKey.TC_FinishedGameBefore, _beatenGame == ForceBeaten.YES ? true : false);
 			Camera.main.GetComponent<CameraDeviceModifier>().Init();
 			
 			GameObject.Find("GameUI").GetComponent<UIFader>().Init();

@@ -9,9 +9,9 @@ namespace TroubleCat
         /// <summary>
         /// Waits one second before firing the Animator's "ready" trigger.
         /// </summary>
-        IEnumerator<float> Start ()
+        System.Collections.IEnumerator Start ()
         {
-            yield return Timing.WaitForSeconds(1);
+            yield return new WaitForSeconds(1);
             GetComponent<Animator>().SetTrigger("ready");
         }
     }

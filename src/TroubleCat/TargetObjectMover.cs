@@ -91,7 +91,7 @@ namespace TroubleCat
 			this.transform.eulerAngles = Vector3.zero;
 		}
 
-		public void ReceiveHPPercent(float hpPercent, bool immediately)
+		public void ReceiveHPPercent(float hpPercent, bool immediately = false)
 		{
 			// HP 1 maps to startPoint.x and HP 0 maps to endPoint.x. At 0.5 the target sits
 			// halfway between them.

@@ -77,9 +77,9 @@ namespace TroubleCat
 				}
                 if (UnityEngine.Random.value > 0.33f)
                 {
-					// This overwrites the washing handle, so later fades act on the cut sound and
-					// no longer on the washing loop.
-					this._washingSound = SingletonKTBehavior<SoundLibrary>.instance.PlaySound(new SoundParams("wm_cut", 0.05f, this._ambianceVolume,3));
+					// A one-off cut sound on top; its handle is not kept, so the fades still reach the
+					// washing loop.
+					SingletonKTBehavior<SoundLibrary>.instance.PlaySound(new SoundParams("wm_cut", 0.05f, this._ambianceVolume,3));
                 }
 			}
 		}

@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MoonRider;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+public class MoonRiderTests
+{
+    Camera _cam;
+    GameObject _moon;
+    MRGameModel _m;
+    MRGameView _v;
+    MRGameController _c;
+
+    public MoonRiderTests()
+    {
+        Engine.Reset();
+    }
+
+    // What the MoonRide scene holds: camera, moon riding in it, MRVO, the "Input" object, and the
+    // MVC object with model, view and controller. The model is started as Begin starts it.
+    void Scene(params MRObject[] levelObjects)
+    {
+        _cam = new GameObject("Main Camera").AddComponent<Camera>();
+        _cam.orthographic = true;
+        _cam.orthographicSize = 1;
+        _moon = new GameObject("Moon");
+        _moon.transform.SetParent(_cam.transform);
+        _moon.AddComponent<SpriteRenderer>();
+        _moon.AddComponent<MoonCrossfade>()._moonSprites = new[] { _moon.GetComponent<SpriteRenderer>(), new GameObject().AddComponent<SpriteRenderer>() };
+        _moon.AddComponent<MoonManager>();
+        var vo = new GameObject("VO").AddComponent<MRVO>();
+        vo._mainCamera = _cam;
+        vo._moon = _moon;
+        vo._levelObjects = levelObjects;
+        new GameObject("DebugAccel").AddComponent<TextMeshProUGUI>();
+        new GameObject("Input").AddComponent<MoonAccelInput>();
+        var mvc = new GameObject("MVC");
+        _m = mvc.AddComponent<MRGameModel>();
+        _m._litObjects = new List<PixelLitObject>();
+        _v = mvc.AddComponent<MRGameView>();
+        _c = mvc.AddComponent<MRGameController>();
+        _m.Init();
+    }
+
+    static MRObject Obj(MRObjectType t, float gap = -1f)
+    {
+        return new MRObject { _name = t, _randomDistance = new MinMax(gap, gap), _timeBeforeCanFire = new MinMax(0, 0), _prewarmable = true };
+    }
+
+    MoonRideLevel NextLevel()
+    {
+        _m.GetNextLevel();
+        return _m._currentMoonRideLevel;
+    }
+
+    [Fact]
+    public void FirstTwoLevelsAreFixed_LaterOnesDriftWithinTheirLimits()
+    {
+        Scene(Enum.GetValues(typeof(MRObjectType)).Cast<MRObjectType>().Select(t => Obj(t)).ToArray());
+
+        var first = NextLevel();
+        Assert.Equal(new[] { MRObjectType.HOUSE, MRObjectType.CLOUD, MRObjectType.STAR, MRObjectType.FLOOR }, first._objTypesToUse);
+        Assert.Equal(15f, first._timeLength);
+        Assert.Equal(4, first._objsToUse.Count);
+        var prev = NextLevel();
+        Assert.Equal(30f, prev._timeLength);
+        // Star, floor, one main and the three bank picks shared by main, side and dessert.
+        Assert.Equal(5, prev._objTypesToUse.Count);
+
+        for (int i = 0; i < 20; i++)
+        {
+            var l = NextLevel();
+            Assert.InRange(l._objectsGrabbedFromBank, Math.Max(1, prev._objectsGrabbedFromBank - 1), Math.Min(5, prev._objectsGrabbedFromBank + 1));
+            Assert.InRange(l._carSpeed, Math.Min(3f, prev._carSpeed + .1f) - 1e-4f, Math.Min(3f, prev._carSpeed + .3f) + 1e-4f);
+            Assert.InRange(l._timeLength, Math.Max(30f, prev._timeLength - 2f) - 1e-4f, Math.Min(60f, prev._timeLength + 5f) + 1e-4f);
+            Assert.InRange(l._starIntensity, .3f, .85f);
+            int stars = l._objTypesToUse.Contains(MRObjectType.STAR) ? 1 : 0;
+            Assert.Equal(stars + 1 + l._objectsGrabbedFromBank, l._objTypesToUse.Count);
+            prev = l;
+        }
+    }
+
+    [Fact]
+    public void LevelObjectsArePlacedAtTheirSpacingUntilTwoScreensAhead()
+    {
+        var floorPrefab = new GameObject("FloorPrefab");
+        floorPrefab.AddComponent<SpriteRenderer>();
+        floorPrefab.AddComponent<BoxCollider2D>();
+        new GameObject("Factories").AddComponent<FloorFactory>()._floorPrefabs = new[] { floorPrefab };
+        Scene(Obj(MRObjectType.FLOOR, -1f));
+        NextLevel();
+
+        // Prewarm as Begin does: the first floor is shifted half a unit back, then one per unit
+        // forward (to -x) until two screen widths ahead of the camera.
+        while (_v.TryToBuildLevel(true) > 0) { }
+        float ahead = -2 * CameraUtils.OrthographicBounds(_cam).extents.x;
+        var xs = _m._collidersThatCanKillMoon.Select(col => col.transform.position.x).ToList();
+        Assert.Equal(Enumerable.Range(0, xs.Count).Select(i => .5f - i), xs);
+        Assert.True(xs.Last() > ahead && xs.Last() - 1 <= ahead);
+
+        // After the camera moves one unit forward, exactly one more floor fits.
+        _cam.transform.position = new Vector3(-1, 0, 0);
+        Assert.Equal(1, _v.TryToBuildLevel());
+        Assert.Equal(0, _v.TryToBuildLevel());
+        Assert.Equal(xs.Last() - 1, _m._collidersThatCanKillMoon.Last().transform.position.x);
+    }
+
+    StarBehavior Star(float x)
+    {
+        var s = new GameObject("Star").AddComponent<SpriteRenderer>().gameObject.AddComponent<StarBehavior>();
+        s.transform.position = new Vector3(x, 0, 0);
+        s.Init(StarState.IN_SKY, null, 1);
+        return s;
+    }
+
+    [Fact]
+    public void CollectedStarsCombineIntoTheOneNearestTheMoon()
+    {
+        new GameObject("Factories").AddComponent<StarFactory>()._starSpritesAndValues = new[]
+        {
+            new StarSprite { _value = 1, _sprites = new Sprite[1] },
+            new StarSprite { _value = 2, _sprites = new Sprite[1] },
+        };
+        Scene();
+        var far = Star(.05f);
+        var near = Star(.02f);
+
+        far.UpdateState(_moon.transform.position);
+        Assert.Equal(StarState.COLLECTED, far._state);
+        Assert.Equal(1, far._starValue);
+
+        near.UpdateState(_moon.transform.position);
+        Assert.Equal(2, _m._numStarsCollected);
+        Assert.Equal(2, near._starValue);
+        Assert.Equal(StarState.COMBINING_THEN_DEATH, far._state);
+    }
+
+    [Fact]
+    public void MoonDeathSavesTheBestScore_GoalsComeFromCoverageAndStars()
+    {
+        Scene();
+        new GameObject("Goals").AddComponent<Goals>()._goalDict = GoalData.Get().ToDictionary(g => g._id);
+        var score = new GameObject("Score").AddComponent<TextMeshPro>().gameObject.AddComponent<MoonScoreText>();
+        score.Init();
+        // MRGameView.Init finds the moon's manager in the scene.
+        typeof(MRGameView).GetField("_moonManager", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(_v, _moon.GetComponent<MoonManager>());
+        DB.SetPref(DBKey.MR_BestScore, 10);
+
+        Assert.Null(_m.GetCoverageTag(.5f));
+        Assert.Equal(DBKey.GOAL_MR_ALMOST_DIED, _m.GetCoverageTag(.97f));
+        _m._numStarsCollected = 50;
+        Assert.Equal(DBKey.GOAL_MR_GOT_50, _m.GetStarGoal());
+
+        _c.DebugKillMoon();
+        Assert.Equal(MoonState.DEAD, _m._currMoonState);
+        Assert.Equal(50, DB.GetPref(DBKey.MR_BestScore, 0));
+        Assert.Equal("50", score.GetComponent<TextMeshPro>().text);
+        Assert.Equal(0, _m._numStarsCollected);
+    }
+
+    void Tilt(float x)
+    {
+        var input = _m._accelInput;
+        for (int i = 0; i < 8; i++)
+        {
+            Input.SetAcceleration(new Vector3(x, -.7f, 0));
+            Engine.Step();
+            input.UpdateInput();
+            _moon.GetComponent<MoonFollowInput>().UpdatePosition(input.GetScreenPercentPosition());
+        }
+    }
+
+    [Fact]
+    public void CalibrationPassesOnceTheTiltHasGoneBothWays()
+    {
+        Scene();
+        _moon.AddComponent<MoonFollowInput>().Init();
+        _m._accelInput._checkForMovement = true;
+
+        Tilt(.1f);
+        Assert.False(_m.PassedAccelerometerTest());
+        Tilt(-.1f);
+        Tilt(.1f);
+        Assert.True(_m.PassedAccelerometerTest());
+    }
+}

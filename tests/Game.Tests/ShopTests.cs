@@ -1,0 +1,246 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using LivingRoom;
+using Shop;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Purchasing;
+using Xunit;
+
+public class ShopTests
+{
+	static readonly string[] FurnitureModels = { "item_lamp", "item_plant", "wall_clock", "wall_poster", "table_small", "table_big" };
+
+	public ShopTests()
+	{
+		Engine.Reset();
+		// IAPService keeps its store in statics, which outlive the scene; a new app starts without one.
+		typeof(IAPService).GetField("m_StoreController", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	// Makes each missing object along the slash path (from the scene root when parent is null)
+	// and returns the last.
+	static GameObject At(Transform parent, string path)
+	{
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = parent == null ? GameObject.Find(name)?.transform : parent.Find(name);
+			if (child == null)
+			{
+				child = new GameObject(name).transform;
+				child.SetParent(parent);
+			}
+			parent = child;
+		}
+		return parent.gameObject;
+	}
+
+	static T Add<T>(Transform parent, string path) where T : Component
+	{
+		return At(parent, path).AddComponent<T>();
+	}
+
+	// The app's services, and a living room with two pieces of furniture of each attach type,
+	// none owned, every game still a demo.
+	static GameObject MakeRoom()
+	{
+		GameObject root = new GameObject("App");
+		App app = root.AddComponent<App>();
+		app.enabled = false;
+		app._device = new DeviceInfo(DeviceType.APPLE_IPAD_LANDSCAPE, 4f / 3f);
+		app._tasks = new List<SetupTask>();
+		app._skipTutorials = true;
+		root.AddComponent<TutorialTracker>().Init();
+		root.AddComponent<Wallet>();
+		root.AddComponent<KTAnalytics>()._disabled = true;
+		root.AddComponent<SoundLibrary>().Init();
+		root.AddComponent<DemoManager>();
+		root.AddComponent<ModalManager>();
+		root.AddComponent<IAPService>();
+		root.AddComponent<Purchases>();
+		// The repo has no translations resource, so the language table starts empty.
+		Translation translation = root.AddComponent<Translation>();
+		typeof(Translation).GetField("_loadedLanguage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(translation, new Dictionary<string, string>());
+		Add<EventSystem>(null, "EventSystem");
+
+		ModuleModel model = root.AddComponent<ModuleModel>();
+		model._mainCamera = Add<Camera>(null, "Main Camera");
+		model._uiCamera = Add<Camera>(null, "UI Camera");
+		foreach (string m in FurnitureModels)
+		{
+			Add<MeshRenderer>(null, "Room/living_room_items/" + m);
+		}
+		At(null, "RoomStack");
+		root.AddComponent<RoomItemFactory>()._prefabs = new GameObject[0];
+		RoomItemFactory.instance.Init();
+		root.AddComponent<RoomStackVO>().Init(DBKey.ROOM_STACK);
+		return root;
+	}
+
+	[Fact]
+	public void TodaysStockHoldsEveryAttachTypeStaysWithinItsTimeBucketAndTheNextCategoryFollows()
+	{
+		MakeRoom();
+		ModuleModel.instance._startInFurnitureCategory = true;
+		ShopModel shop = new GameObject("Shop").AddComponent<ShopModel>();
+		RoomStateEvent e = new RoomStateEvent(RoomStateType.SHOP, new Dictionary<string, object>(), "test");
+
+		shop.Init(e);
+		List<string> stock = shop._todaysFurniture.Select(p => p._id).ToList();
+		shop.Init(e);
+
+		Assert.Equal(stock, shop._todaysFurniture.Select(p => p._id));
+		Dictionary<string, RoomItemShopInfo> info = RoomStackVO.instance._allItemShopInfo;
+		Assert.Equal(new[] { RoomItemAttachType.ATTACH_WALL, RoomItemAttachType.ATTACH_FLOOR, RoomItemAttachType.TABLE },
+			stock.Select(id => info[id]._type).Distinct().OrderBy(t => t));
+		Assert.Empty(RoomStackVO.instance._roomStack._ownedItems);
+		Assert.Equal(ProductCategory.FURNITURE, shop._currentCategory);
+		Assert.Equal(ProductCategory.GAMES, shop.GetNextCategory());
+	}
+
+	// Every game owned but FROGJUMP, and a shop (fast animations) entered on its one game box.
+	static void EnterShop()
+	{
+		GameObject root = MakeRoom();
+		ModuleModel.instance._fastAnimations = true;
+		RoomStack stack = RoomStackVO.instance._roomStack;
+		stack._ownedCartridges.ForEach(c => c._isDemo = c._game == LivingRoomGame.FROGJUMP);
+		root.AddComponent<ModuleController>();
+
+		Transform treasure = Add<Camera>(null, "TreasureCamera").transform;
+		foreach (string path in new[] { "CoinBox/Hinge/CoinCountText", "CoinBox/Hinge/FurnitureCountText" })
+		{
+			Add<TextMeshPro>(treasure, "TreasureBox/" + path).gameObject.AddComponent<UIScoreRoller>();
+		}
+		Add<MeshRenderer>(treasure, "TreasureBox/CoinBox/box_bottom/treasure");
+		foreach (string path in new[] { "CoinBox/box_bottom/treasureTop", "CoinBox/box_bottom/treasureBottom", "CoinDestination", "CoinPos" })
+		{
+			At(treasure, "TreasureBox/" + path);
+		}
+		Add<TextMeshPro>(treasure, "TreasureBox/QuantityUI/Text");
+		Add<ParticleSystem>(treasure, "TreasureBox/CoinPopOutParticles");
+		TreasureBox chest = Add<TreasureBox>(treasure, "TreasureBox");
+		chest._coinPrefab = Add<ParticleSystem>(null, "Coin/Particles").transform.parent.gameObject;
+		chest.Init();
+
+		GameObject cart = new GameObject("CartPrefab");
+		cart.AddComponent<GameCartridge>();
+		foreach (string path in new[] { "MoteArea", "MoteArea/reticle", "parent/cart", "parent/cart_back", "parent/cart_pic", "parent/DemoBox" })
+		{
+			Add<MeshRenderer>(cart.transform, path);
+		}
+		Add<TextMeshPro>(cart.transform, "parent/DemoText");
+		CartridgeFactory carts = root.AddComponent<CartridgeFactory>();
+		carts._cartridgePrefab = cart;
+		carts._pics = new CartridgeFactory.CartridgePicDictionary();
+		carts._colors = new CartridgeFactory.CartridgeColorDictionary();
+		At(null, "Cartridges");
+		carts.Init();
+		RoomStackVO.instance._shelves = EnumUtils.GetValues<LivingRoomGame>().Select(g => Add<GameShelf>(null, "Shelf" + g)).ToList();
+		RoomStackVO.instance._shelves.ForEach(s => s._latchPoint = s.transform);
+
+		GameObject box = new GameObject("BoxPrefab");
+		box.AddComponent<GameBoxManager>();
+		foreach (string path in new[] { "Gamebox_cover/frog_cover", "Gamebox_back/frog_back", "Gamebox_introduction/frog_pict1", "Gamebox_introduction/frog_pict2", "Gamebox_introduction/frog_pict3" })
+		{
+			Add<SpriteRenderer>(box.transform, "Model/" + path);
+		}
+		foreach (string path in new[] { "Gamebox_title", "Gamebox_spinetitle", "Gamebox_spinesubtitle", "Gamebox_blurb1", "Gamebox_blurb2", "Gamebox_blurb3" })
+		{
+			Add<TextMeshPro>(box.transform, "Model/" + path);
+		}
+		GameBoxFactory boxes = root.AddComponent<GameBoxFactory>();
+		boxes._boxPrefab = box;
+		boxes._themes = new List<BoxTheme> { new BoxTheme { _game = LivingRoomGame.FROGJUMP, s0 = "#FFFFFF", s1 = "#000000", s2 = "#000000", s3 = "#000000" } };
+
+		At(null, "World/Room/door_FocusPoint");
+		At(null, "MailCatStations/Tablet/idle");
+		GameObject bubble = new GameObject("CatTalkBubbleCanvas");
+		bubble.AddComponent<Canvas>();
+		bubble.AddComponent<TalkBubble>();
+		bubble.AddComponent<MeowSpeaker>();
+		Add<RectTransform>(bubble.transform, "TabletContainer").gameObject.AddComponent<CanvasGroup>();
+		Add<RectTransform>(bubble.transform, "TabletContainer/BubbleArea");
+		Add<RectTransform>(bubble.transform, "TabletContainer/BubbleSprite");
+		Add<TextMeshProUGUI>(bubble.transform, "TabletContainer/TextArea/Text").gameObject.AddComponent<KTLocalize>();
+
+		GameObject shop = new GameObject("Shop");
+		Add<RectTransform>(shop.transform, "ShopCanvas").gameObject.AddComponent<Canvas>();
+		foreach (string button in new[] { "LookButtonAccordion", "ExitShopButton", "NodeMap", "BuyButton", "BackButtonCloserLook", "CoinShopButton", "CategoryButton", "LookZoom", "LookRotate", "YourCoinCounter" })
+		{
+			Add<RectTransform>(shop.transform, "ShopCanvas/" + button);
+		}
+		Add<TextMeshProUGUI>(shop.transform, "ShopCanvas/BuyButton/Text");
+		Add<TextMeshProUGUI>(shop.transform, "ShopCanvas/EmptyMessage");
+		Add<CategoryButtonAnimator>(shop.transform, "ShopCanvas/CategoryButton");
+		Add<MailCatModel>(shop.transform, "Mailcat")._allAnimations = new MailcatSprites[0];
+		Add<MailCatView>(shop.transform, "Mailcat");
+		Add<MailCatController>(shop.transform, "Mailcat");
+		Add<SpriteRenderer>(shop.transform, "Mailcat/Sprite").gameObject.AddComponent<AnimatedSprite>();
+		Add<Accordion3D>(shop.transform, "Accordion");
+		Add<Light>(shop.transform, "ShopLight");
+		shop.AddComponent<ShopModel>();
+		shop.AddComponent<ShopView>();
+		shop.AddComponent<ShopAccordionView>();
+		shop.AddComponent<ShopCloserLookView>();
+		shop.AddComponent<ShopTutorialController>();
+		shop.AddComponent<ShopController>().Begin(new RoomStateEvent(RoomStateType.SHOP, new Dictionary<string, object>(), "test"), false);
+		Engine.Step(120);
+	}
+
+	[Fact]
+	public void BuyingAGameSpendsCoinsPutsTheCartridgeInTheRoomAndCompletesItsDemo()
+	{
+		EnterShop();
+		GameBoxManager frogJump = ShopModel.instance._focusedProduct;
+		Assert.Equal(LivingRoomUtils.GetIDFromLivingRoomGame(LivingRoomGame.FROGJUMP), frogJump._product._id);
+		Assert.True(ShopModel.instance._isShopReady);
+
+		Wallet.instance._coinsInWallet = 19;
+		ShopController.instance.OnHitButton("buy");
+		Engine.Step(10);
+		Assert.Equal(19, Wallet.instance._coinsInWallet);
+		Assert.DoesNotContain(RoomStackVO.instance._roomStack._ownedCartridges, c => c._game == LivingRoomGame.FROGJUMP && !c._isDemo);
+
+		Wallet.instance._coinsInWallet = 25;
+		ShopController.instance.OnHitButton("buy");
+		Engine.Step(60);
+
+		Assert.Equal(5, Wallet.instance._coinsInWallet);
+		Assert.False(RoomStackVO.instance._roomStack._ownedCartridges.Single(c => c._game == LivingRoomGame.FROGJUMP)._isDemo);
+		Assert.Equal(LivingRoomGame.FROGJUMP, RoomStackVO.instance._selectableGames.Single()._gameCartridge._game);
+		Assert.True(DemoManager.instance.HaveCompletedDemo(LivingRoomGame.FROGJUMP));
+		Assert.Empty(ShopView.instance._gameBoxManagers);
+	}
+
+	[Fact]
+	public void ACoinPackPaysOnlyWhenPaidOncePerReceiptAndRestoreIsUnavailableHere()
+	{
+		MakeRoom();
+		Purchases.instance.Init(new List<object> { false, false });
+		Product bought = null;
+		Purchases.instance.onPurchase.AddListener((ok, product, reason) => bought = product);
+		PurchaseRestoreResult restored = PurchaseRestoreResult.CONTINUING;
+		Purchases.instance.onRestore.AddListener(r => restored = r);
+		string pack = IAPProducts._coinIDPrefix + 60;
+
+		Purchases.instance.Purchase(pack);
+		Assert.Equal(0, Wallet.instance._coinsInWallet);
+		Assert.Empty(Purchases.instance._previousPurchases);
+
+		FakeStore.PayNextPurchases = true;
+		Purchases.instance.Purchase(pack);
+		Assert.Equal(60, Wallet.instance._coinsInWallet);
+		Purchases.instance.RecoverPurchases();
+		Assert.Equal(bought.receipt, Purchases.instance._previousPurchases.Single()._receipt);
+
+		// The store hands the same transaction over again.
+		Purchases.instance.onPurchase.Invoke(true, bought, PurchaseFailureReason.Unknown);
+		Assert.Equal(60, Wallet.instance._coinsInWallet);
+
+		Purchases.instance.Restore();
+		Assert.Equal(PurchaseRestoreResult.ERROR_UNAVAILABLE_PLATFORM, restored);
+	}
+}
