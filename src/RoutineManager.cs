@@ -117,7 +117,7 @@ public class RoutineManager
 
     public void KillAll()
     {
-        foreach (string tag in new List<string>(_owners.Keys)) Kill(tag);
+        Timing.KillCoroutines();
     }
 
     public void PauseAll()

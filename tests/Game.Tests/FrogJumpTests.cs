@@ -1,10 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using FrogJump;
 using Ixnenex;
 using MEC;
 using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -58,10 +60,14 @@ public class FrogJumpTests
     // panels, and the MVC object. The model is then started as Begin starts it.
     void Scene(SceneChangeParams s, params FJObject[] levelObjects)
     {
-        Make<App>("App").enabled = false;
-        Make<Translation>("Translation");
-        Make<Goals>("Goals")._goalDict = GoalData.Get().ToDictionary(g => g._id);
-        Make<SoundLibrary>("Sounds").Init();
+        if (App.instance == null)
+        {
+            var app = Make<App>("App");
+            app.enabled = false;
+            app.gameObject.AddComponent<Translation>();
+            app.gameObject.AddComponent<Goals>()._goalDict = GoalData.Get().ToDictionary(g => g._id);
+            app.gameObject.AddComponent<SoundLibrary>().Init();
+        }
         _cam = Make<Camera>("Main Camera");
         _cam.orthographic = true;
         _cam.orthographicSize = 1;
@@ -79,7 +85,7 @@ public class FrogJumpTests
         _vo._mainCamera = _cam;
         _vo._frog = _frog;
         _vo._levelObjects = levelObjects;
-        _vo._missions = new[] { 3f, 5f, 8f }.Select(goal => new FJMission(goal, 0, false, true, false, true, false, false, false, null, null)).ToArray();
+        _vo._missions = new[] { 3f, 5f, 8f, 13f }.Select(goal => new FJMission(goal, 0, false, true, false, true, false, false, false, null, null)).ToArray();
         _vo._advice = new FJVO.AdviceDictionary { ["start"] = "Drag to jump!", ["landing"] = "Nice landing.", ["swim1"] = "Swim!", ["swim2"] = "Swim again!" };
         _vo._wonPhrases = new[] { "Hooray!" };
         _vo._lostPhrases = new[] { "Missed it." };
@@ -99,7 +105,10 @@ public class FrogJumpTests
         _m._difficulty = new AnimationCurve();
         _v = mvc.AddComponent<FJGameView>();
         _c = mvc.AddComponent<FJGameController>();
-        _m.Init(s);
+        if (s != null)
+        {
+            _m.Init(s);
+        }
     }
 
     [Fact]
@@ -112,9 +121,9 @@ public class FrogJumpTests
         Assert.Equal("1", _m.GetNextLevelParams(MissionResult.LOSE).Find(DBKey.FJ_CurrentMission, null));
 
         // A fresh entry plays the saved mission with the title; one past the last plays the last.
-        DB.SetPref(DBKey.FJ_CurrentMission, 3);
+        DB.SetPref(DBKey.FJ_CurrentMission, 4);
         _m.Init(new SceneChangeParams(GameScene.FrogJump));
-        Assert.Equal(2, _m._currentMissionIndex);
+        Assert.Equal(3, _m._currentMissionIndex);
         Assert.True(_m._showTitle);
     }
 
@@ -122,14 +131,15 @@ public class FrogJumpTests
     public void AJumpsMultiplierComesFromItsPower()
     {
         Scene(Params(0, MissionResult.NONE));
-        var input = FrogSwipeInput.instance;
+        // The model reads the input every frame.
+        Timing.RunCoroutine(TimeUtils.DoUpdate(_m.UpdateModel, _m));
         int Drag(float power)
         {
             Input.SetMouse(Vector3.zero, false);
             Input.SetMouse(Vector3.zero, true);
-            input.UpdateInput();
-            Input.SetMouse(new Vector3(power * Screen.width * input._fullPowerScreenPercent, 0, 0), true);
-            input.UpdateInput();
+            Engine.Step();
+            Input.SetMouse(new Vector3(power * Screen.width * FrogSwipeInput.instance._fullPowerScreenPercent, 0, 0), true);
+            Engine.Step();
             return _m.GetCurrentMultiplier();
         }
 
@@ -236,5 +246,44 @@ public class FrogJumpTests
         _cam.transform.position = new Vector3(4.5f, 0, 0);
         Engine.Step(8);
         Assert.Equal(new[] { 1f, 2f, 3f, 4f }, Xs());
+    }
+
+    // The win or lose banner, which FJGameView.Init finds in the scene.
+    void FinishText()
+    {
+        var text = UI<TextMeshProUGUI>("FinishText").gameObject.AddComponent<FinishTextBehavior>();
+        UI<Image>("FinishStripe").gameObject.AddComponent<CanvasOverlay>();
+        UI<Image>("FinishUnderlay").gameObject.AddComponent<CanvasOverlay>();
+        text.Init();
+        typeof(FJGameView).GetField("_finishText", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_v, text);
+    }
+
+    [Fact]
+    public void FinishingAMissionLoadsTheNextOneAfterAWinAndTheSameOneAfterALoss()
+    {
+        Scene(Params(1, MissionResult.NONE));
+        FinishText();
+        // The App's services stay through scene changes.
+        var app = App.instance;
+        app.gameObject.AddComponent<KTAnalytics>();
+        app.gameObject.AddComponent<ModalManager>()._modalSounds = new AudioClip[0];
+        app.gameObject.AddComponent<DemoManager>()._secondsRemainingInDemos = new Dictionary<LivingRoomGame, float>();
+        app.gameObject.AddComponent<TreasureBox>();
+        app._overlay = UI<Image>("Overlay", app.transform).gameObject.AddComponent<AppOverlay>();
+        app._overlay.Init(Color.black);
+        Object.DontDestroyOnLoad(app.gameObject);
+        // The next FrogJump scene; its controller's Begin starts its model from the params (the
+        // rest of its view is not built here, so Begin stops at the view).
+        SceneManager.sceneLoaded += (scene, mode) => { Scene(null); FinishText(); };
+
+        _c.OnFinishMission(true);
+        Engine.Step(300);
+        Assert.Equal(2, FJGameModel.instance._currentMissionIndex);
+        Assert.Equal(MissionResult.WIN, FJGameModel.instance.GetLastMissionResult());
+
+        FJGameController.instance.OnFinishMission(false);
+        Engine.Step(300);
+        Assert.Equal(2, FJGameModel.instance._currentMissionIndex);
+        Assert.Equal(MissionResult.LOSE, FJGameModel.instance.GetLastMissionResult());
     }
 }

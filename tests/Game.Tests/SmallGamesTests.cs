@@ -34,7 +34,7 @@ public class SmallGamesTests
         return s;
     }
 
-    static SpriteRenderer Sprite(string name, float units, Transform parent = null)
+    static SpriteRenderer SR(string name, float units, Transform parent = null)
     {
         var sr = Make<SpriteRenderer>(name, parent);
         sr.sprite = Square(units);
@@ -49,10 +49,10 @@ public class SmallGamesTests
         Make<Goals>("Goals")._goalDict = GoalData.Get().ToDictionary(g => g._id);
         Make<SoundLibrary>("Sounds").Init();
         Make<ModalManager>("Modals");
-        Camera();
+        MainCamera();
     }
 
-    void Camera()
+    void MainCamera()
     {
         _cam = Make<Camera>("Main Camera");
         _cam.gameObject.tag = "MainCamera";
@@ -69,20 +69,20 @@ public class SmallGamesTests
         var light = new GameObject("Light").transform;
         var prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
-        var box = Sprite("Box", .5f, prefabs.transform);
+        var box = SR("Box", .5f, prefabs.transform);
         box.gameObject.AddComponent<LatchPoint>();
-        Sprite("Fill", .5f, box.transform);
-        var chip = Sprite("Chip", .4f, prefabs.transform);
+        SR("Fill", .5f, box.transform);
+        var chip = SR("Chip", .4f, prefabs.transform);
         chip.gameObject.AddComponent<Rigidbody2D>();
         chip.gameObject.AddComponent<BoxCollider2D>();
         chip.gameObject.AddComponent<Grabbable>();
-        Sprite("Shadow", .4f, chip.transform).gameObject.AddComponent<PixelDropShadow>();
-        var card = Sprite("Card", 1, prefabs.transform);
-        Sprite("CardTitle", 1, card.transform);
-        Sprite("CardMarks", 1, card.transform);
+        SR("Shadow", .4f, chip.transform).gameObject.AddComponent<PixelDropShadow>();
+        var card = SR("Card", 1, prefabs.transform);
+        SR("CardTitle", 1, card.transform);
+        SR("CardMarks", 1, card.transform);
         Make<TextMeshPro>("Seed", card.transform);
         Make<TextMeshPro>("Level", card.transform);
-        Sprite("CardShadow", 1, card.transform).gameObject.AddComponent<PixelDropShadow>()._shadowOf = card.transform;
+        SR("CardShadow", 1, card.transform).gameObject.AddComponent<PixelDropShadow>()._shadowOf = card.transform;
 
         Make<SUGridFactory>("GridFactory")._boxPrefab = box.gameObject;
         var chips = Make<ChipFactory>("ChipFactory");
@@ -162,7 +162,7 @@ public class SmallGamesTests
         new GameObject("BGLayer");
         var prefabs = new GameObject("Prefabs");
         prefabs.SetActive(false);
-        GameObject Prefab(string name) => Sprite(name, 1, prefabs.transform).gameObject;
+        GameObject Prefab(string name) => SR(name, 1, prefabs.transform).gameObject;
         var vo = Make<DFVO>("VO");
         vo._environments = new[]
         {
@@ -196,29 +196,31 @@ public class SmallGamesTests
             Assert.InRange(i.transform.position.y, view.min.y, view.max.y);
         });
         Assert.All(Enumerable.Range(0, 10), k => Assert.NotEqual(start[k], title._currentItemBehaviors[k].transform.position));
-        Assert.True(Goals.instance.FindGoal(DBKey.GOAL_DF_PLAYED_5_TIMES)._currentCount == 1);
+        Assert.Equal(1, Goals.instance.FindGoal(DBKey.GOAL_DF_PLAYED_5_TIMES)._currentCount);
     }
 
     // ---- CatchMe ----
 
     static GameObject MazeLevel()
     {
+        var prefabs = new GameObject("Prefabs");
+        prefabs.SetActive(false);
         var level = new GameObject("Maze level");
-        level.SetActive(false);
-        Sprite("FingerStartPoint", .2f, level.transform).gameObject.AddComponent<FingerStartPointBehavior>();
+        level.transform.SetParent(prefabs.transform);
+        SR("FingerStartPoint", .2f, level.transform).gameObject.AddComponent<FingerStartPointBehavior>();
         var goal = new GameObject("Goal");
         goal.transform.SetParent(level.transform);
         goal.transform.position = new Vector3(2, 2, 0);
-        Sprite("Sprite", .2f, goal.transform);
+        SR("Sprite", .2f, goal.transform);
         var maze = new GameObject("Maze");
         maze.transform.SetParent(level.transform);
-        Sprite("Wall", 1, maze.transform).transform.position = new Vector3(1, 0, 0);
+        SR("Wall", 1, maze.transform).transform.position = new Vector3(1, 0, 0);
         Make<Rigidbody2D>("FingerBody", level.transform);
         level.AddComponent<Chasable_Maze>();
         return level;
     }
 
-    Vector3 Screen(Vector3 world) => _cam.WorldToScreenPoint(world);
+    Vector3 ScreenAt(Vector3 world) => _cam.WorldToScreenPoint(world);
 
     [Fact]
     public void CatchMeLevelWonAtTheGoal_AWallHitResetsTheAttemptOnce()
@@ -235,9 +237,9 @@ public class SmallGamesTests
         Engine.Step();
         var maze = Object.FindObjectsOfType<Chasable_Maze>().Single();
 
-        Input.SetMouse(Screen(Vector3.zero), true);
+        Input.SetMouse(ScreenAt(Vector3.zero), true);
         Engine.Step(3);
-        Input.SetMouse(Screen(new Vector3(.5f, 0, 0)), true);
+        Input.SetMouse(ScreenAt(new Vector3(.5f, 0, 0)), true);
         Engine.Step(3);
         Assert.True(model._fingerInPlay);
         var wall = GameObject.Find("Wall");
@@ -246,12 +248,12 @@ public class SmallGamesTests
         Assert.Equal(0, maze._updates);
 
         // Back on the start point, the next attempt runs on without another reset.
-        Input.SetMouse(Screen(Vector3.zero), true);
+        Input.SetMouse(ScreenAt(Vector3.zero), true);
         Engine.Step(5);
         Assert.True(model._fingerInPlay);
-        Assert.True(maze._updates >= 4);
+        Assert.Equal(5, maze._updates);
 
-        Input.SetMouse(Screen(new Vector3(2, 2, 0)), true);
+        Input.SetMouse(ScreenAt(new Vector3(2, 2, 0)), true);
         Engine.Step(2);
         Engine.Step(150);
         Assert.Equal(1, model._levelNdx);
@@ -261,7 +263,7 @@ public class SmallGamesTests
 
     // ---- SignatureMaker ----
 
-    static RectTransform Rect(string name, Transform parent = null)
+    static RectTransform UI(string name, Transform parent = null)
     {
         var rt = Make<RectTransform>(name, parent);
         rt.sizeDelta = new Vector2(260, 40);
@@ -271,8 +273,8 @@ public class SmallGamesTests
     // A hideable window as the scene lays it out: its Window child with a Top marker.
     static T Window<T>(string name) where T : HideableWindow
     {
-        var w = Rect(name);
-        Rect("Top", Rect("Window", w).transform);
+        var w = UI(name);
+        UI("Top", UI("Window", w).transform);
         return w.gameObject.AddComponent<T>();
     }
 
@@ -284,22 +286,22 @@ public class SmallGamesTests
         canvas._lettersToDraw = "";
         canvas._bmfm2Text = new TextAsset("{\"65\":[7,5,7]}");
         var alphabet = Window<AlphabetGridMaker>("AlphabetWindow");
-        alphabet._canvas = Rect("AlphabetCanvas");
-        alphabet._letterGridParent = Rect("Letters");
+        alphabet._canvas = UI("AlphabetCanvas");
+        alphabet._letterGridParent = UI("Letters");
         alphabet._letterGridParent.gameObject.AddComponent<GridLayoutGroup>();
-        alphabet._colorWindow = Rect("ColorWindow");
+        alphabet._colorWindow = UI("ColorWindow");
         var letter = Make<Button>("Letter");
         letter.gameObject.SetActive(false);
         Make<TextMeshProUGUI>("Text", letter.transform);
         alphabet._letterObject = letter.gameObject;
         alphabet._gradient = new Gradient();
         var palette = Window<FitPaletteOnScreen>("PaletteWindow");
-        palette._canvas = Rect("PaletteCanvas");
-        palette._colorGridParent = Rect("Colors");
+        palette._canvas = UI("PaletteCanvas");
+        palette._colorGridParent = UI("Colors");
         palette._colorGridParent.gameObject.AddComponent<GridLayoutGroup>();
         Make<Image>("Black", palette._colorGridParent);
-        Rect("BottomOfUIButton");
-        Rect("Canvas");
+        UI("BottomOfUIButton");
+        UI("Canvas");
         Make<Image>("TapHand").gameObject.AddComponent<CanvasImageAnimation>();
         Make<Image>("DragHand").gameObject.AddComponent<CanvasImageAnimation>();
         var mvc = new GameObject("MVC");
@@ -313,11 +315,13 @@ public class SmallGamesTests
     [Fact]
     public void SignatureDrawnSavedAndRestored_LeavesWithRemoteScoresOff()
     {
-        App app = Program.BuildBootObjects();
-        Engine.Step(120);
-        app._noRemoteHighScores = true;
+        Services();
+        App app = App.instance;
         app._skipTutorials = true;
-        Camera();
+        app._overlay = Make<Image>("Overlay").gameObject.AddComponent<AppOverlay>();
+        app._overlay.Init(Color.black);
+        Make<KTAnalytics>("Analytics")._disabled = true;
+        SceneSchedule.Init();
         var c = SignatureScene();
         var scp = new SceneChangeParams(GameScene.Signature);
         scp.Add(DBKey.SIGNATURE_HS_SAVED_PARAMS, "{\"tableName\":\"FROGJUMP\",\"score\":12}");
@@ -325,9 +329,9 @@ public class SmallGamesTests
         Engine.Step(2);
 
         var canvas = Object.FindObjectsOfType<PixelCanvas>().Single();
-        Input.SetMouse(Screen(canvas._renderer.bounds.center), true);
+        Input.SetMouse(ScreenAt(canvas._renderer.bounds.center), true);
         Engine.Step(2);
-        Input.SetMouse(Screen(canvas._renderer.bounds.center), false);
+        Input.SetMouse(ScreenAt(canvas._renderer.bounds.center), false);
         canvas.AddText("A");
         Engine.Step(10);
 
@@ -343,7 +347,7 @@ public class SmallGamesTests
         // No high-score table: the exit goes on to the next scheduled scene.
         Engine.Step(120);
         Assert.True(Goals.instance.FindGoal(DBKey.GOAL_ROOM_SIGNATURE_CREATE).IsComplete());
-        Assert.Equal(GameScene.LivingRoom, app._currentScene);
+        Assert.Equal("LivingRoom", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     // ---- PingPong ----
@@ -356,10 +360,10 @@ public class SmallGamesTests
     [Fact]
     public void PingPongPointResults_OwnSideNetOutAndWinner()
     {
-        Camera();
+        MainCamera();
         var world = new GameObject("World").transform;
-        Sprite("Table", 6, world).transform.position = new Vector3(0, -1, 0);
-        var ball = Sprite("Ball", .1f, world).transform;
+        SR("Table", 6, world).transform.position = new Vector3(0, -1, 0);
+        var ball = SR("Ball", .1f, world).transform;
         var m = Make<PPModel>("MVC");
         m.Init();
 

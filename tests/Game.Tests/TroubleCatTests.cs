@@ -235,6 +235,9 @@ public class TroubleCatTests
         Begin();
         CBGameModel m = CBGameModel.instance;
         Cat cat = m._currentLevel._cat;
+        // Hard mode opens with the woman's turn.
+        StepUntil(() => m._inputPhase == SwipeInputPhase.READY);
+        Assert.Equal(SwipeReason.HIDE, m._currentSwipeReason);
 
         Swipe(SwipeReason.HIDE, 4);
         StepUntil(() => m._currentSwipeReason == SwipeReason.ATTACK);
