@@ -252,7 +252,7 @@ public class ModalManager : SingletonMonoBehavior<ModalManager> {
 		}
 
 		if (interestingResponsesForAnalytics.Contains(response)) {
-			KTAnalytics.instance.Event("modal", modal._modalType.ToString(), response.ToString(), modal == null ? 0 : modal.GetTimeSinceStart());
+			KTAnalytics.instance.Event("modal", modal == null ? "none" : modal._modalType.ToString(), response.ToString(), modal == null ? 0 : modal.GetTimeSinceStart());
 		}
 		
 		if (response == AppModal.Response.COMPLETE) {

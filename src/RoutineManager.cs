@@ -117,7 +117,7 @@ public class RoutineManager
 
     public void KillAll()
     {
-        Timing.KillCoroutines();
+        foreach (string tag in new List<string>(_owners.Keys)) Kill(tag);
     }
 
     public void PauseAll()

@@ -26,7 +26,7 @@ public class LevelTarget
 		if (percentPower > _dodgePercent)
 		{
 			int realDamage = damage;
-			;
+			if (isFullHit) realDamage *= 2;
 
 			_hitPoints -= realDamage;
 

@@ -223,6 +223,18 @@ public class FrogJumpTests
     }
 
     [Fact]
+    public void TheGirlFrogsJoyHoldsTheFrogOnTheIslandForItsWholeDelay()
+    {
+        Scene(Params(1, MissionResult.WIN));
+        var girl = Make<Animator>("GirlFrog").gameObject.AddComponent<GirlFrogBehavior>();
+        girl.Init();
+        Engine.Step(80);
+        Assert.False(_m._canLeaveIsland);
+        Engine.Step(20);
+        Assert.True(_m._canLeaveIsland);
+    }
+
+    [Fact]
     public void LevelObjectsArePlacedAheadOfTheCamera_PadsStopOnceTheMissionIsDone()
     {
         var gap = new MinMax(1, 1);

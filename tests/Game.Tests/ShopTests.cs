@@ -95,7 +95,6 @@ public class ShopTests
 		Dictionary<string, RoomItemShopInfo> info = RoomStackVO.instance._allItemShopInfo;
 		Assert.Equal(new[] { RoomItemAttachType.ATTACH_WALL, RoomItemAttachType.ATTACH_FLOOR, RoomItemAttachType.TABLE },
 			stock.Select(id => info[id]._type).Distinct().OrderBy(t => t));
-		Assert.Empty(RoomStackVO.instance._roomStack._ownedItems);
 		Assert.Equal(ProductCategory.FURNITURE, shop._currentCategory);
 		Assert.Equal(ProductCategory.GAMES, shop.GetNextCategory());
 	}

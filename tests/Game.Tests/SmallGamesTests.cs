@@ -41,14 +41,20 @@ public class SmallGamesTests
         return sr;
     }
 
-    // The App's services the games reach: App (remote high scores off), goals, sounds, modals, camera.
+    // The App's services the games reach: App (remote high scores off), goals, analytics, the
+    // treasure box, sounds, modals, texts and the camera.
     void Services()
     {
         Make<App>("App").enabled = false;
         App.instance._noRemoteHighScores = true;
         Make<Goals>("Goals")._goalDict = GoalData.Get().ToDictionary(g => g._id);
+        // The coin reward of a completed goal flies to the treasure box's coins, not built here.
+        foreach (Goal g in Goals.instance._goalDict.Values) g._onComplete = new UnityEngine.Events.UnityEvent<Goal>();
+        Make<KTAnalytics>("Analytics")._disabled = true;
+        Make<TreasureBox>("TreasureBox");
         Make<SoundLibrary>("Sounds").Init();
         Make<ModalManager>("Modals");
+        Make<Translation>("Translation").ChangeLanguage(TLanguage.EN);
         MainCamera();
     }
 
@@ -141,7 +147,7 @@ public class SmallGamesTests
         }
         Assert.True(m._currentGame.IsSolved());
         Assert.True(m._waitingForHS);
-        Engine.Step(90);
+        Engine.Step(180);
 
         // Goal, high score (skipped: remote scores off) and the next level's puzzle.
         Assert.True(Goals.instance.FindGoal(DBKey.GOAL_SU_FINISHED_1_PUZZLE).IsComplete());
@@ -320,7 +326,6 @@ public class SmallGamesTests
         app._skipTutorials = true;
         app._overlay = Make<Image>("Overlay").gameObject.AddComponent<AppOverlay>();
         app._overlay.Init(Color.black);
-        Make<KTAnalytics>("Analytics")._disabled = true;
         SceneSchedule.Init();
         var c = SignatureScene();
         var scp = new SceneChangeParams(GameScene.Signature);
@@ -344,8 +349,8 @@ public class SmallGamesTests
         // The 3x3 letter's 8 pixels and the drawn one.
         Assert.Equal(9, Crypto.DecodeBools(saved.hash, 26 * 8).Count(b => b));
 
-        // No high-score table: the exit goes on to the next scheduled scene.
-        Engine.Step(120);
+        // No high-score table: after the achievements the exit goes on to the next scheduled scene.
+        Engine.Step(300);
         Assert.True(Goals.instance.FindGoal(DBKey.GOAL_ROOM_SIGNATURE_CREATE).IsComplete());
         Assert.Equal("LivingRoom", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
