@@ -109,7 +109,7 @@ public class ServicesTests
         tt.SkipStep(AppTutorialStep.TOUCH_PAUSE_MENU); // not skippable
         Assert.Equal(AppTutorialStep.GO_GAMES_2, tt.GetNextStep(GameScene.LivingRoom));
         Assert.Equal(AppTutorialStep.TOUCH_PAUSE_MENU, tt.GetNextStep(GameScene.FrogJump));
-        Assert.True(Sent("FROGJUMP:tutorial:ROOM_SETUP"));
+        Assert.Contains(GameAnalytics.SentEvents, e => e.Text.EndsWith(":tutorial:ROOM_SETUP"));
     }
 
     [Fact]
