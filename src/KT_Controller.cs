@@ -67,11 +67,14 @@ public class KTController<T> : SingletonKTBehavior<T>
                 print("You had less than ten seconds in your demo, so gave you ten.");
             }
 
-            ConsumeDemoTimerModal(true);
             // A missing key counts as "false", so the timer starts unless the params carry "true"
-            // here. A demo at full time starts no timer from this method.
-            if (scp.Find(DBKey.APP_INSTALL_TIME, "false") != "true")
+            // here; FrogJump's next level carries it and starts the timer on its first jump. A demo
+            // at full time starts no timer from this method.
+            if (scp.Find(DBKey.FJ_SkipDemoTimer, "false") != "true")
+            {
+                ConsumeDemoTimerModal(true);
                 StartDemoTimer();
+            }
         }
         else
         {

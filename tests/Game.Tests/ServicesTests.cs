@@ -274,18 +274,17 @@ public class ServicesTests
         Assert.Equal(new[] { 1, 2, 3, 4 }, array.OrderBy(x => x));
     }
 
-    // A game entered as a demo: the scene's controller starts the demo timer, as FrogJump's does.
+    // A game entered as a demo: the scene's controller starts the demo timer on its first jump, as
+    // FrogJump's does (FJGameController.OnFirstJumpRoutine).
     class DemoGameController : KTController<DemoGameController>, IControllable
     {
-        public override void Begin(SceneChangeParams scp)
+        public void FirstJump()
         {
-            base.Begin(scp);
             if (ConsumeDemoTimerModal(true)) StartDemoTimer();
         }
     }
 
-    [Fact]
-    public void DemoRunsItsFullTimeThenCompletesAndReturnsToTheRoom()
+    static App DemoOfMoonRide()
     {
         App app = Boot();
         TutorialTracker.instance.CompletedStep(AppTutorialStep.TOUCH_PAUSE_MENU); // no pause lesson midway
@@ -302,15 +301,48 @@ public class ServicesTests
             new GameObject("Sounds", typeof(SoundLibrary));
         };
         app._isInDemo = true;
-        app.ChangeScene(GameScene.MoonRide);
+        return app;
+    }
 
-        Engine.Step(59 * 60);
+    [Fact]
+    public void DemoRunsItsFullTimeThenCompletesAndReturnsToTheRoom()
+    {
+        App app = DemoOfMoonRide();
+        app.ChangeScene(GameScene.MoonRide);
+        Engine.Step(60);
+        DemoGameController.instance.FirstJump();
+
+        Engine.Step(58 * 60);
         Assert.Equal(GameScene.MoonRide, app._currentScene);
         Assert.False(DemoManager.instance.HaveCompletedDemo(LivingRoomGame.MOONRIDE));
         Engine.Step(5 * 60);
         Assert.True(DemoManager.instance.HaveCompletedDemo(LivingRoomGame.MOONRIDE));
         Assert.Equal(GameScene.LivingRoom, app._currentScene);
         Assert.False(app._isInDemo);
+    }
+
+    // A resumed demo counts down from the scene's start, unless the params skip that (FrogJump's
+    // next level): then its first jump still starts the timer.
+    [Fact]
+    public void AResumedDemoCountsDownFromTheStartOrFromTheFirstJumpWhenSkipped()
+    {
+        App app = DemoOfMoonRide();
+        DemoManager.instance._secondsRemainingInDemos[LivingRoomGame.MOONRIDE] = 20;
+        app.ChangeScene(GameScene.MoonRide);
+        Engine.Step(25 * 60);
+        Assert.True(DemoManager.instance.HaveCompletedDemo(LivingRoomGame.MOONRIDE));
+
+        Engine.Reset();
+        app = DemoOfMoonRide();
+        DemoManager.instance._secondsRemainingInDemos[LivingRoomGame.MOONRIDE] = 20;
+        var skip = new SceneChangeParams(GameScene.MoonRide);
+        skip.Add(DBKey.FJ_SkipDemoTimer, "true");
+        app.ChangeScene(skip);
+        Engine.Step(25 * 60);
+        Assert.False(DemoManager.instance.HaveCompletedDemo(LivingRoomGame.MOONRIDE));
+        DemoGameController.instance.FirstJump();
+        Engine.Step(25 * 60);
+        Assert.True(DemoManager.instance.HaveCompletedDemo(LivingRoomGame.MOONRIDE));
     }
 
     static GameObject Child(Transform parent, string name, params System.Type[] components)
