@@ -32,10 +32,17 @@ public class ServicesTests
         DB.SetPref(DBKey.COINS_IN_WALLET, 12);
         DB.SetPref(DBKey.CURRENT_LANGUAGE, TLanguage.JA);
         DB.SetPref(DBKey.GOAL_TEST, 1);
+        DB.SetPref("h3_bool", true);
+        DB.SetPref("h3_float", 0.1f);
+        DB.SetPref("h3_string", "a b c");
         DB.SetPref<string>("nothing", null); // logged and not stored
 
         Assert.Equal(12, DB.GetPref(DBKey.COINS_IN_WALLET, 0));
         Assert.Equal(TLanguage.JA, DB.GetPref(DBKey.CURRENT_LANGUAGE, TLanguage.NONE));
+        Assert.True(DB.GetPref("h3_bool", false));
+        Assert.Equal(0.1f, DB.GetPref("h3_float", 0f));
+        Assert.Equal("a b c", DB.GetPref("h3_string", string.Empty));
+        Assert.Equal(7, DB.GetPref("h3_missing", 7));
         Assert.False(DB.HasPref("nothing"));
         Assert.False(PlayerPrefs.HasKey("COINS_IN_WALLET")); // keys are stored encrypted
         Assert.True(DB.ConsumePref("firstWin"));

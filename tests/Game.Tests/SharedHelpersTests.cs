@@ -2,30 +2,13 @@ using MoonRider;
 using UnityEngine;
 using Xunit;
 
-// First-commit code that rests on the shared helpers: DB's typed prefs (TypeUtils), the
-// signature pixel code (KT.BigInteger) and MoonRider's gap scaling (MinMax copies).
+// First-commit code that rests on the shared helpers (DB's typed prefs, on TypeUtils, are in
+// ServicesTests): the signature pixel code (KT.BigInteger) and MoonRider's gap scaling (MinMax copies).
 public class SharedHelpersTests
 {
     public SharedHelpersTests()
     {
         Engine.Reset();
-    }
-
-    [Fact]
-    public void DBTypedPrefsComeBackAsWritten()
-    {
-        DB.SetPref("h3_int", -42);
-        DB.SetPref("h3_bool", true);
-        DB.SetPref("h3_float", 0.1f);
-        DB.SetPref("h3_string", "a b c");
-        DB.SetPref("h3_enum", TLanguage.ZH_HANT);
-
-        Assert.Equal(-42, DB.GetPref("h3_int", 0));
-        Assert.True(DB.GetPref("h3_bool", false));
-        Assert.Equal(0.1f, DB.GetPref("h3_float", 0f));
-        Assert.Equal("a b c", DB.GetPref("h3_string", string.Empty));
-        Assert.Equal(TLanguage.ZH_HANT, DB.GetPref("h3_enum", TLanguage.NONE));
-        Assert.Equal(7, DB.GetPref("h3_missing", 7));
     }
 
     [Fact]
