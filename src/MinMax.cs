@@ -8,7 +8,6 @@ using UnityEngine;
 /// FJObject keep their original gaps this way). == is defined so a range can be compared
 /// with null, which is never true.
 /// </summary>
-#pragma warning disable CS0660, CS0661 // == is only for the null check; Equals is never called.
 [Serializable]
 public struct MinMax
 {

@@ -10,12 +10,7 @@ public class SerializableDictionary<TKey, TValue> : Dictionary<TKey, TValue>
 [AttributeUsage(AttributeTargets.Field)]
 public class InspectionaryAttribute : Attribute
 {
-    public readonly string KeyLabel;
-    public readonly string ValueLabel;
-
     public InspectionaryAttribute(string keyLabel, string valueLabel)
     {
-        KeyLabel = keyLabel;
-        ValueLabel = valueLabel;
     }
 }

@@ -11,14 +11,9 @@ namespace MEC
         internal readonly int id;
         internal CoroutineHandle(int id) { this.id = id; }
 
-        public bool IsValid => id != 0;
-        public bool IsRunning => Timing.Running(this);
-
         public bool Equals(CoroutineHandle other) => id == other.id;
         public override bool Equals(object obj) => obj is CoroutineHandle h && h.id == id;
         public override int GetHashCode() => id;
-        public static bool operator ==(CoroutineHandle a, CoroutineHandle b) => a.id == b.id;
-        public static bool operator !=(CoroutineHandle a, CoroutineHandle b) => a.id != b.id;
     }
 
     public static class Timing
@@ -48,8 +43,6 @@ namespace MEC
 
         // The clock of the segment running now: unscaled for RealtimeUpdate, fixed time for FixedUpdate.
         public static float LocalTime => ClockOf(current);
-        public static float DeltaTime => current == Segment.RealtimeUpdate ? Time.unscaledDeltaTime
-            : current == Segment.FixedUpdate ? Time.fixedDeltaTime : Time.deltaTime;
 
         static float ClockOf(Segment s) => s == Segment.RealtimeUpdate ? Time.unscaledTime
             : s == Segment.FixedUpdate ? Time.fixedTime : Time.time;
@@ -63,7 +56,6 @@ namespace MEC
 
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine) => Start(coroutine, Segment.Update, null, null);
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine, string tag) => Start(coroutine, Segment.Update, tag, null);
-        public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine, Segment segment) => Start(coroutine, segment, null, null);
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine, Segment segment, string tag) => Start(coroutine, segment, tag, null);
         public static CoroutineHandle RunCoroutine(IEnumerator<float> coroutine, GameObject gameObj) => Start(coroutine, Segment.Update, null, gameObj);
 
@@ -91,14 +83,10 @@ namespace MEC
             return float.NaN;
         }
 
-        public static int KillCoroutines() => Apply(r => true, r => r.dead = true);
         public static int KillCoroutines(string tag) => tag == null ? 0 : Apply(r => r.tag == tag, r => r.dead = true);
-        public static int KillCoroutines(CoroutineHandle handle) => Apply(r => r.id == handle.id, r => r.dead = true);
 
         public static int PauseCoroutines(string tag) => tag == null ? 0 : Apply(r => r.tag == tag, r => r.paused = true);
-        public static int PauseCoroutines(CoroutineHandle handle) => Apply(r => r.id == handle.id, r => r.paused = true);
         public static int ResumeCoroutines(string tag) => tag == null ? 0 : Apply(r => r.tag == tag, r => r.paused = false);
-        public static int ResumeCoroutines(CoroutineHandle handle) => Apply(r => r.id == handle.id, r => r.paused = false);
 
         static int Apply(Predicate<Routine> match, Action<Routine> act)
         {
@@ -107,8 +95,6 @@ namespace MEC
                 if (!r.dead && match(r)) { act(r); n++; }
             return n;
         }
-
-        internal static bool Running(CoroutineHandle h) => Find(h) != null;
 
         static Routine Find(CoroutineHandle h)
         {

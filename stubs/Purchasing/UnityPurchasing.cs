@@ -23,7 +23,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
     }
 
     public interface IStoreExtension { }
@@ -134,8 +133,6 @@ namespace UnityEngine.Purchasing
             readonly IStoreListener listener;
             public ProductCollection products { get; }
             public Store(IStoreListener listener, ProductCollection products) { this.listener = listener; this.products = products; }
-
-            public void InitiatePurchase(string productId) => InitiatePurchase(products.WithID(productId));
 
             public void InitiatePurchase(Product product)
             {

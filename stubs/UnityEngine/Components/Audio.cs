@@ -1,5 +1,4 @@
 // Stand-in for Unity's AudioSource, AudioClip, audio filters and Microphone: they keep their settings and play or record silence.
-using System;
 
 namespace UnityEngine
 {
@@ -40,10 +39,8 @@ namespace UnityEngine
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
         public bool mute { get; set; }
-        public bool isPlaying { get; private set; }
-
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
     }
 
     public sealed class AudioLowPassFilter : Behaviour

@@ -20,8 +20,7 @@ namespace UnityEngine
 
         public struct MinMaxCurve
         {
-            public MinMaxCurve(float constant) { this.constant = constant; }
-            public float constant { get; set; }
+            public MinMaxCurve(float constant) { }
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 

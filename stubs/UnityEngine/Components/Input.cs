@@ -46,7 +46,6 @@ namespace UnityEngine
             if (!down && mouseHeld) mouseUpFrame = ThisOrNextFrame;
             mouseHeld = down;
         }
-        public static void SetTouches(params Touch[] touches) => touchList = touches ?? new Touch[0];
         public static void SetAcceleration(Vector3 value) => acceleration = value;
 
         internal static void Clear()

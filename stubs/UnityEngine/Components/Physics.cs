@@ -25,7 +25,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     public struct RaycastHit2D
@@ -36,8 +35,6 @@ namespace UnityEngine
 
     public struct ContactPoint2D
     {
-        public Vector2 point { get; internal set; }
-        public Vector2 normal { get; internal set; }
     }
 
     public class Collision2D

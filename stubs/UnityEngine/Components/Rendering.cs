@@ -1,5 +1,4 @@
 // Stand-in for Unity's renderers (Renderer, SpriteRenderer, MeshRenderer, LineRenderer, TrailRenderer), MeshFilter, Mesh and Light: they keep their values and draw nothing.
-using System.Collections.Generic;
 
 namespace UnityEngine
 {

@@ -137,7 +137,6 @@ namespace UnityEngine
     public sealed class Shader : Object
     {
         Shader() { }
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     // Properties are kept by name; "_Color" backs color and "_MainTex" backs mainTexture.

@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Component, Behaviour and MonoBehaviour.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -19,15 +18,11 @@ namespace UnityEngine
         public bool CompareTag(string tag) => owner.CompareTag(tag);
 
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner.GetComponent(type);
         public T[] GetComponents<T>() => owner.GetComponents<T>();
-        public Component[] GetComponents(Type type) => owner.GetComponents(type);
         public T GetComponentInChildren<T>() => owner.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => owner.GetComponentsInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => owner.GetComponentsInChildren<T>(includeInactive);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => owner.GetComponentsInChildren(type, includeInactive);
         public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
-        public Component GetComponentInParent(Type type) => owner.GetComponentInParent(type);
     }
 
     public class Behaviour : Component
@@ -68,10 +63,6 @@ namespace UnityEngine
             if (!gameObject.activeInHierarchy) return null;
             return Coroutines.Start(this, routine, methodName);
         }
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, c => c.Root == routine);
-        public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, c => c == routine);
         public void StopCoroutine(string methodName) => Coroutines.Stop(this, c => c.MethodName == methodName);
-
-        public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time);
     }
 }

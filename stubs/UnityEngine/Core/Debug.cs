@@ -15,7 +15,5 @@ namespace UnityEngine
         public static void LogWarning(object message) => Write("Warning: ", message, null);
         public static void LogError(object message) => Write("Error: ", message, null);
         public static void LogException(Exception exception) => Write("Exception: ", exception, null);
-        public static void Assert(bool condition) { if (!condition) Write("Assertion failed", "", null); }
-        public static void Assert(bool condition, object message) { if (!condition) Write("Assertion failed: ", message, null); }
     }
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
                 RunStarts();
                 CallAll("Update");
                 Coroutines.Run();
-                Invokes.Run();
                 Hook(() => MEC.Timing.StepSegment(MEC.Segment.Update));
                 Hook(() => MEC.Timing.StepSegment(MEC.Segment.RealtimeUpdate));
                 Hook(() => DG.Tweening.DOTween.Step(Time.deltaTime, Time.unscaledDeltaTime));
@@ -67,7 +66,6 @@ namespace UnityEngine
             objects.Clear();
             behaviours.Clear();
             Coroutines.Clear();
-            Invokes.Clear();
             PlayerPrefs.ResetMemory();
             Resources.Clear();
             Time.Reset();
@@ -251,7 +249,6 @@ namespace UnityEngine
             if (c is MonoBehaviour mb)
             {
                 Coroutines.Stop(mb, _ => true);
-                Invokes.Cancel(mb);
                 behaviours.Remove(mb);
             }
         }

@@ -91,7 +91,6 @@ namespace UnityEngine
         internal Component GetComponentInChildren(Type type, bool includeInactive) => Collect(type, includeInactive, true).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => Collect(typeof(T), false, false).Cast<T>().ToArray();
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Collect(typeof(T), includeInactive, false).Cast<T>().ToArray();
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Collect(type, includeInactive, false).ToArray();
 
         public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
         public Component GetComponentInParent(Type type)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's script messages (Awake, OnEnable, Start, Update...) and Invoke, found by reflection.
+// Stand-in for Unity's script messages (Awake, OnEnable, Start, Update...), found by reflection.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,36 +42,6 @@ namespace UnityEngine
         {
             foreach (var mb in go.components.OfType<MonoBehaviour>().ToArray())
                 if (!mb.destroyed && mb.awoken) Call(mb, name);
-        }
-    }
-
-    // MonoBehaviour.Invoke: calls a method by name once the simulated clock reaches its time.
-    internal static class Invokes
-    {
-        class Entry { public MonoBehaviour owner; public string method; public float time; }
-        static readonly List<Entry> entries = new List<Entry>();
-
-        internal static void Add(MonoBehaviour owner, string method, float delay)
-        {
-            if (Messages.Find(owner.GetType(), method, 0) == null)
-            {
-                Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called.");
-                return;
-            }
-            entries.Add(new Entry { owner = owner, method = method, time = Time.time + delay });
-        }
-        internal static void Cancel(MonoBehaviour owner) => entries.RemoveAll(e => e.owner == (object)owner);
-        internal static void Clear() => entries.Clear();
-
-        internal static void Run()
-        {
-            foreach (var e in entries.ToArray())
-            {
-                if (e.owner.destroyed) { entries.Remove(e); continue; }
-                if (e.time > Time.time) continue;
-                entries.Remove(e);
-                Messages.Call(e.owner, e.method);
-            }
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.RectTransform and RectTransformUtility: anchors, pivot, size and the rect they give (no layout engine).
-using System;
 
 namespace UnityEngine
 {

@@ -16,11 +16,6 @@ namespace UnityEngine
         public static float fixedTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float fixedDeltaTime { get => fixedDelta; set => fixedDelta = value; }
-        public static float timeScale
-        {
-            get => scale;
-            set { if (value < 0f) { Debug.LogError("Time.timeScale is out of range."); return; } scale = value; }
-        }
 
         internal static void Advance()
         {

@@ -1,5 +1,4 @@
 // Stand-in for Unity's UnityEngine.Transform: hierarchy and local/world position, rotation and scale.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,12 +77,6 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
         public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-        public void LookAt(Transform target) => LookAt(target.position);
-        public void LookAt(Vector3 worldPosition)
-        {
-            var d = worldPosition - position;
-            if (d != Vector3.zero) rotation = Quaternion.LookRotation(d, Vector3.up);
-        }
 
         // Hierarchy
         public Transform parent { get => parentField; set => SetParent(value, true); }

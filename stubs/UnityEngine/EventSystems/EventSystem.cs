@@ -15,7 +15,6 @@ namespace UnityEngine.EventSystems
         public static EventSystem current => FindObjectsOfType<EventSystem>().FirstOrDefault(e => e.enabled);
 
         public GameObject currentSelectedGameObject { get; private set; }
-        public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
 
         // Nothing is raycast against the UI here, so no pointer is over a UI object.
         public bool IsPointerOverGameObject() => false;
@@ -26,12 +25,10 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData : AbstractEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
     }
 
     public interface IEventSystemHandler { }

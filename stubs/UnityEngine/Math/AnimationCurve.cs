@@ -19,13 +19,7 @@ namespace UnityEngine
         [SerializeField] Keyframe[] m_Curve = new Keyframe[0];
 
         public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
-        {
-            get => (Keyframe[])m_Curve.Clone();
-            set => m_Curve = (value ?? new Keyframe[0]).OrderBy(k => k.time).ToArray();
-        }
+        public AnimationCurve(params Keyframe[] keys) { m_Curve = (keys ?? new Keyframe[0]).OrderBy(k => k.time).ToArray(); }
 
         public float Evaluate(float time)
         {

@@ -11,8 +11,6 @@ namespace UnityEngine
         // Layer names by index: Unity's built-in ones, then the user layers the project names.
         static readonly string[] Names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "3D_UI", "Treasure_UI" };
 
-        public int value { get => m_Mask; set => m_Mask = value; }
-
         public static int NameToLayer(string layerName) => string.IsNullOrEmpty(layerName) ? -1 : Array.IndexOf(Names, layerName);
     }
 }

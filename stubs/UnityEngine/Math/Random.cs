@@ -11,8 +11,6 @@ namespace UnityEngine
         static State st;
         static Random() => InitState((int)DateTime.Now.Ticks);
 
-        public static State state { get => st; set => st = value; }
-
         public static void InitState(int seed)
         {
             uint s = (uint)seed;
@@ -40,7 +38,6 @@ namespace UnityEngine
             if (maxExclusive < minInclusive) return maxExclusive + 1 + (int)(Next() % (uint)(minInclusive - maxExclusive)); // (max, min]
             return minInclusive + (int)(Next() % (uint)(maxExclusive - minInclusive));
         }
-        [Obsolete("Use Random.Range instead")] public static float RandomRange(float min, float max) => Range(min, max);
         [Obsolete("Use Random.Range instead")] public static int RandomRange(int min, int max) => Range(min, max);
 
         public static Vector2 insideUnitCircle
