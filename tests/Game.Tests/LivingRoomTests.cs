@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using LivingRoom;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -63,17 +64,23 @@ public class LivingRoomTests
 	}
 
 	[Fact]
-	public void WorldDecoratorFillsTheSetFromTheWallAndWeatherTables()
+	public void WorldDecoratorFillsTheSetFromTheWallFurnitureAndWeatherTables()
 	{
 		GameObject go = new GameObject("World");
+		new GameObject("Outside").transform.SetParent(go.transform);
 		go.AddComponent<ModuleModel>();
 		WorldDecorator decorator = go.AddComponent<WorldDecorator>();
+		decorator.Init();
 
 		WorldDecorationSet set = decorator.AddToSet(new WorldDecorationSet(), StartingWallStyle.PINK);
+		set = decorator.AddToSet(set, StartingFurnitureStyle.NONE);
 		set = decorator.AddToSet(set, WeatherDecorationStyle.SNOWING);
 
 		Assert.Equal("#854B76", set._wallColor);
 		Assert.Equal("#7A61C0", set._floorColor);
+		// The repo holds no R_FURNITURE_SET_<STYLE> resources, so NONE (an empty room) is the furniture choice Init fills.
+		Assert.Equal(StartingFurnitureStyle.NONE, set._startingFurnitureStyle);
+		Assert.Equal("[]", set._startingRoomItems);
 		Assert.Equal(WeatherDecorationStyle.SNOWING, set._weatherStyle);
 		Assert.Equal(1.55f, set._sunSettings._intensity);
 		Assert.Equal(0.63f, set._sunBounceSettings._intensity);
@@ -115,6 +122,22 @@ public class LivingRoomTests
 		GameObject prefab = new GameObject(name);
 		prefab.AddComponent<T>();
 		return prefab;
+	}
+
+	// Makes each missing object along the slash path under parent and adds T to the last.
+	private static T Add<T>(Transform parent, string path) where T : Component
+	{
+		foreach (string name in path.Split('/'))
+		{
+			Transform child = parent.Find(name);
+			if (child == null)
+			{
+				child = new GameObject(name).transform;
+				child.SetParent(parent);
+			}
+			parent = child;
+		}
+		return parent.gameObject.AddComponent<T>();
 	}
 
 	private static ModuleModel MakeRoom()
@@ -181,5 +204,44 @@ public class LivingRoomTests
 
 		Assert.IsType<VisitorController>(model._currentModule);
 		Assert.Equal(new[] { RoomStateType.INTRO_END, RoomStateType.VISITOR }, model._stateHistory.Select(e => e._module));
+	}
+
+	[Fact]
+	public void ConsoleAndIntroModulesAreMadeFromTheirPrefabsAndBegin()
+	{
+		ModuleModel model = MakeRoom();
+		new GameObject("EventSystem").AddComponent<EventSystem>();
+		model.gameObject.AddComponent<ConsoleModel>();
+		model.gameObject.AddComponent<ConsoleGlowManager>().Init();
+		model.gameObject.AddComponent<Translation>();
+		GameObject intro = Placeholder<IntroController>("Intro");
+		intro.AddComponent<IntroModel>();
+		intro.AddComponent<Animator>();
+		intro.AddComponent<IntroView>();
+		Add<Camera>(intro.transform, "ShotAngle/IntroCamera");
+		Add<MeshRenderer>(intro.transform, "ShotAngle/IntroCamera/IntroBG");
+		Add<TextMeshPro>(intro.transform, "ShotAngle/IntroCamera/TextMeshPro");
+		Add<RectTransform>(intro.transform, "IntroCanvas").gameObject.AddComponent<Canvas>();
+		Add<RectTransform>(intro.transform, "IntroCanvas/DialogueParent");
+		Add<RectTransform>(intro.transform, "IntroCanvas/Buttons");
+		foreach (string b in new[] { "Language", "LanguageOK", "PrologueOK", "EpilogueOK", "WallsOK", "FurnitureOK", "WeatherOK", "ExitOK",
+			"Green", "Pink", "Blue", "Gray", "Yellow", "Beige", "Serious", "Fun", "Fancy", "Sunny", "Snowing", "Autumn", "Raining" })
+		{
+			Add<RectTransform>(intro.transform, "IntroCanvas/Buttons/" + b + "Button");
+		}
+		ModuleFactory.instance._introModule = intro;
+		GameCartridge cart = new GameObject("cart").AddComponent<GameCartridge>();
+
+		ModuleController.instance.ChangeModule(new RoomStateEvent(RoomStateType.CONSOLE,
+			new Dictionary<string, object> { { "intention", "loadCartridge" }, { "chosenCartridge", cart } }, "test"));
+		Assert.IsType<ConsoleController>(model._currentModule);
+		Assert.Same(cart, ConsoleModel.instance._chosenCart);
+
+		RoomStateEvent visitor = new RoomStateEvent(RoomStateType.VISITOR, new Dictionary<string, object>(), "test");
+		ModuleController.instance.ChangeModule(new RoomStateEvent(RoomStateType.INTRO,
+			new Dictionary<string, object> { { "intention", "firstTimePlaying" }, { "visitorRecoverEvent", visitor } }, "test"));
+		Assert.IsType<IntroController>(model._currentModule);
+		Assert.True((bool)visitor._parms["comingFromIntro"]);
+		Assert.True(IntroView.instance._initted);
 	}
 }

@@ -173,17 +173,41 @@ public class MoonRiderTests
         }
     }
 
+    // The routine's calibration step shows the "accelerometer" writings (sets built by the view's
+    // Init) and the calibration glow; after it, the tutorial level starts.
+    WritingSet Writing(string name)
+    {
+        var parent = GameObject.Find("wAccelerometerTutorial") ?? new GameObject("wAccelerometerTutorial");
+        if (parent.transform.Find("Fog") == null) { new GameObject("Fog").AddComponent<CanvasGroup>().transform.SetParent(parent.transform); }
+        var w = new GameObject(name);
+        w.AddComponent<RectTransform>();
+        w.AddComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
+        w.AddComponent<WindowHandwritingAnimator>()._frames = new Sprite[0];
+        w.transform.SetParent(parent.transform);
+        return new WritingSet("wAccelerometerTutorial", name);
+    }
+
     [Fact]
     public void CalibrationPassesOnceTheTiltHasGoneBothWays()
     {
         Scene();
         _moon.AddComponent<MoonFollowInput>().Init();
-        _m._accelInput._checkForMovement = true;
+        _m._skipTitle = true;
+        MRVO.instance._tutorialLevel = new MoonRideLevel { _objTypesToUse = new List<MRObjectType>() };
+        new GameObject("CarSound").AddComponent<VolumeFantasyEffect>();
+        new GameObject("Glow").AddComponent<SpriteRenderer>().gameObject.AddComponent<CalibrationGlow>().Init();
+        // Begin needs the whole scene for MRGameView.Init, so only its game routine is started here
+        // (title skipped); Tilt stands in for its per-frame input and moon update.
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        typeof(MRGameView).GetField("_writingSets", flags).SetValue(_v, new Dictionary<string, WritingSet>
+            { ["accelerometerAppear"] = Writing("accelerometerAppear"), ["accelerometerTurn"] = Writing("accelerometerTurn") });
+        MEC.Timing.RunCoroutine((IEnumerator<float>)typeof(MRGameController).GetMethod("GameRoutine", flags).Invoke(_c, null));
+        Engine.Step(60);
 
         Tilt(.1f);
-        Assert.False(_m.PassedAccelerometerTest());
+        Assert.False(_m._isInTutorial);
         Tilt(-.1f);
         Tilt(.1f);
-        Assert.True(_m.PassedAccelerometerTest());
+        Assert.True(_m._isInTutorial);
     }
 }
