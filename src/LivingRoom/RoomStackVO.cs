@@ -299,9 +299,7 @@ namespace LivingRoom {
 		}
 
 		public Observable AddObservable(GameObject go, RoomItem roomItem = null) {
-			// A prefab's own Observable (such as a HiddenCoin) is the one set up.
-			Observable o = go.GetComponent<Observable>();
-			if (o == null) o = go.AddComponent<Observable>();
+			Observable o = go.AddComponent<Observable>();
 			o.Init(roomItem);
 			_selectableRoomItems.Add(o);
 			return o;

@@ -181,7 +181,7 @@ namespace Shop
                 // the Action<bool> below, and ProcessPurchase if there are previously purchased products to restore.
                 apple.RestoreTransactions((bool result) =>
                 {
-                    _restoreCallback.Invoke((result == true) ? PurchaseRestoreResult.SUCCESS : PurchaseRestoreResult.FAILED_UNKNOWN);
+                    _restoreCallback.Invoke((result == true) ? PurchaseRestoreResult.CONTINUING : PurchaseRestoreResult.FAILED_UNKNOWN);
                     // The first phase of restoration. If no more responses are received on ProcessPurchase then 
                     // no purchases are available to be restored.
                     Log("RestorePurchases continuing: " + result + ". If no further messages, no purchases available to restore.");

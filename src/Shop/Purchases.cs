@@ -281,7 +281,7 @@ namespace Shop
 		{
 			print("RESTORED WITH RESULT: " + result.ToString());
 			
-			if (result == PurchaseRestoreResult.SUCCESS && SoundLibrary.instance != null)
+			if (result == PurchaseRestoreResult.CONTINUING && SoundLibrary.instance != null)
 			{
 				SoundLibrary.instance.PlaySound("CaChing", 0.1f);
 			}

@@ -63,7 +63,6 @@ namespace Shop
     public enum PurchaseRestoreResult
     {
         CONTINUING,
-        SUCCESS,
         FAILED_UNKNOWN,
         ERROR_UNAVAILABLE_PLATFORM
     }
