@@ -118,7 +118,7 @@ public class Modal_Purchases_Init_Messages : AppModal {
 		//Something went wrong (Internet, store access) so tell the user what the problem is.
 		if (!HaveInternet()) {
 			print("Purchases init: Still no internet!");
-			_errorMessageLocalizer.ChangeKeyAndUpdate(Translation.instance.Get("MODAL_SCORE_NO_INTERNET"), false);
+			_errorMessageLocalizer.ChangeKeyAndUpdate("MODAL_SCORE_NO_INTERNET", false);
 		} else {
 			print("Purchases init: Not ready!");
 			string message = Translation.instance.Get("MODAL_SCORE_SERVER_ERROR");

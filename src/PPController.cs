@@ -88,7 +88,7 @@ public class PPController : KTController<PPController> {
 		if (collision.transform.name == "Net") {
 			// The higher pitch marks a ball whose centre was below the top of the net.
 			var pitch = PPModel.instance._ballWentIntoNet ? 1.0f : 0.5f;
-			SoundLibrary.instance.PlaySound(new SoundParams(1.0f, pitch, "buttonHit", 1, false));
+			SoundLibrary.instance.PlaySound(new SoundParams(pitch, 1.0f, "buttonHit", 1, false));
 		} else if (collision.transform.name == "Table") {
 			SoundLibrary.instance.PlaySound("pixelDraw", 0.1f);
 		}
