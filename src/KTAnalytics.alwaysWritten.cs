@@ -129,7 +129,7 @@ public class KTAnalytics : SingletonMonoBehavior <KTAnalytics> {
 		var living = SingletonMonoBehavior<App>.instance._currentScene.ToString();
 
 		LivingRoomGame? i2 = LivingRoomUtils.GetLivingRoomGame(SingletonMonoBehavior<App>.instance._currentScene, false);
-		if (i2 != null) {
+		if (LivingRoomUtils.IsGameScene(SingletonMonoBehavior<App>.instance._currentScene)) {
 			living = i2.ToString();
 		}
 

@@ -307,8 +307,8 @@ public class KTController<T> : SingletonKTBehavior<T>
         }
         else
         {
-            ModalManager.instance.ShowModal(ModalType.HIGH_SCORE, _highScoreCallback, parms);
             KTController<T>.StartWaitingFor("HighScore");
+            ModalManager.instance.ShowModal(ModalType.HIGH_SCORE, _highScoreCallback, parms);
             while (KTController<T>.WaitingFor("HighScore"))
             {
                 yield return Timing.WaitForOneFrame;
