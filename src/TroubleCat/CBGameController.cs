@@ -26,7 +26,7 @@ namespace TroubleCat
 
         /// <summary>
         /// Callback of the tutorial popups: a popup closes only when the model lets it, so the attack
-        /// and hide popups stay until their swipe has been offered.
+        /// and hide popups stay until their button has been pressed.
         /// </summary>
         public bool TutorialPopupComplete(string popupName, int ndx)
         {
@@ -64,6 +64,7 @@ namespace TroubleCat
                     break;
                 }
 
+                Goals.instance.Consume(DBKey.GOAL_TC_DESTROYED_10_ITEMS);
                 // The goal reads this level's hit flags, which Finishlevel clears.
                 DBKey? goal = m.GetFinishedLevelGoal();
                 m.Finishlevel();
@@ -77,6 +78,7 @@ namespace TroubleCat
             if (result == LevelResult.WON_GAME)
             {
                 DB.SetPref(DBKey.TC_FinishedGameBefore, true);
+                Goals.instance.Consume(m._hardMode ? DBKey.GOAL_TC_HARD_FINISH : DBKey.GOAL_TC_EASY_FINISH);
             }
             SceneChangeParams scp = new SceneChangeParams(GameScene.TroubleCatGameOver);
             scp.Add(DBKey.TC_GameResult, result.ToString());
@@ -89,7 +91,6 @@ namespace TroubleCat
             CBGameModel m = CBGameModel.instance;
             m.StartAttackPhase(m._currentLevel._attackTime);
             CBGameView.instance.StartAttackPhase();
-            OfferSwipe();
             yield return Timing.WaitUntilDone(Fight(m._currentLevel._attackTime), _tag);
         }
 
@@ -106,7 +107,6 @@ namespace TroubleCat
             m.StartHidePhase(telegraphTime + level._hideTime);
             v.StartHidePhase();
             v.TelegraphAttack(telegraphTime);
-            OfferSwipe();
             yield return Timing.WaitUntilDone(Fight(telegraphTime), _tag);
 
             foreach (HumanAttack attack in level.GetRandomHumanAttacks())
@@ -130,7 +130,7 @@ namespace TroubleCat
                     yield break;
                 }
                 v.ComeBackFromHiding();
-                OfferSwipe();
+                v.ShowButtons(true);
             }
 
             FightPhase phase = m._currentPhase;
@@ -216,7 +216,7 @@ namespace TroubleCat
             }
             if (m.IsFighting())
             {
-                OfferSwipe();
+                v.ShowButtons(true);
             }
         }
 
@@ -225,13 +225,12 @@ namespace TroubleCat
             yield return Timing.WaitForSeconds(staleTime);
             CBGameModel.instance.KillDodge();
             Timing.RunCoroutine(CBGameView.instance.KillDodge(), _tag);
-            OfferSwipe();
         }
 
         /// <summary>
-        /// Lays out a new swipe path for the current phase.
+        /// The Attack and Hide buttons' onClick: lays out a new swipe path for the current phase.
         /// </summary>
-        void OfferSwipe()
+        public void OnClickAttackOrHide()
         {
             CBGameModel m = CBGameModel.instance;
             if (m._currentSwipeReason == SwipeReason.ATTACK)
