@@ -246,7 +246,7 @@ public class ShopAccordionView : SingletonKTBehavior<ShopAccordionView>
 
 	/// <summary>
 	/// Runs once the coins are spent. A bought game's cartridge is put in the room
-	/// (ModuleController.AddGameCartridge) and spins where its box was until StopRotatingCart;
+	/// (ModuleController.AddGameCartridge), saved, and spins where its box was until StopRotatingCart;
 	/// bought furniture leaves its box and is noted in ShopModel for ShopController to place or
 	/// pack away. The box jumps and shrinks, then the category is shown again from what is left,
 	/// at the same place.
@@ -262,6 +262,7 @@ public class ShopAccordionView : SingletonKTBehavior<ShopAccordionView>
 		if (newlyOwned != null)
 		{
 			Transform cart = ModuleController.instance.AddGameCartridge(newlyOwned).transform;
+			RoomStackVO.instance.SaveStack(DBKey.ROOM_STACK);
 			cart.position = boxPosition;
 			Timing.RunCoroutine(SpinCartRoutine(cart), _cartTag);
 		}

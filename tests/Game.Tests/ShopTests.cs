@@ -54,15 +54,16 @@ public class ShopTests
 		app._skipTutorials = true;
 		root.AddComponent<TutorialTracker>().Init();
 		root.AddComponent<Wallet>();
+		root.AddComponent<Goals>()._goalDict = GoalData.Get().ToDictionary(g => g._id);
 		root.AddComponent<KTAnalytics>()._disabled = true;
-		root.AddComponent<SoundLibrary>().Init();
+		SoundLibrary sounds = root.AddComponent<SoundLibrary>();
+		sounds._clips = new[] { Resources.Load<AudioClip>("meow1") };
+		sounds.Init();
 		root.AddComponent<DemoManager>();
 		root.AddComponent<ModalManager>();
 		root.AddComponent<IAPService>();
 		root.AddComponent<Purchases>();
-		// The repo has no translations resource, so the language table starts empty.
-		Translation translation = root.AddComponent<Translation>();
-		typeof(Translation).GetField("_loadedLanguage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(translation, new Dictionary<string, string>());
+		root.AddComponent<Translation>().ChangeLanguage(TLanguage.EN);
 		Add<EventSystem>(null, "EventSystem");
 
 		ModuleModel model = root.AddComponent<ModuleModel>();
@@ -100,10 +101,10 @@ public class ShopTests
 	}
 
 	// Every game owned but FROGJUMP, and a shop (fast animations) entered on its one game box.
-	static void EnterShop()
+	static void EnterShop(bool fast = true)
 	{
 		GameObject root = MakeRoom();
-		ModuleModel.instance._fastAnimations = true;
+		ModuleModel.instance._fastAnimations = fast;
 		RoomStack stack = RoomStackVO.instance._roomStack;
 		stack._ownedCartridges.ForEach(c => c._isDemo = c._game == LivingRoomGame.FROGJUMP);
 		root.AddComponent<ModuleController>();
@@ -155,11 +156,16 @@ public class ShopTests
 		boxes._themes = new List<BoxTheme> { new BoxTheme { _game = LivingRoomGame.FROGJUMP, s0 = "#FFFFFF", s1 = "#000000", s2 = "#000000", s3 = "#000000" } };
 
 		At(null, "World/Room/door_FocusPoint");
-		At(null, "MailCatStations/Tablet/idle");
+		foreach (string station in new[] { "idle", "threshhold", "talking" })
+		{
+			At(null, "MailCatStations/Tablet/" + station);
+		}
+		Observable door = Add<Observable>(null, "World/Room/living_room/hinge/door");
+		door._doorHinge = door.transform;
 		GameObject bubble = new GameObject("CatTalkBubbleCanvas");
 		bubble.AddComponent<Canvas>();
 		bubble.AddComponent<TalkBubble>();
-		bubble.AddComponent<MeowSpeaker>();
+		bubble.AddComponent<MeowSpeaker>()._style = new MeowStyle { _meowPrefix = "meow", _declarationPrefix = "meow", _questionPrefix = "meow", _exclamationPrefix = "meow" };
 		Add<RectTransform>(bubble.transform, "TabletContainer").gameObject.AddComponent<CanvasGroup>();
 		Add<RectTransform>(bubble.transform, "TabletContainer/BubbleArea");
 		Add<RectTransform>(bubble.transform, "TabletContainer/BubbleSprite");
@@ -190,6 +196,17 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void OnTheWayInTheCatGreetsWithItsHelloLineAndTheBuyButtonReadsThePrice()
+	{
+		EnterShop(false);
+		for (int i = 0; i < 600 && !ShopModel.instance._isShopReady; i++) Engine.Step();
+
+		Assert.Equal("Hello! Welcome to my shop!", GameObject.Find("CatTalkBubbleCanvas").transform.Find("TabletContainer/TextArea/Text").GetComponent<TextMeshProUGUI>().text);
+		Assert.True(Goals.instance.FindGoal(DBKey.GOAL_ROOM_ENTER_SHOP).IsComplete());
+		Assert.Equal("BUY  " + LivingRoomUtils.GetCoinCounterSpriteText(20, "before"), GameObject.Find("ShopCanvas/BuyButton/Text").GetComponent<TextMeshProUGUI>().text);
+	}
+
+	[Fact]
 	public void BuyingAGameSpendsCoinsPutsTheCartridgeInTheRoomAndCompletesItsDemo()
 	{
 		EnterShop();
@@ -211,6 +228,8 @@ public class ShopTests
 		Assert.False(RoomStackVO.instance._roomStack._ownedCartridges.Single(c => c._game == LivingRoomGame.FROGJUMP)._isDemo);
 		Assert.Equal(LivingRoomGame.FROGJUMP, RoomStackVO.instance._selectableGames.Single()._gameCartridge._game);
 		Assert.True(DemoManager.instance.HaveCompletedDemo(LivingRoomGame.FROGJUMP));
+		// The next launch reads the owned game back, and no demo of it.
+		Assert.False(RoomStackVO.instance.RecoverSerializedStack(DBKey.ROOM_STACK)._ownedCartridges.Single(c => c._game == LivingRoomGame.FROGJUMP)._isDemo);
 		Assert.Empty(ShopView.instance._gameBoxManagers);
 	}
 
