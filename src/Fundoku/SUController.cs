@@ -25,6 +25,8 @@ namespace Fundoku
 			CardFactory.instance.Init();
 			HandInput.instance.Init();
 			MakePuzzle(NextSeed());
+			// Play proper begins with the first puzzle: a fresh demo's timer starts here.
+			if (ConsumeDemoTimerModal(true)) StartDemoTimer();
 		}
 
 		int NextSeed()

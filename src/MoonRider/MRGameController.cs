@@ -85,6 +85,8 @@ namespace MoonRider
                 while (m._isInTutorial) { yield return Timing.WaitForOneFrame; }
             }
 
+            // Play proper begins with the first level: a fresh demo's timer starts here.
+            if (ConsumeDemoTimerModal(true)) StartDemoTimer();
             while (true)
             {
                 m.GetNextLevel();

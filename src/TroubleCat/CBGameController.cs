@@ -21,6 +21,8 @@ namespace TroubleCat
             _dodgeTag = Routines.GetTag(this, "cbgcdo");
             CBGameModel.instance.Init(isTutorial, isHard);
             CBGameView.instance.Init();
+            // The fight is play proper: a fresh demo's timer starts here, on the scene's controller.
+            if (CBAppController.instance.ConsumeDemoTimerModal(true)) CBAppController.instance.StartDemoTimer();
             Timing.RunCoroutine(GameRoutine(), _tag);
         }
 

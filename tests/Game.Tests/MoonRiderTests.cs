@@ -161,7 +161,7 @@ public class MoonRiderTests
         Assert.Equal(0, _m._numStarsCollected);
     }
 
-    void Tilt(float x)
+    internal void Tilt(float x)
     {
         var input = _m._accelInput;
         for (int i = 0; i < 8; i++)
@@ -177,14 +177,62 @@ public class MoonRiderTests
     // Init) and the calibration glow; after it, the tutorial level starts.
     WritingSet Writing(string name)
     {
-        var parent = GameObject.Find("wAccelerometerTutorial") ?? new GameObject("wAccelerometerTutorial");
+        WritingObject("wAccelerometerTutorial", name);
+        return new WritingSet("wAccelerometerTutorial", name);
+    }
+
+    static void WritingObject(string set, string name)
+    {
+        var parent = GameObject.Find(set) ?? new GameObject(set);
         if (parent.transform.Find("Fog") == null) { new GameObject("Fog").AddComponent<CanvasGroup>().transform.SetParent(parent.transform); }
         var w = new GameObject(name);
         w.AddComponent<RectTransform>();
         w.AddComponent<UnityEngine.UI.Image>().sprite = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.zero);
         w.AddComponent<WindowHandwritingAnimator>()._frames = new Sprite[0];
         w.transform.SetParent(parent.transform);
-        return new WritingSet("wAccelerometerTutorial", name);
+    }
+
+    // The rest of what Begin finds in the scene: layers, factories, the comic, the window writings,
+    // the car's UI, glows and sounds. The title and the tutorial are skipped (the model's flags).
+    internal void WholeScene()
+    {
+        Scene();
+        _m._skipTitle = _m._skipTutorial = true;
+        MRVO.instance._titleScreenLevel = new MoonRideLevel { _objTypesToUse = new List<MRObjectType>() };
+        MRVO.instance._parallaxStack = new GameObject("Stack", typeof(ParallaxStack)).GetComponent<ParallaxStack>();
+        foreach (string n in new[] { "HouseLayer", "StarLayer", "FloorLayer", "CloudLayer", "UtilityLayer", "CarLayer", "CarGlass" }) new GameObject(n);
+        new GameObject("Factories", typeof(HouseFactory), typeof(StarFactory), typeof(FloorFactory), typeof(CloudFactory), typeof(UtilityFactory),
+            typeof(DecorationFactory), typeof(CarFactory), typeof(LightWindowEffectGenerator), typeof(FantasyManager), typeof(GlowFactory));
+        new GameObject("Sprites", typeof(SpriteHolder)).transform.SetParent(GlowFactory.instance.transform);
+        FantasyManager.instance._effects = new FantasyEffect[0];
+        _cam.gameObject.AddComponent<CarMover>();
+        _moon.AddComponent<MoonFollowInput>();
+        _moon.AddComponent<CollisionProbeManager>()._collisionProbePrefab = new GameObject("Probe");
+        new GameObject("Background", typeof(MovementFollowAccel));
+        new GameObject("CarDoor", typeof(RectTransform), typeof(CanvasGroup), typeof(CarDoorLightManager));
+        new GameObject("Score", typeof(TextMeshPro), typeof(MoonScoreText));
+        new GameObject("Glow", typeof(SpriteRenderer), typeof(CalibrationGlow));
+        new GameObject("ComicCamera", typeof(Camera));
+        _v._comicWorld = new GameObject("Comic", typeof(ComicManager));
+        ComicManager.instance._skipOverlay = new GameObject("Skip", typeof(UnityEngine.UI.Image), typeof(AppOverlay)).GetComponent<AppOverlay>();
+        ComicManager.instance._boundsSprite = new GameObject("Bounds", typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
+        var panel = new GameObject("Panel", typeof(Animator));
+        panel.transform.SetParent(_v._comicWorld.transform);
+        new GameObject("Screen", typeof(SpriteRenderer)).transform.SetParent(panel.transform);
+        foreach (var w in new[] { ("wAccelerometerTutorial", "accelerometerAppear"), ("wAccelerometerTutorial", "accelerometerTurn"), ("wDedication", "Heart"), ("wDedication", "AD"), ("wQuestionMark", "qWriting"), ("wTitle", "tWriting") })
+            WritingObject(w.Item1, w.Item2);
+        new GameObject("WritingParent", typeof(CanvasGroup));
+        new GameObject("Canvas", typeof(RectTransform), typeof(UnityEngine.UI.CanvasScaler));
+        new GameObject("LockKnob", typeof(RectTransform));
+        new GameObject("LockKnobUp", typeof(UnityEngine.UI.Image));
+        new GameObject("LockKnobDown", typeof(UnityEngine.UI.Image));
+        new GameObject("TapHand", typeof(UnityEngine.UI.Image), typeof(CanvasImageAnimation));
+        new GameObject("TutorialTapHand", typeof(UnityEngine.UI.Image), typeof(CanvasImageAnimation));
+        var radio = new GameObject("Radio2", typeof(MusicBehavior_Stems)).GetComponent<MusicBehavior_Stems>();
+        radio._stems = new string[0];
+        radio.Init(); // as its fantasy effect starts it
+        new GameObject("CarSound", typeof(VolumeFantasyEffect));
+        new GameObject("ArrowAnimation", typeof(SpriteRenderer), typeof(LoopingSprite)).transform.SetParent(new GameObject("RespawnPointMarker").transform);
     }
 
     [Fact]

@@ -58,7 +58,7 @@ public class SmallGamesTests
         MainCamera();
     }
 
-    void MainCamera()
+    internal void MainCamera()
     {
         _cam = Make<Camera>("Main Camera");
         _cam.gameObject.tag = "MainCamera";
@@ -70,7 +70,7 @@ public class SmallGamesTests
 
     // What the Sudoku scene holds: the light, the factories with their box, chip and card prefabs,
     // the hand input and the MVC object.
-    static SUController FundokuScene()
+    internal static SUController FundokuScene()
     {
         var light = new GameObject("Light").transform;
         var prefabs = new GameObject("Prefabs");

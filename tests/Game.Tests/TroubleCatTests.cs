@@ -77,7 +77,7 @@ public class TroubleCatTests
         app._skipLevelAnimations = true;
     }
 
-    void Menu(ForceBeaten beaten)
+    internal void Menu(ForceBeaten beaten)
     {
         Stage(GameState.MENU);
         _mvc.GetComponent<CBAppController>()._beatenGame = beaten;
@@ -89,7 +89,7 @@ public class TroubleCatTests
     }
 
     // The fight's objects; the boss is appended to the levels.
-    void Fight(CatBattleLevel[] levels, CatBattleLevel boss)
+    internal void Fight(CatBattleLevel[] levels, CatBattleLevel boss)
     {
         var vo = _mvc.GetComponent<CBVO>();
         vo._levels = vo._hardLevels = levels;
@@ -160,7 +160,7 @@ public class TroubleCatTests
 
     // Item and cat hit points; the woman attacks once a hide phase and needs a dodge above 0.5;
     // the item dodges swipes of 30% or less.
-    static CatBattleLevel Level(int itemHP, int catHP)
+    internal static CatBattleLevel Level(int itemHP, int catHP)
     {
         var attacks = new Weighted("attacks");
         attacks.AddKey("1", 1);
