@@ -69,7 +69,10 @@ namespace FrogJump
             bool idle = _locationState == FrogLocationState.PLATFORM && !FrogSwipeInput.instance.GetIsDragging();
             _idleTime = idle ? _idleTime + Time.deltaTime : 0;
             if (_idleTime > _sillyIdleTime && FJGameModel.instance.ConsumeSillyIdle())
+            {
                 Animate(FrogAnimState.IDLING);
+                Goals.instance.Consume(DBKey.GOAL_FJ_SAW_DANCE, 1);
+            }
         }
 
         public void ShowJumpPath(bool show)

@@ -14,6 +14,7 @@ namespace Fundoku
 		private string _tag;
 		private List<Grabbable> _chips = new List<Grabbable>();
 		private GameObject _card;
+		private bool _misplaced;	// A chip of another value was latched on this puzzle.
 
 		public override void Begin(SceneChangeParams s)
 		{
@@ -36,6 +37,7 @@ namespace Fundoku
 		{
 			SUModel m = SUModel.instance;
 			m._waitingForHS = false;
+			_misplaced = false;
 			FundokuCell[] table = m.NewPuzzle(seed).GetTable();
 			int size = (int)m._currentGame.GetSettings().size;
 			m._currentGrid = SUGridFactory.instance.MakeGrid(size, Color.white);
@@ -82,6 +84,7 @@ namespace Fundoku
 			SUModel m = SUModel.instance;
 			m.ReadGrid();
 			if (m._waitingForHS) return;
+			if (g._value != m._solution[m._currentGrid._latchPoints.IndexOf(g._latchPoint)]) _misplaced = true;
 			if (m._currentGame.IsSolved())
 			{
 				m._waitingForHS = true;
@@ -106,6 +109,7 @@ namespace Fundoku
 			if (solved >= 5) Goals.instance.Consume(DBKey.GOAL_SU_FINISHED_5_PUZZLES, 1);
 			if (solved >= 10) Goals.instance.Consume(DBKey.GOAL_SU_FINISHED_10_PUZZLES, 1);
 			if (solved >= 15) Goals.instance.Consume(DBKey.GOAL_SU_FINISHED_15_PUZZLES, 1);
+			if (!_misplaced) Goals.instance.Consume(DBKey.GOAL_SU_NO_MISPLACEMENTS, 1);
 			yield return Timing.WaitForSeconds(1f);
 			yield return Timing.WaitUntilDone(WaitForAchievement(), _tag);
 			yield return Timing.WaitUntilDone(ShowHighScores(solved, LivingRoomGame.SUDOKU), _tag);

@@ -131,6 +131,7 @@ namespace MoonRider
         {
             MRGameModel m = MRGameModel.instance;
             m._currMoonState = MoonState.DEAD;
+            if (!m._isInTutorial && ++m._deathCount == 5) { Goals.instance.Consume(DBKey.GOAL_MR_DIE_5_TIMES_1_GAME); }
             MRGameView.instance.OnMoonDeath();
             bool wasBest = m.OnMoonDeath(m._numStarsCollected);
             if (m._isInTutorial) { MRGameView.instance.ShowTutorialText(m.GetTutorialDeathMessage()); }
@@ -177,6 +178,7 @@ namespace MoonRider
         public void OnStarCollected(StarBehavior star)
         {
             MRGameModel.instance.OnStarCollected(star);
+            Goals.instance.Consume(DBKey.GOAL_MR_GOT_1000_TOTAL);
             MRGameModel.instance.CleanCollectedStars();
             MRGameView.instance.CombineStarCollection();
             DBKey? goal = MRGameModel.instance.GetStarGoal();
@@ -186,6 +188,7 @@ namespace MoonRider
         public void OnFinishedTutorial()
         {
             MRGameModel.instance.OnTutorialComplete();
+            Goals.instance.Consume(DBKey.GOAL_MR_FINISH_TUTORIAL);
             MRGameModel.instance._isInTutorial = false;
             MRGameView.instance.EnableTutorialColliders(false);
             MRGameView.instance.ShowTutorialBuilding(false);

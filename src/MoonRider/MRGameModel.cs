@@ -112,13 +112,13 @@ namespace MoonRider
 
         /// <summary>
         /// Coverage above 0.8 counts as danger. Below that, null is returned and the danger state
-        /// is left untouched.
+        /// is reset, so the next danger starts the 3-second clock again.
         /// </summary>
         public DBKey? GetCoverageTag(float coverage)
         {
             _moonCoverageFilter.Filter(coverage);
             var isInDangerCoverage = coverage > .8f;
-            if (!isInDangerCoverage) { return null; }
+            if (!isInDangerCoverage) { _inDangerPrev = false; return null; }
             DBKey? goal = null;
             // The first in-danger call starts the timer. The 3-second goal needs the danger to
             // have been seen on the previous call as well.
@@ -337,6 +337,7 @@ namespace MoonRider
             // UpdateImmersionLevel then eases the current level toward this target.
             var rate = .005f;
             _targetImmersionLevel = Mathf.Clamp01(_targetImmersionLevel + rate);
+            if (_targetImmersionLevel >= 1) { Goals.instance.Consume(DBKey.GOAL_MR_FINISHED_FANTASY); }
         }
 
         /// <summary>

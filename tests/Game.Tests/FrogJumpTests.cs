@@ -200,6 +200,19 @@ public class FrogJumpTests
     }
 
     [Fact]
+    public void AFrogSittingOnAPadDancesAfterAWhile_SeeingItIsAGoal()
+    {
+        Scene(Params(0, MissionResult.NONE));
+        // The view updates the frog every frame.
+        Timing.RunCoroutine(TimeUtils.DoUpdate(_frog.UpdateFrog, _frog));
+        _frog._locationState = FrogLocationState.PLATFORM;
+        Engine.Step(7 * 60);
+        Assert.False(Goals.instance.FindGoal(DBKey.GOAL_FJ_SAW_DANCE).IsComplete());
+        Engine.Step(2 * 60);
+        Assert.True(Goals.instance.FindGoal(DBKey.GOAL_FJ_SAW_DANCE).IsComplete());
+    }
+
+    [Fact]
     public void OneTimeAdviceShowsOnce_NumberedAdviceRunsThroughItsSeriesOnce()
     {
         Scene(Params(0, MissionResult.NONE));

@@ -112,7 +112,7 @@ public class SmallGamesTests
     }
 
     [Fact]
-    public void FundokuPuzzleIsWonByTheRightChips_AWrongChipDoesNotWin()
+    public void FundokuPuzzleIsWonByTheRightChips_AWrongChipDoesNotWinNorLeavesItWithoutMisplacements()
     {
         Services();
         var c = FundokuScene();
@@ -155,6 +155,16 @@ public class SmallGamesTests
         Assert.False(m._waitingForHS);
         Assert.False(m._currentGame.IsSolved());
         Assert.Equal(16, Object.FindObjectsOfType<Grabbable>().Length);
+
+        // The wrong chip counted against the first puzzle; the next one, solved with none, is without.
+        Assert.False(Goals.instance.FindGoal(DBKey.GOAL_SU_NO_MISPLACEMENTS).IsComplete());
+        table = m._currentGame.GetTable();
+        loose = Object.FindObjectsOfType<Grabbable>().Where(g => !g._isReadOnly).ToList();
+        foreach (int i in Enumerable.Range(0, 16).Where(i => !table[i].isReadOnly))
+        {
+            Drag(loose.First(g => g._value == m._solution[i] && !g._isLatched), m._currentGrid._latchPoints[i].transform.position);
+        }
+        Assert.True(Goals.instance.FindGoal(DBKey.GOAL_SU_NO_MISPLACEMENTS).IsComplete());
     }
 
     // ---- DinoFinder title ----
