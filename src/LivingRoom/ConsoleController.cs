@@ -80,6 +80,12 @@ namespace LivingRoom
 				if (anim._goesIn && anim._highlight)
 				{
 					SoundLibrary.instance.PlaySound(model._perfectInsertSoundNames.Get());
+					if (type != ConsoleMinigameType.NONE)
+					{
+						Goals.instance.Consume(DBKey.GOAL_ROOM_MINIGAME_MAX_POWER);
+						Goals.instance.Consume(type == ConsoleMinigameType.BLOW_MIC ? DBKey.GOAL_ROOM_ACED_BLOW_MIC_MINIGAME :
+							type == ConsoleMinigameType.ANGLE_AIM ? DBKey.GOAL_ROOM_ACED_ANGLE_MINIGAME : DBKey.GOAL_ROOM_ACED_POSITION_MINIGAME);
+					}
 				}
 				if (!anim._goesIn)
 				{

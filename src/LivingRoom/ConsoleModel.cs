@@ -119,6 +119,8 @@ namespace LivingRoom
             int countOfDemosPlayed = DB.GetPref( DBKey.DEMO_COMPLETE_COUNT, 0 );
             countOfDemosPlayed += 1;
             DB.SetPref( DBKey.DEMO_COMPLETE_COUNT, countOfDemosPlayed );
+            foreach( DBKey goal in new[] { DBKey.GOAL_ROOM_DEMOS_COMPLETED_1, DBKey.GOAL_ROOM_DEMOS_COMPLETED_2, DBKey.GOAL_ROOM_DEMOS_COMPLETED_3, DBKey.GOAL_ROOM_DEMOS_COMPLETED_4 } )
+                Goals.instance.Consume( goal );
 
             print("HAVE COMPLETED " + countOfDemosPlayed + " DEMOS!");
             if( countOfDemosPlayed == 1 )

@@ -10,7 +10,8 @@ namespace LivingRoom
 	/// Furniture mode. "recover" rebuilds the saved room (furniture, shelves, cartridges) as the
 	/// scene opens; "placeFurniture" opens the TreasureMenu of unplaced items; "placeBoughtFurniture"
 	/// holds the item just bought. A held item goes onto the grid of the surface tapped after a
-	/// yes/no modal; a tapped placed item can be sent back to the box. Each change saves the stack.
+	/// yes/no modal; the box then stays closed, so a tapped placed item can be sent back to the box
+	/// and any other tap opens the box again. Each change saves the stack.
 	/// </summary>
 	public class FurnitureController : RoomModule<FurnitureController>
 	{
@@ -57,6 +58,9 @@ namespace LivingRoom
 
 		private void RecoverRoom()
 		{
+			WorldDecorationSet saved = RoomStackVO.instance._roomStack._worldSettings;
+			WorldDecorator.instance.ApplyWalls(saved);
+			WorldDecorator.instance.ApplyWeather(saved);
 			ModuleController.instance.CreateFurnitureFromRoomStack();
 			int games = EnumUtils.GetValues<LivingRoomGame>().Count();
 			GameShelfArea shelfArea = GameObject.Find("World/GameShelfArea").GetComponent<GameShelfArea>();
@@ -106,6 +110,10 @@ namespace LivingRoom
 				if (tapped != null && !LivingRoomUtils.IsRootFurnitureObject(tapped._ownedItem._model))
 				{
 					AskToRemove(tapped);
+				}
+				else
+				{
+					ShowBox(true);
 				}
 				return;
 			}
@@ -169,8 +177,9 @@ namespace LivingRoom
 			{
 				TutorialTracker.instance.CompletedStep(AppTutorialStep.PLACE_FURNITURE);
 			}
+			Goals.instance.Consume(DBKey.GOAL_ROOM_PLACE_1_FURNITURE);
+			Goals.instance.Consume(DBKey.GOAL_ROOM_PLACE_3_FURNITURE);
 			Hold(null);
-			ShowBox(true);
 		}
 
 		private void GiveBack()

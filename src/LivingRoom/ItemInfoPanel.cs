@@ -18,6 +18,7 @@ namespace LivingRoom
 		public void Show(OwnedItem ownedItem)
 		{
 			_localizer.UpdateText(ownedItem.GetInfoString(), true);
+			Goals.instance.Consume(DBKey.GOAL_ROOM_INSPECT_3_ITEMS);
 			_hider.Show(true, 1f, false);
 		}
 

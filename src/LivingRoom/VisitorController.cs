@@ -22,6 +22,7 @@ namespace LivingRoom
 		private NodeManager _nodeManager;
 		private ItemInfoPanel _itemInfoPanel;
 		private string _place;
+		private float _placeTime;
 		private bool _inModal;
 
 		public override void Begin(RoomStateEvent e, bool debug)
@@ -121,6 +122,8 @@ namespace LivingRoom
 		private void MoveToPlace(string place, bool immediately)
 		{
 			_place = place;
+			_placeTime = Time.time;
+			ModuleController.instance.GetMusicBehavior().SetWindowState(place == "window");
 			StopObserving();
 			GameObject station = GameObject.Find("World/RoomStations/" + place);
 			if (station != null)
@@ -144,6 +147,10 @@ namespace LivingRoom
 
 		public override void OnEveryFrame()
 		{
+			if (_place == "window" && Time.time - _placeTime >= 30f)
+			{
+				Goals.instance.Consume(DBKey.GOAL_ROOM_LOOKED_OUTSIDE_30_SECS);
+			}
 			if (!Input.GetMouseButtonDown(0) || _inModal || _state == VisitorState.HEARING_EXCUSE ||
 				ModalManager.instance.HasActiveModal() || UIUtils.IsPointerOverGameObject(EventSystem.current))
 			{

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using LivingRoom;
 using TMPro;
 using UnityEngine;
@@ -78,7 +79,7 @@ public class LivingRoomTests
 
 		Assert.Equal("#854B76", set._wallColor);
 		Assert.Equal("#7A61C0", set._floorColor);
-		// The repo holds no R_FURNITURE_SET_<STYLE> resources, so NONE (an empty room) is the furniture choice Init fills.
+		// NONE, an empty room, is the one furniture choice with no resources file.
 		Assert.Equal(StartingFurnitureStyle.NONE, set._startingFurnitureStyle);
 		Assert.Equal("[]", set._startingRoomItems);
 		Assert.Equal(WeatherDecorationStyle.SNOWING, set._weatherStyle);
@@ -124,12 +125,12 @@ public class LivingRoomTests
 		return prefab;
 	}
 
-	// Makes each missing object along the slash path under parent and adds T to the last.
-	private static T Add<T>(Transform parent, string path) where T : Component
+	// Makes each missing object along the slash path under parent (the scene root when null) and returns the last.
+	private static GameObject At(Transform parent, string path)
 	{
 		foreach (string name in path.Split('/'))
 		{
-			Transform child = parent.Find(name);
+			Transform child = parent == null ? GameObject.Find(name)?.transform : parent.Find(name);
 			if (child == null)
 			{
 				child = new GameObject(name).transform;
@@ -137,15 +138,29 @@ public class LivingRoomTests
 			}
 			parent = child;
 		}
-		return parent.gameObject.AddComponent<T>();
+		return parent.gameObject;
 	}
 
-	private static ModuleModel MakeRoom()
+	private static T Add<T>(Transform parent, string path) where T : Component
 	{
+		return At(parent, path).AddComponent<T>();
+	}
+
+	// booted: the app's services (goals, modals) are up, as the boot scene leaves them.
+	private static ModuleModel MakeRoom(bool booted = false)
+	{
+		if (booted)
+		{
+			Program.BuildBootObjects();
+			Engine.Step(120);
+		}
 		GameObject root = new GameObject("MVC");
-		root.AddComponent<App>().enabled = false;
-		root.AddComponent<TutorialTracker>().Init();
-		root.AddComponent<ModalManager>();
+		if (!booted)
+		{
+			root.AddComponent<App>().enabled = false;
+			root.AddComponent<TutorialTracker>().Init();
+			root.AddComponent<ModalManager>();
+		}
 		ModuleModel model = root.AddComponent<ModuleModel>();
 		model._stateHistory = new List<RoomStateEvent>();
 		model._mainCamera = new GameObject("Main Camera").AddComponent<Camera>();
@@ -169,26 +184,196 @@ public class LivingRoomTests
 		return model;
 	}
 
-	[Fact]
-	public void RecoveringFurnitureModuleBuildsTheShelvesThenVisitorTakesOver()
+	// The furniture side of the room: a template for each model of the starting sets (the floor
+	// 8 x 6 grid points of 0.25, the back wall 8 x 4, a piece one point), the decorator's walls,
+	// lights and outsides, and the game shelves.
+	private static void MakeFurnitureScene()
 	{
-		ModuleModel model = MakeRoom();
-		GameObject shelfArea = new GameObject("GameShelfArea");
-		shelfArea.transform.SetParent(new GameObject("World").transform);
+		foreach (string m in new[] { "Root_Floor", "Root_BackWall", "item_light1", "item_cup1", "wall_light", "item_pizza", "item_donutbox", "item_frenchfries", "item_light2", "item_plate", "item_cup2" })
+		{
+			Vector3 size = m == "Root_Floor" ? new Vector3(2f, 0.1f, 1.5f) : m == "Root_BackWall" ? new Vector3(2f, 1f, 0.1f) : Vector3.one * 0.2f;
+			Add<MeshRenderer>(null, "Room/living_room_items/" + m).gameObject.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { size * -0.5f, size * 0.5f } };
+		}
+		At(null, "RoomStack");
+		RoomItemFactory factory = ModuleModel.instance.gameObject.AddComponent<RoomItemFactory>();
+		factory._pointSize = 0.25f;
+		factory._debugAttachPointPrefab = Placeholder<MeshRenderer>("AttachPoint");
+		factory.Init();
+
+		WorldDecorator decorator = Add<WorldDecorator>(null, "World");
+		At(decorator.transform, "Outside");
+		decorator._wallMaterialToChange = new Material((Shader)null);
+		decorator._floorMaterialToChange = new Material((Shader)null);
+		decorator._sunLight = Add<Light>(null, "World/Sun");
+		decorator._sunBounceLight = Add<Light>(null, "World/SunBounce");
+		decorator._outsidePrefabs = new[] { new GameObject("SNOWING") };
+		decorator.Init();
+
 		GameObject shelf = new GameObject("Shelf");
 		shelf.AddComponent<MeshRenderer>();
 		shelf.AddComponent<GameShelf>();
-		shelfArea.AddComponent<GameShelfArea>()._shelfPrefab = shelf;
+		Add<GameShelfArea>(null, "World/GameShelfArea")._shelfPrefab = shelf;
+	}
 
+	// The room as the intro saves it (pink walls, the serious set, snow), opened again: the
+	// saved stack is read back and the furniture module recovers it, as each launch does.
+	private static void RecoverSavedRoom()
+	{
+		WorldDecorationSet set = new WorldDecorationSet();
+		WorldDecorator.instance.AddToSet(set, StartingWallStyle.PINK);
+		WorldDecorator.instance.AddToSet(set, StartingFurnitureStyle.SERIOUS);
+		WorldDecorator.instance.AddToSet(set, WeatherDecorationStyle.SNOWING);
+		RoomStackVO.instance._roomStack._worldSettings = set;
+		WorldDecorator.instance.ApplyFurniture(set);
+		RoomStackVO.instance.SaveStack(DBKey.ROOM_STACK);
+		RoomStackVO.instance._roomStack = RoomStackVO.instance.RecoverSerializedStack(DBKey.ROOM_STACK);
 		ModuleController.instance.ChangeModule(new RoomStateEvent(RoomStateType.FURNITURE,
 			new Dictionary<string, object> { { "intention", "recover" } }, "test"));
+	}
+
+	private static void AnswerYes(ModalType type)
+	{
+		((Modal_YesNo)ModalManager.instance.FindActiveModal(type)).OnHitYes();
+	}
+
+	private static GameObject YesNoPrefab(string name)
+	{
+		GameObject prefab = new GameObject(name, typeof(RectTransform), typeof(Modal_YesNo));
+		prefab.transform.SetParent(App.instance.transform.Find("Prefabs"));
+		return prefab;
+	}
+
+	[Fact]
+	public void ALaterLaunchRebuildsTheSavedRoomWithItsWallsAndWeatherThenVisitorTakesOver()
+	{
+		ModuleModel model = MakeRoom();
+		MakeFurnitureScene();
+
+		RecoverSavedRoom();
 		Assert.IsType<FurnitureController>(model._currentModule);
 		Assert.Equal(5, RoomStackVO.instance._shelves.Count);
+		Assert.Equal(5, GameObject.Find("RoomStack").transform.childCount);
+		Assert.Equal(ColorUtils.HexToRGB("#854B76"), WorldDecorator.instance._wallMaterialToChange.color);
+		Assert.Equal(ColorUtils.HexToRGB("#7A61C0"), WorldDecorator.instance._floorMaterialToChange.color);
+		Assert.Equal("SNOWING(Clone)", WorldDecorator.instance._outsideParent.GetChild(0).name);
+		Assert.Equal(1.55f, WorldDecorator.instance._sunLight.intensity);
 
 		ModuleController.instance.ChangeModule(new RoomStateEvent(RoomStateType.VISITOR, null, "test"));
 		Engine.Step();
 		Assert.IsType<VisitorController>(model._currentModule);
 		Assert.Equal(VisitorState.ON_TRACK, ((VisitorController)model._currentModule)._state);
+	}
+
+	// The stand-in's physics has no 3D ray hits, so the tap that lands on a placed piece (or on a
+	// surface, for a held one) is FurnitureController's own handler called with that piece.
+	private static void Tap(string handler, params object[] hit)
+	{
+		typeof(FurnitureController).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(FurnitureController.instance, hit);
+	}
+
+	[Fact]
+	public void APlacedPieceRemovedThroughItsYesModalLeavesTheSaveAndFreesItsGridPoints()
+	{
+		MakeRoom(true);
+		MakeFurnitureScene();
+		ModalManager.instance._modal_remove_furniture_yes_no = YesNoPrefab("RemoveFurniture");
+		RecoverSavedRoom();
+		RoomItem lamp = RoomStackVO.instance._roomStack._placedItems.Single(i => i._ownedItem._model == "item_light1");
+
+		Tap("AskToRemove", lamp);
+		AnswerYes(ModalType.REMOVE_FURNITURE_YES_NO);
+		Engine.Step();
+
+		RoomStack saved = RoomStackVO.instance.RecoverSerializedStack(DBKey.ROOM_STACK);
+		Assert.Equal(new[] { "Root_Floor", "Root_BackWall", "item_cup1", "wall_light" }, saved._placedItems.Select(i => i._ownedItem._model));
+		Assert.False(saved._placedItems[0]._occupiedPoints[9]);
+		Assert.DoesNotContain(lamp._ownedItem.GetItemID(), saved._placedItems[0]._attachedItemIIDs);
+		// Still owned, so the box offers it again.
+		Assert.Equal(lamp._ownedItem.GetItemID(), RoomStackVO.instance.GetUnplacedRoomItems().Single().GetItemID());
+		Assert.Null(GameObject.Find("RoomStack/" + lamp._ownedItem.GetNickname()));
+	}
+
+	private static bool Done(DBKey goal)
+	{
+		return Goals.instance.FindGoal(goal).IsComplete();
+	}
+
+	[Fact]
+	public void RoomGoalsComeFromPlacingFinishedDemosInspectingLookingOutsideAndAcedMinigames()
+	{
+		ModuleModel model = MakeRoom(true);
+		MakeFurnitureScene();
+		ModalManager.instance._modal_place_furniture_now_yes_no = YesNoPrefab("PlaceFurniture");
+		RecoverSavedRoom();
+		model.gameObject.AddComponent<TreasureMenu>();
+		RoomItem floor = RoomStackVO.instance._roomStack._placedItems[0];
+		for (int point = 20; point < 23; point++)
+		{
+			FurnitureController.instance.OnSelectedItemFromBox(Furniture("item_pizza"));
+			Tap("AskToPlace", floor, point);
+			AnswerYes(ModalType.PLACE_FURNITURE_NOW_YES_NO);
+			Assert.True(Done(DBKey.GOAL_ROOM_PLACE_1_FURNITURE));
+			Assert.Equal(point == 22, Done(DBKey.GOAL_ROOM_PLACE_3_FURNITURE));
+		}
+
+		new GameObject("EventSystem").AddComponent<EventSystem>();
+		model.gameObject.AddComponent<ConsoleModel>();
+		model.gameObject.AddComponent<ConsoleGlowManager>().Init();
+		model.gameObject.AddComponent<TVScreenManager>().Init();
+		for (int demo = 0; demo < 4; demo++)
+		{
+			ModuleController.instance.ChangeModule(new RoomStateEvent(RoomStateType.INTRO_END, new Dictionary<string, object> {
+				{ "previousGame", LivingRoomGame.FROGJUMP }, { "intention", "returningFromCompletedDemoGame" } }, "test"));
+			Engine.Step(2);
+		}
+		Assert.All(new[] { DBKey.GOAL_ROOM_DEMOS_COMPLETED_1, DBKey.GOAL_ROOM_DEMOS_COMPLETED_2, DBKey.GOAL_ROOM_DEMOS_COMPLETED_3, DBKey.GOAL_ROOM_DEMOS_COMPLETED_4 },
+			goal => Assert.True(Done(goal)));
+
+		ItemInfoPanel panel = Add<ItemInfoPanel>(null, "InfoPanel");
+		Add<RectTransform>(panel.transform, "MapCanvas/ItemInfoPanel");
+		Add<TextMeshProUGUI>(panel.transform, "Text").gameObject.AddComponent<KTLocalize>();
+		panel.Init();
+		for (int look = 0; look < 3; look++)
+		{
+			Assert.False(Done(DBKey.GOAL_ROOM_INSPECT_3_ITEMS));
+			panel.Show(floor._ownedItem);
+		}
+		Assert.True(Done(DBKey.GOAL_ROOM_INSPECT_3_ITEMS));
+
+		ModuleController.instance.ChangeModule(new RoomStateEvent(RoomStateType.VISITOR, new Dictionary<string, object> { { "startingPlace", "window" } }, "test"));
+		Engine.Step(1750);
+		Assert.Equal(0f, model._musicBehavior._playingSounds[0]._soundParams._pitch);
+		Assert.False(Done(DBKey.GOAL_ROOM_LOOKED_OUTSIDE_30_SECS));
+		Engine.Step(60);
+		Assert.True(Done(DBKey.GOAL_ROOM_LOOKED_OUTSIDE_30_SECS));
+
+		// A cartridge with one dust mote on it is loaded until each minigame the console deals
+		// has been aced: a tap as the minigame starts stops the wobbling cart spot on, or blows
+		// the mote off.
+		GameCartridge cart = Add<GameCartridge>(null, "Cart");
+		foreach (string path in new[] { "MoteArea", "MoteArea/reticle", "parent/cart", "parent/cart_back", "parent/cart_pic", "parent/DemoBox" })
+		{
+			Add<MeshRenderer>(cart.transform, path);
+		}
+		cart.transform.Find("MoteArea/reticle").gameObject.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { -Vector3.one, Vector3.one } };
+		Add<TextMeshPro>(cart.transform, "parent/DemoText");
+		cart.Init(null, Color.white, LivingRoomGame.FROGJUMP, new OwnedCartridge(LivingRoomGame.FROGJUMP), 0);
+		ConsoleController console = ModuleFactory.instance._consoleModule.GetComponent<ConsoleController>();
+		console._moteCount = 1;
+		console._motePrefab = Placeholder<MeshRenderer>("Mote");
+		console._motePrefab.AddComponent<DustMoteBehavior>()._lifeRange = new MinMax(1, 1);
+		DBKey[] aced = { DBKey.GOAL_ROOM_ACED_BLOW_MIC_MINIGAME, DBKey.GOAL_ROOM_ACED_ANGLE_MINIGAME, DBKey.GOAL_ROOM_ACED_POSITION_MINIGAME };
+		for (int load = 0; load < 50 && !aced.All(Done); load++)
+		{
+			ModuleController.instance.ChangeModule(new RoomStateEvent(RoomStateType.CONSOLE,
+				new Dictionary<string, object> { { "intention", "loadCartridge" }, { "chosenCartridge", cart } }, "test"));
+			Engine.Step(60);
+			Input.SetMouse(Vector3.zero, true);
+			Engine.Step(60);
+			Input.SetMouse(Vector3.zero, false);
+		}
+		Assert.All(aced, goal => Assert.True(Done(goal)));
+		Assert.True(Done(DBKey.GOAL_ROOM_MINIGAME_MAX_POWER));
 	}
 
 	[Fact]
@@ -206,14 +391,9 @@ public class LivingRoomTests
 		Assert.Equal(new[] { RoomStateType.INTRO_END, RoomStateType.VISITOR }, model._stateHistory.Select(e => e._module));
 	}
 
-	[Fact]
-	public void ConsoleAndIntroModulesAreMadeFromTheirPrefabsAndBegin()
+	private static void MakeIntro()
 	{
-		ModuleModel model = MakeRoom();
-		new GameObject("EventSystem").AddComponent<EventSystem>();
-		model.gameObject.AddComponent<ConsoleModel>();
-		model.gameObject.AddComponent<ConsoleGlowManager>().Init();
-		model.gameObject.AddComponent<Translation>();
+		ModuleModel.instance.gameObject.AddComponent<Translation>();
 		GameObject intro = Placeholder<IntroController>("Intro");
 		intro.AddComponent<IntroModel>();
 		intro.AddComponent<Animator>();
@@ -221,7 +401,7 @@ public class LivingRoomTests
 		Add<Camera>(intro.transform, "ShotAngle/IntroCamera");
 		Add<MeshRenderer>(intro.transform, "ShotAngle/IntroCamera/IntroBG");
 		Add<TextMeshPro>(intro.transform, "ShotAngle/IntroCamera/TextMeshPro");
-		Add<RectTransform>(intro.transform, "IntroCanvas").gameObject.AddComponent<Canvas>();
+		Add<RectTransform>(intro.transform, "IntroCanvas").gameObject.AddComponent<Canvas>().gameObject.AddComponent<CanvasGroup>();
 		Add<RectTransform>(intro.transform, "IntroCanvas/DialogueParent");
 		Add<RectTransform>(intro.transform, "IntroCanvas/Buttons");
 		foreach (string b in new[] { "Language", "LanguageOK", "PrologueOK", "EpilogueOK", "WallsOK", "FurnitureOK", "WeatherOK", "ExitOK",
@@ -230,6 +410,41 @@ public class LivingRoomTests
 			Add<RectTransform>(intro.transform, "IntroCanvas/Buttons/" + b + "Button");
 		}
 		ModuleFactory.instance._introModule = intro;
+	}
+
+	[Fact]
+	public void ANewPlayerChoosesAFurnitureSetInTheIntroAndReachesFurnitureOK()
+	{
+		MakeRoom();
+		MakeFurnitureScene();
+		MakeIntro();
+		At(null, "World/RoomStations/intro_furniture");
+		ModuleController.instance.ChangeModule(new RoomStateEvent(RoomStateType.INTRO, new Dictionary<string, object> {
+			{ "intention", "firstTimePlaying" }, { "visitorRecoverEvent", new RoomStateEvent(RoomStateType.VISITOR, new Dictionary<string, object>(), "test") } }, "test"));
+		Transform furnitureOK = IntroView.instance.transform.Find("IntroCanvas/Buttons/FurnitureOKButton");
+
+		IntroController.instance.OnHitButton("furniture_fun");
+		Engine.Step(100);
+
+		// FurnitureOK slid in after a second and throbs.
+		Assert.True(furnitureOK.localScale.x > 1f);
+		List<RoomItem> placed = RoomStackVO.instance._roomStack._placedItems;
+		Assert.Equal(new[] { "Root_Floor", "Root_BackWall", "item_pizza", "item_donutbox", "item_frenchfries" }, placed.Select(i => i._ownedItem._model));
+		Assert.Equal(5, RoomStackVO.instance._roomStack._ownedItems.Count);
+		Assert.Equal(3, RoomStackVO.instance._selectableRoomItems.Count);
+		Assert.Equal(new Vector3(-0.375f, 0.15f, -0.375f), placed[2]._transform.position);
+		Assert.False(placed[0].CanAffixFurniture(placed[2], 10));
+		Assert.True(placed[0].CanAffixFurniture(placed[2], 11));
+	}
+
+	[Fact]
+	public void ConsoleAndIntroModulesAreMadeFromTheirPrefabsAndBegin()
+	{
+		ModuleModel model = MakeRoom();
+		new GameObject("EventSystem").AddComponent<EventSystem>();
+		model.gameObject.AddComponent<ConsoleModel>();
+		model.gameObject.AddComponent<ConsoleGlowManager>().Init();
+		MakeIntro();
 		GameCartridge cart = new GameObject("cart").AddComponent<GameCartridge>();
 
 		ModuleController.instance.ChangeModule(new RoomStateEvent(RoomStateType.CONSOLE,
