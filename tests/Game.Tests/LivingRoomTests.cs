@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using LivingRoom;
 using TMPro;
+using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
@@ -120,7 +120,11 @@ public class LivingRoomTests
 
 	private static GameObject Placeholder<T>(string name) where T : Component
 	{
+		// Under an inactive parent: a prefab doesn't wake, its copies do.
+		GameObject prefabs = new GameObject("Prefabs");
+		prefabs.SetActive(false);
 		GameObject prefab = new GameObject(name);
+		prefab.transform.SetParent(prefabs.transform);
 		prefab.AddComponent<T>();
 		return prefab;
 	}
@@ -234,6 +238,7 @@ public class LivingRoomTests
 	private static void AnswerYes(ModalType type)
 	{
 		((Modal_YesNo)ModalManager.instance.FindActiveModal(type)).OnHitYes();
+		Engine.Step(60); // the modal closes
 	}
 
 	private static GameObject YesNoPrefab(string name)
@@ -264,33 +269,74 @@ public class LivingRoomTests
 		Assert.Equal(VisitorState.ON_TRACK, ((VisitorController)model._currentModule)._state);
 	}
 
-	// The stand-in's physics has no 3D ray hits, so the tap that lands on a placed piece (or on a
-	// surface, for a held one) is FurnitureController's own handler called with that piece.
-	private static void Tap(string handler, params object[] hit)
+	// The box of owned pieces, with what its Init finds.
+	private static void MakeTreasureMenu()
 	{
-		typeof(FurnitureController).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(FurnitureController.instance, hit);
+		Transform canvas = Add<CanvasGroup>(null, "TreasureMenu/TreasureBoxCanvas").transform;
+		Add<Image>(canvas, "TapHand").gameObject.AddComponent<CanvasImageAnimation>();
+		Add<Image>(canvas, "Blocker").gameObject.AddComponent<AppOverlay>();
+		foreach (string path in new[] { "Backdrop", "Backdrop/Title", "CancelButton", "FurnitureCountBubble", "CoinCountBubble" })
+		{
+			Add<RectTransform>(canvas, path);
+		}
+		Add<TextMeshProUGUI>(canvas, "FurnitureCountBubble/BubbleSprite/Text");
+		Add<TextMeshProUGUI>(canvas, "CoinCountBubble/BubbleSprite/Text");
+		Add<TextMeshProUGUI>(canvas, "EmptyMessage").gameObject.AddComponent<KTLocalize>();
+		Add<Shop.Accordion3D>(canvas.parent, "Accordion");
+		canvas.parent.gameObject.AddComponent<TreasureMenu>();
+	}
+
+	// The player's finger on the room at a world point, through the main camera (looking down on the floor).
+	private static void TapAt(Vector3 world)
+	{
+		Vector3 screen = ModuleModel.instance._mainCamera.WorldToScreenPoint(world);
+		Input.SetMouse(screen, true);
+		Engine.Step();
+		Input.SetMouse(screen, false);
+		Engine.Step();
+	}
+
+	// The saved room recovered and the visitor after it, as at launch; then the furniture module
+	// holding a piece just bought (as the shop hands it on), the main camera looking down on the floor.
+	private static ModuleModel PlacingABoughtPiece(OwnedItem bought)
+	{
+		ModuleModel model = MakeRoom(true);
+		MakeFurnitureScene();
+		MakeTreasureMenu();
+		ModalManager.instance._modal_place_furniture_now_yes_no = YesNoPrefab("PlaceFurniture");
+		ModalManager.instance._modal_remove_furniture_yes_no = YesNoPrefab("RemoveFurniture");
+		RecoverSavedRoom();
+		ModuleController.instance.ChangeModule(new RoomStateEvent(RoomStateType.VISITOR, null, "test"));
+		Engine.Step();
+		model._mainCamera.transform.position = new Vector3(0f, 5f, 0f);
+		model._mainCamera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+		RoomStackVO.instance._roomStack._ownedItems.Add(bought);
+		ModuleController.instance.ChangeModule(new RoomStateEvent(RoomStateType.FURNITURE, new Dictionary<string, object> {
+			{ "intention", "placeBoughtFurniture" }, { "ownedItemJustPurchased", bought } }, "test"));
+		Engine.Step();
+		return model;
 	}
 
 	[Fact]
-	public void APlacedPieceRemovedThroughItsYesModalLeavesTheSaveAndFreesItsGridPoints()
+	public void ABoughtPiecePlacedByATapIsRemovedByATapOnItAndItsYes()
 	{
-		MakeRoom(true);
-		MakeFurnitureScene();
-		ModalManager.instance._modal_remove_furniture_yes_no = YesNoPrefab("RemoveFurniture");
-		RecoverSavedRoom();
-		RoomItem lamp = RoomStackVO.instance._roomStack._placedItems.Single(i => i._ownedItem._model == "item_light1");
+		OwnedItem pizza = Furniture("item_pizza");
+		PlacingABoughtPiece(pizza);
+		List<RoomItem> placed = RoomStackVO.instance._roomStack._placedItems;
 
-		Tap("AskToRemove", lamp);
+		TapAt(placed[0]._transform.TransformPoint(placed[0]._pointsOnTop[20]));
+		AnswerYes(ModalType.PLACE_FURNITURE_NOW_YES_NO);
+		Assert.Equal("item_pizza", placed.Last()._ownedItem._model);
+		TapAt(placed.Last()._transform.position);
 		AnswerYes(ModalType.REMOVE_FURNITURE_YES_NO);
-		Engine.Step();
 
 		RoomStack saved = RoomStackVO.instance.RecoverSerializedStack(DBKey.ROOM_STACK);
-		Assert.Equal(new[] { "Root_Floor", "Root_BackWall", "item_cup1", "wall_light" }, saved._placedItems.Select(i => i._ownedItem._model));
-		Assert.False(saved._placedItems[0]._occupiedPoints[9]);
-		Assert.DoesNotContain(lamp._ownedItem.GetItemID(), saved._placedItems[0]._attachedItemIIDs);
+		Assert.Equal(new[] { "Root_Floor", "Root_BackWall", "item_light1", "item_cup1", "wall_light" }, saved._placedItems.Select(i => i._ownedItem._model));
+		Assert.False(saved._placedItems[0]._occupiedPoints[20]);
+		Assert.DoesNotContain(pizza.GetItemID(), saved._placedItems[0]._attachedItemIIDs);
 		// Still owned, so the box offers it again.
-		Assert.Equal(lamp._ownedItem.GetItemID(), RoomStackVO.instance.GetUnplacedRoomItems().Single().GetItemID());
-		Assert.Null(GameObject.Find("RoomStack/" + lamp._ownedItem.GetNickname()));
+		Assert.Equal(pizza.GetItemID(), RoomStackVO.instance.GetUnplacedRoomItems().Single().GetItemID());
+		Assert.Null(GameObject.Find("RoomStack/" + pizza.GetNickname()));
 	}
 
 	private static bool Done(DBKey goal)
@@ -301,16 +347,12 @@ public class LivingRoomTests
 	[Fact]
 	public void RoomGoalsComeFromPlacingFinishedDemosInspectingLookingOutsideAndAcedMinigames()
 	{
-		ModuleModel model = MakeRoom(true);
-		MakeFurnitureScene();
-		ModalManager.instance._modal_place_furniture_now_yes_no = YesNoPrefab("PlaceFurniture");
-		RecoverSavedRoom();
-		model.gameObject.AddComponent<TreasureMenu>();
+		ModuleModel model = PlacingABoughtPiece(Furniture("item_pizza"));
 		RoomItem floor = RoomStackVO.instance._roomStack._placedItems[0];
 		for (int point = 20; point < 23; point++)
 		{
-			FurnitureController.instance.OnSelectedItemFromBox(Furniture("item_pizza"));
-			Tap("AskToPlace", floor, point);
+			if (point > 20) FurnitureController.instance.OnSelectedItemFromBox(Furniture("item_pizza"));
+			TapAt(floor._transform.TransformPoint(floor._pointsOnTop[point]));
 			AnswerYes(ModalType.PLACE_FURNITURE_NOW_YES_NO);
 			Assert.True(Done(DBKey.GOAL_ROOM_PLACE_1_FURNITURE));
 			Assert.Equal(point == 22, Done(DBKey.GOAL_ROOM_PLACE_3_FURNITURE));

@@ -1,4 +1,5 @@
-// Stand-in for Unity's 2D and 3D physics: colliders and rigidbodies keep their values, queries find nothing, nothing moves or collides.
+// Stand-in for Unity's 2D and 3D physics: colliders and rigidbodies keep their values, a 3D ray finds box colliders,
+// other queries find nothing, nothing moves or collides.
 using System.Linq;
 
 namespace UnityEngine
@@ -9,8 +10,32 @@ namespace UnityEngine
     {
         public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
-        // No 3D physics world: a ray hits nothing.
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = default; return false; }
+        // A ray hits the nearest enabled BoxCollider of an active object ahead of its origin, the box
+        // (size, centred) taken in its object's space.
+        public static bool Raycast(Ray ray, out RaycastHit hitInfo)
+        {
+            hitInfo = default;
+            float best = float.PositiveInfinity;
+            foreach (var box in Object.FindObjectsOfType<BoxCollider>())
+            {
+                if (!box.enabled) continue;
+                Vector3 o = box.transform.InverseTransformPoint(ray.origin);
+                Vector3 d = box.transform.InverseTransformPoint(ray.origin + ray.direction) - o;
+                float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, hs = { box.size.x / 2, box.size.y / 2, box.size.z / 2 };
+                float near = float.NegativeInfinity, far = float.PositiveInfinity;
+                for (int i = 0; i < 3; i++)
+                {
+                    if (Mathf.Abs(ds[i]) < 1e-9f) { if (Mathf.Abs(os[i]) > hs[i]) near = float.PositiveInfinity; continue; }
+                    float a = (-hs[i] - os[i]) / ds[i], b = (hs[i] - os[i]) / ds[i];
+                    near = Mathf.Max(near, Mathf.Min(a, b));
+                    far = Mathf.Min(far, Mathf.Max(a, b));
+                }
+                if (near > far || near < 0 || near >= best) continue;
+                best = near;
+                hitInfo = new RaycastHit { collider = box, point = ray.GetPoint(near) };
+            }
+            return hitInfo.collider != null;
+        }
     }
 
     public static class Physics2D
