@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
+using static ShopTests; // At and Add: scene objects along a slash path
 
 public class LivingRoomTests
 {
@@ -127,27 +128,6 @@ public class LivingRoomTests
 		prefab.transform.SetParent(prefabs.transform);
 		prefab.AddComponent<T>();
 		return prefab;
-	}
-
-	// Makes each missing object along the slash path under parent (the scene root when null) and returns the last.
-	private static GameObject At(Transform parent, string path)
-	{
-		foreach (string name in path.Split('/'))
-		{
-			Transform child = parent == null ? GameObject.Find(name)?.transform : parent.Find(name);
-			if (child == null)
-			{
-				child = new GameObject(name).transform;
-				child.SetParent(parent);
-			}
-			parent = child;
-		}
-		return parent.gameObject;
-	}
-
-	private static T Add<T>(Transform parent, string path) where T : Component
-	{
-		return At(parent, path).AddComponent<T>();
 	}
 
 	// booted: the app's services (goals, modals) are up, as the boot scene leaves them.

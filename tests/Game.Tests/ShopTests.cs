@@ -22,7 +22,7 @@ public class ShopTests
 
 	// Makes each missing object along the slash path (from the scene root when parent is null)
 	// and returns the last.
-	static GameObject At(Transform parent, string path)
+	internal static GameObject At(Transform parent, string path)
 	{
 		foreach (string name in path.Split('/'))
 		{
@@ -37,7 +37,7 @@ public class ShopTests
 		return parent.gameObject;
 	}
 
-	static T Add<T>(Transform parent, string path) where T : Component
+	internal static T Add<T>(Transform parent, string path) where T : Component
 	{
 		return At(parent, path).AddComponent<T>();
 	}
