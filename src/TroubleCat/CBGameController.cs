@@ -85,6 +85,7 @@ namespace TroubleCat
             SceneChangeParams scp = new SceneChangeParams(GameScene.TroubleCatGameOver);
             scp.Add(DBKey.TC_GameResult, result.ToString());
             scp.Add(DBKey.TC_GameScore, m.GetGameScore().ToString());
+            CBAppController.instance.SetRemainingDemoTime();
             App.instance.ChangeScene(scp);
         }
 

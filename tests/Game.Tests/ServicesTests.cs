@@ -347,8 +347,9 @@ public class ServicesTests
     [InlineData(GameScene.MoonRide, true)]
     [InlineData(GameScene.Sudoku, true)]
     [InlineData(GameScene.TroubleCat, true)]
+    [InlineData(GameScene.TroubleCat, true, 1)] // the cat's one heart is lost to the woman's first attack
     [InlineData(GameScene.Sudoku, false)]
-    public void AFreshDemoOfEachGameEndsAtTheLimit(GameScene game, bool demo)
+    public void AFreshDemoOfEachGameEndsAtTheLimit(GameScene game, bool demo, int catHitPoints = 100)
     {
         var moonRide = new MoonRiderTests();
         var fundoku = new SmallGamesTests();
@@ -358,7 +359,7 @@ public class ServicesTests
             [GameScene.MoonRide] = moonRide.WholeScene,
             [GameScene.Sudoku] = () => { fundoku.MainCamera(); SmallGamesTests.FundokuScene(); },
             // The cat outlasts the limit without a swipe.
-            [GameScene.TroubleCat] = () => { cat.Menu(TroubleCat.ForceBeaten.FROM_DB); cat.Fight(new[] { TroubleCatTests.Level(5, 100) }, TroubleCatTests.Level(2, 100)); },
+            [GameScene.TroubleCat] = () => { cat.Menu(TroubleCat.ForceBeaten.FROM_DB); cat.Fight(new[] { TroubleCatTests.Level(5, catHitPoints) }, TroubleCatTests.Level(2, catHitPoints)); },
         };
         App app = DemoOf(game, scenes[game]);
         app._isInDemo = demo;
@@ -369,6 +370,17 @@ public class ServicesTests
         Engine.Step(120);
         Assert.Equal(demo, ModalManager.instance.FindActiveModal(ModalType.DEMO_TIMER) != null);
 
+        if (catHitPoints == 1)
+        {
+            // The results scene goes on with the time the lost fight left, and its taps lead back.
+            while (TroubleCat.CBGameOverController.instance?._timeLeftInDemo is not > 0) Engine.Step();
+            float left = DemoManager.instance.GetTimeLeftInDemo(LivingRoomGame.TROUBLECAT);
+            Assert.InRange(left, 40, DemoManager.instance._demoTime - 1);
+            Assert.InRange(TroubleCat.CBGameOverController.instance._timeLeftInDemo, left - 1, left);
+            for (int tap = 0; tap < 10 && app._currentScene != GameScene.TroubleCat; tap++) { Input.SetMouse(Vector3.zero, true); Engine.Step(30); Input.SetMouse(Vector3.zero, false); Engine.Step(30); }
+            Assert.Equal(GameScene.TroubleCat, app._currentScene);
+            Assert.True(DemoManager.instance.GetTimeLeftInDemo(LivingRoomGame.TROUBLECAT) < left);
+        }
         Engine.Step(62 * 60);
         Assert.Equal(demo, DemoManager.instance.HaveCompletedDemo(LivingRoomUtils.GetLivingRoomGame(game, false)));
         Assert.Equal(demo ? GameScene.LivingRoom : game, app._currentScene);
