@@ -1,5 +1,5 @@
 // Stand-in for Unity's 2D and 3D physics: colliders and rigidbodies keep their values, a 3D ray finds box colliders,
-// other queries find nothing, nothing moves or collides.
+// a 2D point finds the collider under it, nothing moves or collides.
 using System.Linq;
 
 namespace UnityEngine
@@ -42,8 +42,10 @@ namespace UnityEngine
     {
         public static float velocityThreshold { get; set; } = 1f;
 
-        // No 2D physics world: a ray hits nothing.
-        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => default;
+        // A zero-length ray, as the callers cast it, is a point test: it hits an enabled collider under
+        // the point, the one nearest the camera (lowest z) first.
+        public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) =>
+            new RaycastHit2D { collider = Object.FindObjectsOfType<Collider2D>().Where(c => c.OverlapPoint(origin)).OrderBy(c => c.transform.position.z).FirstOrDefault() };
     }
 
     public struct RaycastHit
