@@ -42,6 +42,7 @@ public class TroubleCatTests
         // The coin reward of a completed goal flies to the treasure box, which isn't built here.
         foreach (Goal g in Goals.instance._goalDict.Values) g._onComplete = new UnityEvent<Goal>();
         root.AddComponent<KTAnalytics>();
+        root.AddComponent<DemoManager>()._secondsRemainingInDemos = new System.Collections.Generic.Dictionary<LivingRoomGame, float>();
         root.AddComponent<ModalManager>();
         root.AddComponent<Translation>().ChangeLanguage(TLanguage.EN);
         app._overlay = Go("Overlay", root.transform, typeof(RectTransform), typeof(Image), typeof(AppOverlay)).GetComponent<AppOverlay>();
