@@ -24,7 +24,7 @@ public static class Program
     {
         var app = new GameObject("App", typeof(App), typeof(Session), typeof(DebugMenu), typeof(TutorialTracker),
             typeof(KTAnalytics), typeof(AndroidBackButton), typeof(DemoManager), typeof(Goals), typeof(Wallet),
-            typeof(SettingsLoader), typeof(Translation));
+            typeof(SettingsLoader), typeof(Translation), typeof(GameShowResetter));
         var prefabs = Child(app, "Prefabs");
         prefabs.SetActive(false);
 
