@@ -32,6 +32,7 @@ public class AppOverlay : KTBehavior {
 	}
 
 	public void Fade(Color c, float time) {
+		DOTween.Kill(_tag);
 		// Blocks clicks during a fade only if TurnBlocking has not disabled it.
 		Blocking(_blocking);
 		_fullColor = c;
