@@ -144,6 +144,7 @@ namespace CatchMe
 
             Routines.Kill(_calmTag);
             Routines.Kill(_growlTag);
+            Routines.Kill(_moveTag);
             
             // Tagged as movement so a later Flee or StartActive kills this fade-in along with the
             // walk.
