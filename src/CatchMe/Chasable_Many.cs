@@ -48,9 +48,12 @@ namespace CatchMe
 
         public override void CleanUp()
         {
-            for (int i = _drones.Count - 1; i >= 0; i--)
+            if (_drones != null)
             {
-                Destroy(_drones[i]);
+                for (int i = _drones.Count - 1; i >= 0; i--)
+                {
+                    Destroy(_drones[i]);
+                }
             }
 
             base.CleanUp();
