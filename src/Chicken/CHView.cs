@@ -33,6 +33,7 @@ namespace Chicken
 
         public void RemovePlayer(PlayerArea a)
         {
+			a.transform.SetParent(null, false);
 			GameObject.Destroy(a.gameObject);
         }
 
