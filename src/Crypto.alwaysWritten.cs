@@ -74,7 +74,7 @@ public static class Crypto {
 	public static PixelCanvasState DecodePixelState (string encoded) {
         try {
             var nDear = new PixelCanvasState();
-            var split = encoded.Split("_".ToCharArray());
+            var split = encoded.Split("_".ToCharArray(), 8);
             nDear.version = split[0];
             nDear.width = int.Parse(split[1]);
             nDear.height = int.Parse(split[2]);
