@@ -58,7 +58,7 @@ public static class DB {
 		for (int i = 0; i < enums.Length; i++) {
 			var eStr = enums[i].ToString();
 			foreach (var prefix in prefixes) {
-				if (eStr.Substring(0, prefix.Length) == prefix) {
+				if (eStr.StartsWith(prefix, StringComparison.Ordinal)) {
 					counter++;
 					Clear(enums[i]);
 				}
