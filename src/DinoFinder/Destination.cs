@@ -28,9 +28,8 @@ namespace DinoFinder
                 simple = true;
             } 
             else{ 
-                // Reads sr.bounds, so a collider without a SpriteRenderer reaches here with sr
-                // null.
-                _bounds = sr.bounds;
+                // Reads sr.bounds, or the collider's bounds when there is no SpriteRenderer.
+                _bounds = sr != null ? sr.bounds : (_collider != null ? _collider.bounds : _collider2.bounds);
             }
         }
 
