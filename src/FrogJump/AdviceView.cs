@@ -118,6 +118,7 @@ namespace FrogJump
         public void StartStep(string name, string text)
         {
             print("STARTED STEP: " + name);
+            Timing.KillCoroutines(_tag);
             _currStep = name;
             _text.text = text;
             _startShowTime = Time.realtimeSinceStartup;
