@@ -49,7 +49,7 @@ namespace FrogJump
 
             Vector3 oldPos = transform.position;
             // Only x is taken from this sum; y is overwritten just below.
-            Vector3 newPos = oldPos + new Vector3(desiredMinX - currentMinX, 0, oldPos.z);
+            Vector3 newPos = oldPos + new Vector3(desiredMinX - currentMinX, 0, 0);
 
             float desiredY = AdviceView.instance._showing ? _yWhenShowingAdvice : _yWhenNormal;
             newPos.y = desiredY;

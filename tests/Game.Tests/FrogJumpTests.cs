@@ -199,6 +199,21 @@ public class FrogJumpTests
         Assert.True(fly == null);
     }
 
+    // Each frame the view moves the camera after the frog along x; the camera keeps its depth.
+    [Fact]
+    public void TheCameraFollowsTheFrogAlongXAndKeepsItsDepth()
+    {
+        Scene(Params(0, MissionResult.NONE));
+        App.instance._device = new DeviceInfo(DeviceType.APPLE_IPAD_LANDSCAPE, 4f / 3f);
+        _cam.transform.position = new Vector3(0, 0, -10);
+        _cam.gameObject.AddComponent<CameraFollowFrog>().Init(0.2f);
+        _frog.transform.position = new Vector3(3, 0, 0);
+        Timing.RunCoroutine(TimeUtils.DoUpdate(CameraFollowFrog.instance.UpdateCamera, CameraFollowFrog.instance));
+        Engine.Step(60);
+        Assert.Equal(-10f, _cam.transform.position.z);
+        Assert.Equal(4.2f, _cam.transform.position.x, 1); // the frog 0.2 of the 4-wide view from its left
+    }
+
     [Fact]
     public void AFrogSittingOnAPadDancesAfterAWhile_SeeingItIsAGoal()
     {
