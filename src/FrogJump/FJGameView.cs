@@ -87,6 +87,7 @@ namespace FrogJump
             GameObject platformParent = GameObject.Find("HouseLayer");
             GameObject platformForFrog = platformParent.transform.Find("Platform").gameObject;
             platformForFrog.GetComponent<PlatformBehavior>().Init(0);
+            _platformCount = 1;
 
             GameObject housePrefab = FJGameModel.instance._currentMission._housePrefab;
             if(housePrefab != null){
