@@ -44,6 +44,7 @@ namespace FrogJump
 
 		private void SelfDestruct()
 		{
+			Timing.KillCoroutines(_tag);
 			Destroy(gameObject);
 		}
 
