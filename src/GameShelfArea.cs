@@ -31,9 +31,9 @@ public class GameShelfArea : KTBehavior
 		{
 			for (int k = 0; k < w; k++)
 			{
-				// num2 is checked before increment, so slotsToMake + 1 shelves are made when the
-				// grid has room; e.g. slotsToMake 3 in a 2x2 grid makes 4.
-				if (num2 > slotsToMake)
+				// num2 is checked before increment, so at most slotsToMake shelves are made when the
+				// grid has more room; e.g. slotsToMake 3 in a 2x2 grid makes 3.
+				if (num2 >= slotsToMake)
 				{
 					continue;
 				}
