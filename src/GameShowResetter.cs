@@ -29,9 +29,8 @@ public class GameShowResetter : SingletonMonoBehavior<GameShowResetter>
     {
       yield return Timing.WaitForSeconds( 0.05f );
 
-      // Time.deltaTime is one frame's time, though the loop waits 0.05s between steps, so the
-      // countdown runs slower than real time.
-      counter -= Time.deltaTime;
+      // The loop waits 0.05s between steps, so each step takes that much off the countdown.
+      counter -= 0.05f;
 
       if( counter <= 0 )
       {

@@ -324,8 +324,8 @@ public class ServicesTests
         return app;
     }
 
-    // On a show floor a game left idle for the fuse (30 s of frame times, one counted per 0.05 s
-    // step: over 90 s of frames) wipes the saved data and goes back to the room; a touch restarts it.
+    // On a show floor a game left idle for the 30 s fuse wipes the saved data and goes back to the
+    // room; a touch restarts it.
     [Fact]
     public void GameShowModeWipesTheSaveAndReturnsToTheRoomOnlyAfterTheGameIsLeftIdle()
     {
@@ -341,15 +341,15 @@ public class ServicesTests
         Assert.NotNull(DemoGameController.instance._pauseMenuCallback); // Begin ran
         DB.SetPref(DBKey.COINS_IN_WALLET, 12);
 
-        Engine.Step(80 * 60);
+        Engine.Step(25 * 60);
         Input.SetMouse(Vector3.zero, true);
         Engine.Step(6);
         Input.SetMouse(Vector3.zero, false);
-        Engine.Step(80 * 60);
+        Engine.Step(25 * 60);
         Assert.Equal(GameScene.CatchMe, app._currentScene);
         Assert.Equal(12, DB.GetPref(DBKey.COINS_IN_WALLET, 0));
 
-        Engine.Step(30 * 60);
+        Engine.Step(20 * 60);
         Assert.Equal(GameScene.LivingRoom, app._currentScene);
         Assert.Equal(0, DB.GetPref(DBKey.COINS_IN_WALLET, 0));
     }
