@@ -123,6 +123,7 @@ public class KTController<T> : SingletonKTBehavior<T>
             print("Tried to fire demo timer, but had already started.");
             return;
         }
+        _firedDemoTimerYet = true;
         Timing.RunCoroutine(DemoTimerRoutine(), _demoTimerTag);
     }
     private System.Collections.Generic.IEnumerator<float> BlinkPauseButton(Image fill, CanvasGroup group)
