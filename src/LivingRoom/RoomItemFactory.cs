@@ -218,7 +218,7 @@ namespace LivingRoom {
             }
 
             if(rit == RoomItemAttachType.WALL) {
-                top = MapPointsToFace(RoomItemAttachType.ATTACH_WALL, b);
+                top = MapPointsToFace(RoomItemAttachType.WALL, b);
             }
 
             // A length is never negative, so every item gets colliders; a box sized to the bounds

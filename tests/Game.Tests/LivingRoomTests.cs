@@ -319,6 +319,24 @@ public class LivingRoomTests
 		Assert.Null(GameObject.Find("RoomStack/" + pizza.GetNickname()));
 	}
 
+	// A wall piece tapped onto the back wall (its front face toward the room at z 0.75) hangs
+	// with its back on that face.
+	[Fact]
+	public void AWallPieceTappedOntoTheBackWallHangsOnItsFront()
+	{
+		ModuleModel model = PlacingABoughtPiece(Furniture("wall_light"));
+		model._mainCamera.transform.position = new Vector3(0f, 0.5f, -5f);
+		model._mainCamera.transform.rotation = Quaternion.identity;
+		RoomItem wall = RoomStackVO.instance._roomStack._placedItems[1];
+
+		TapAt(wall._transform.TransformPoint(wall._pointsOnTop[20]));
+		AnswerYes(ModalType.PLACE_FURNITURE_NOW_YES_NO);
+		RoomItem hung = RoomStackVO.instance._roomStack._placedItems.Last();
+		Assert.Equal("wall_light", hung._ownedItem._model);
+		Assert.True(wall._occupiedPoints[20]);
+		Assert.Equal(0.65f, hung._transform.position.z, 3);
+	}
+
 	private static bool Done(DBKey goal)
 	{
 		return Goals.instance.FindGoal(goal).IsComplete();
