@@ -28,12 +28,14 @@ namespace LivingRoom
 
       public override void Show(float sec, bool immediately = false)
       {
+         Routines.Kill(_tag);
          // Fading to black takes twice as long as the given seconds.
          _screen.DOColor(_onColor, immediately ? 0f : 2f * sec).SetId(_tag).SetEase(Ease.OutCubic);
       }
 
       public override void Hide(float sec, bool immediately = false)
       {
+         Routines.Kill(_tag);
          _screen.DOColor(_offColor, immediately ? 0f : sec).SetId(_tag).SetEase(Ease.InCubic);
       }
    }
