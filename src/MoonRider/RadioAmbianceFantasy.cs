@@ -18,10 +18,10 @@ namespace MoonRider {
 
 		public override void UpdateFantasyLevel(float level) {
 			float temp = _volumeRange.GetLerped(1 - _volumeCurve.Evaluate(level));
+			// The global volume scales the target, so it is applied once rather than compounding
+			// on every call.
+			temp *= SoundLibrary.instance._globalVolume;
 			_source.volume = Mathf.Lerp(_source.volume, temp, _lerpAmount);
-			// The global volume scales the already-smoothed value, so it compounds on every call
-			// unless the global volume is 1.
-			_source.volume *= SoundLibrary.instance._globalVolume;
 		}
 
 	}
