@@ -253,7 +253,7 @@ namespace MoonRider {
 			else if (_state == StarState.COMBINING_THEN_DEATH && _lerpTarget != null) {
 				this.transform.position = Vector3.Lerp(this.transform.position, _lerpTarget.transform.position, _lerpAmount);
 			}
-			else {
+			else if (_state != StarState.DIED_WITH_MOON && _state != StarState.COMBINING_THEN_DEATH) {
 				_lastSqrDistFromMoon = Mathf.Abs(Vector3.SqrMagnitude(this.transform.position - moonPos));
 
 				// A squared threshold of 0.01 means a real distance of 0.1.
