@@ -32,10 +32,8 @@ namespace MoonRider
             var per = _forceMute || _mutedBecauseMusic ? 0f : GetPercentThroughEffect();
             // Each frame moves 1% toward the target, so the change is gradual and depends on frame
             // rate.
-            _source.volume = Mathf.Lerp(_source.volume, _volumeRange.GetLerped(per), _lerpAmount);
-            // Scaling the stored volume every frame feeds back into the next lerp, so the volume
-            // settles below the target whenever the global volume is below 1.
-            _source.volume *= SoundLibrary.instance._globalVolume;
+            // The global volume scales the target, so the volume settles at the scaled target.
+            _source.volume = Mathf.Lerp(_source.volume, _volumeRange.GetLerped(per) * SoundLibrary.instance._globalVolume, _lerpAmount);
         }
     }
 }
