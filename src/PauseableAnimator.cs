@@ -21,6 +21,14 @@ public class PauseableAnimator : MonoBehaviour
         _initted = true;
     }
 
+    void OnDestroy()
+    {
+        if (_initted)
+        {
+            ModalManager.instance._pauseCallback.RemoveListener(PauseListener);
+        }
+    }
+
     void PauseListener(AppModal.Response response, AppModal modal)
     {
         if (response == AppModal.Response.PAUSE)
