@@ -8,7 +8,7 @@ public static class Promote {
 			Application.version, 
 			SystemInfo.operatingSystem,
 			SystemInfo.deviceName + "/" + SystemInfo.deviceModel);
-		var mailto = string.Format("mailto:{0}?subject={1}&body={2}", emailTo, subject, body);
+		var mailto = string.Format("mailto:{0}?subject={1}&body={2}", emailTo, System.Uri.EscapeDataString(subject), System.Uri.EscapeDataString(body));
 
 		Application.OpenURL(mailto);
 	}
