@@ -186,7 +186,7 @@ namespace Shop
 		}
 		public bool CanTalkAboutWaiting()
 		{
-			if (!SingletonKTBehavior<ShopModel>.instance._inShopTutorial)
+			if (SingletonKTBehavior<ShopModel>.instance._inShopTutorial)
 			{
 				return false;
 			}

@@ -322,14 +322,19 @@ public class ShopTests
 	}
 
 	[Fact]
-	public void OnTheWayInTheCatGreetsWithItsHelloLineAndTheBuyButtonReadsThePrice()
+	public void OnTheWayInTheCatGreetsWithItsHelloLineAndTheBuyButtonReadsThePrice_LeftAloneTheCatTalksAboutTheWait()
 	{
 		EnterShop(false);
 		for (int i = 0; i < 600 && !ShopModel.instance._isShopReady; i++) Engine.Step();
 
-		Assert.Equal("Hello! Welcome to my shop!", GameObject.Find("CatTalkBubbleCanvas").transform.Find("TabletContainer/TextArea/Text").GetComponent<TextMeshProUGUI>().text);
+		TextMeshProUGUI bubble = GameObject.Find("CatTalkBubbleCanvas").transform.Find("TabletContainer/TextArea/Text").GetComponent<TextMeshProUGUI>();
+		Assert.Equal("Hello! Welcome to my shop!", bubble.text);
 		Assert.True(Goals.instance.FindGoal(DBKey.GOAL_ROOM_ENTER_SHOP).IsComplete());
 		Assert.Equal("BUY  " + LivingRoomUtils.GetCoinCounterSpriteText(20, "before"), GameObject.Find("ShopCanvas/BuyButton/Text").GetComponent<TextMeshProUGUI>().text);
+
+		// Left to browse, the cat talks about the wait within half a minute.
+		for (int i = 0; i < 35 * 60 && bubble.text != "Take your time."; i++) Engine.Step();
+		Assert.Equal("Take your time.", bubble.text);
 	}
 
 	[Fact]
