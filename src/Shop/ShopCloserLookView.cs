@@ -43,6 +43,7 @@ namespace Shop {
 		/// </summary>
 		public void AdjustUIForState(ViewingMode newMode, string newState) {
 			Routines.Kill(_returnTag);
+			_isReturningBoxToMiddle = false;
 
 			if (_showing && newMode != _myMode) {
 				print("SHOP CLOSER LOOK will now show.");
