@@ -60,6 +60,7 @@ namespace SignatureMaker
 			var dest = state ? _showPos : _hidePos;
 
 			Routines.Kill(_tag);
+			Routines.Kill(_throbTag);
 			_bubble.Stop();
 			if(immediate)
 			{
@@ -92,7 +93,10 @@ namespace SignatureMaker
 			{
 				loops = 6;
 			}
-			_rt.DOScale(1.1f, 0.5f).SetId(_throbTag).SetLoops(loops, LoopType.Yoyo).SetEase(Ease.OutCubic);
+			if(state)
+			{
+				_rt.DOScale(1.1f, 0.5f).SetId(_throbTag).SetLoops(loops, LoopType.Yoyo).SetEase(Ease.OutCubic);
+			}
 		}
 	}
 }
