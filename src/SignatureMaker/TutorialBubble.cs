@@ -46,8 +46,10 @@ namespace SignatureMaker
 			_rt.DOScaleY(dest.y * 0.9f, dur * 0.5f).SetEase(Ease.InOutCubic).SetDelay(dur * 1.5f).SetId(_tag);
 			_rt.DOScaleY(dest.y, dur * 0.25f).SetEase(Ease.InOutCubic).SetDelay(dur * 2).SetId(_tag);
 
-			// Fade tweens a local copy and writes it on update; alpha is never restored here after
-			// a fade.
+			// Fade tweens a local copy and writes it on update; alpha is restored to full when
+			// showing.
+			if(state)
+				_group.alpha = 1;
 			var a = _group.alpha;
 			DOTween.To(()=> a, x=> a = x, 0, 0.5f).OnUpdate(()=> {
 				_group.alpha = a;
