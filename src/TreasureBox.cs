@@ -244,9 +244,8 @@ public class TreasureBox : SingletonMonoBehavior<TreasureBox>
         bool reachedCeiling = score > _coinRange._max;
         score = _coinRange.Clamp(score);
 
-        // GetLerped over 0..25 of score/25 gives back the clamped score itself, not a 0..1
-        // fraction, so Vector3.Lerp only gets a value inside 0..1 when the score is 0 or 1.
-        Vector3 pos = Vector3.Lerp(_treasureDown.localPosition, _treasureUp.localPosition, _coinRange.GetLerped(score/ _coinRange._max));
+        // The clamped score divided by 25 gives the 0..1 fraction that Vector3.Lerp expects.
+        Vector3 pos = Vector3.Lerp(_treasureDown.localPosition, _treasureUp.localPosition, score / _coinRange._max);
         _canAnimate = false;
 
         if (reachedCeiling)
