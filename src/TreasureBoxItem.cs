@@ -81,10 +81,10 @@ public class TreasureBoxItem : Accordion3DObject {
     }
 
     IEnumerator<float> RotateModelRoutine() {
-        while(true) {
+        while(_itemModel != null) {
             _itemModel.localEulerAngles+= new Vector3(0, Time.deltaTime * _spinSpeed, 0);
             // Yielding NegativeInfinity resumes on the next frame, so the spin is frame-rate
-            // independent via deltaTime and only stops when its tag is killed.
+            // independent via deltaTime and stops when its tag is killed or the model is destroyed.
             yield return float.NegativeInfinity;
         }
     }
