@@ -23,6 +23,7 @@ public class TreasureMenu : SingletonKTBehavior<TreasureMenu>
    Shop.AccordionCallback _onFocusedCallback;
    TreasureBoxItem[] _accordionItems;
    private Vector3 _prevMouse;
+   private Vector3 _startMouse;
    private float _startClickTime;
 
    string _accordionUpdateTag;
@@ -179,6 +180,7 @@ public class TreasureMenu : SingletonKTBehavior<TreasureMenu>
       {
          _startClickTime = Time.realtimeSinceStartup;
          _prevMouse = Input.mousePosition;
+         _startMouse = Input.mousePosition;
       }
       else if (Input.GetMouseButton(0))
       {
@@ -196,7 +198,7 @@ public class TreasureMenu : SingletonKTBehavior<TreasureMenu>
       {
          // A tap must move less than 10 pixels (squared distance under 100) and release within
          // 0.25 seconds.
-         float sqrMagnitude = Mathf.Abs(Vector3.SqrMagnitude(Input.mousePosition - _prevMouse));
+         float sqrMagnitude = Mathf.Abs(Vector3.SqrMagnitude(Input.mousePosition - _startMouse));
          bool startClickFast = Time.realtimeSinceStartup - _startClickTime < 0.25f;
 
          if (sqrMagnitude < 100 && _currentFocusedItem != null && startClickFast)
