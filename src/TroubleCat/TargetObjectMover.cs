@@ -43,7 +43,7 @@ namespace TroubleCat
 
 		public void MoveToCorrectYPositionForTable(Transform child)
 		{
-			Vector3 localSpace = child.localPosition;
+			Vector3 localSpace = Vector3.zero;
 			Vector3 worldScaling = VectorUtils.GetBoundsScale(child);
 			// The y offset is half the sprite's world height divided by the world scale. A sprite
 			// 2 units tall at scale 1 gives an offset of 1, which puts its base on the table.
@@ -59,6 +59,7 @@ namespace TroubleCat
 			// upright sprite.
 			this.ResetTargetTransform();
 			this._spriteBody.GetComponent<SpriteRenderer>().sprite = newSprite;
+			this._spriteBody.transform.localPosition = this._startSpriteBodyOffset;
 			this.MoveToCorrectYPositionForTable(this._spriteBody.transform);
 			this._spriteBody.transform.eulerAngles = Vector3.zero;
 		}
