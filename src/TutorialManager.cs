@@ -54,7 +54,7 @@ public class TutorialManager : SingletonKTBehavior<TutorialManager>
 			// When already shown, the tip first slides out, swaps text on arrival, then the show
 			// tween waits that same _tick before sliding back in.
 			delay	+= _tick;
-			transform.DOLocalMoveY(_hideY, _tick).SetEase(Ease.InBack).SetId(_tag).SetDelay(delay).OnComplete(()=>
+			transform.DOLocalMoveY(_hideY, _tick).SetEase(Ease.InBack).SetId(_tag).OnComplete(()=>
 			{
 				ChangeText(key);
 			});
