@@ -105,36 +105,36 @@ namespace Fundoku
             /// </summary>
             public AbstractFundokuGame(FundokuSettings settings, int seed)
             {
-                int num = (int)settings.size;
-                int num2 = num * num;
+                int size = (int)settings.size;
+                int cellCount = size * size;
                 this.settings = settings;
-                this.maxValue = num;
-                FundokuCell[] array = this.table = new FundokuCell[num2];
+                this.maxValue = size;
+                FundokuCell[] cells = this.table = new FundokuCell[cellCount];
                 Random random = new Random(seed);
-                uint num3 = 0U;
-                uint num4 = 0U;
+                uint row = 0U;
+                uint index = 0U;
                 // Starts with each value repeated size times in a row, for 4: 1111 2222 3333 4444,
                 // so each value appears exactly size times.
-                uint num5 = 1U;
-                while (num3 < (uint)num)
+                uint value = 1U;
+                while (row < (uint)size)
                 {
-                    for (int i = 0; i < num; i++)
+                    for (int i = 0; i < size; i++)
                     {
-                        array[num4] = new FundokuCell(num5, true);
-                        num4 += 1U;
+                        cells[index] = new FundokuCell(value, true);
+                        index += 1U;
                     }
-                    num3 += 1U;
-                    num5 += 1U;
+                    row += 1U;
+                    value += 1U;
                 }
                 // Swaps random pairs until every row, column and box is valid; there is no
                 // iteration limit, so time depends on the seed.
                 for (; ; )
                 {
-                    int num6 = random.Next(0, num2);
-                    int num7 = random.Next(0, num2);
-                    FundokuCell fundokuCell = array[num6];
-                    array[num6] = array[num7];
-                    array[num7] = fundokuCell;
+                    int first = random.Next(0, cellCount);
+                    int second = random.Next(0, cellCount);
+                    FundokuCell temp = cells[first];
+                    cells[first] = cells[second];
+                    cells[second] = temp;
                     if (this.CheckRows() && this.CheckColumns() && this.CheckBoxes())
                     {
                         break;
@@ -142,30 +142,30 @@ namespace Fundoku
                 }
                 // Picks distinct read-only cells, replacing each with a writable copy of the same
                 // value, so the solution stays in the table.
-                for (uint num8 = settings.numOfMissingPieces; num8 > 0U; num8 -= 1U)
+                for (uint missing = settings.numOfMissingPieces; missing > 0U; missing -= 1U)
                 {
-                    int num6;
+                    int blank;
                     do
                     {
-                        num6 = random.Next(0, num2);
+                        blank = random.Next(0, cellCount);
                     }
-                    while (!array[num6].isReadOnly);
-                    array[num6] = new FundokuCell(array[num6].Value, false);
+                    while (!cells[blank].isReadOnly);
+                    cells[blank] = new FundokuCell(cells[blank].Value, false);
                 }
             }
 
             public override string ToString()
             {
-                FundokuCell[] array = this.table;
+                FundokuCell[] cells = this.table;
                 string text = string.Empty;
-                uint num = 0U;
+                uint index = 0U;
                 uint size = this.settings.size;
-                for (uint num2 = 0U; num2 < size; num2 += 1U)
+                for (uint row = 0U; row < size; row += 1U)
                 {
-                    for (uint num3 = 0U; num3 < size; num3 += 1U)
+                    for (uint column = 0U; column < size; column += 1U)
                     {
-                        text = text + array[num] + "\t";
-                        num += 1U;
+                        text = text + cells[index] + "\t";
+                        index += 1U;
                     }
                     text += "\r\n";
                 }
@@ -213,20 +213,20 @@ namespace Fundoku
 
             private bool CheckBox(uint box)
             {
-                FundokuCell[] array = this.table;
+                FundokuCell[] cells = this.table;
                 uint size = this.settings.size;
                 // Holds counts per value, index value-1.
-                uint[] array2 = new uint[(int)size];
-                for (uint num = 0U; num < size; num += 1U)
+                uint[] counts = new uint[(int)size];
+                for (uint i = 0U; i < size; i += 1U)
                 {
-                    array2[num] = 0U;
+                    counts[i] = 0U;
                 }
                 // The box walker's false result for an empty cell is ignored; the counts then fail
                 // the exactly-once test instead.
-                this.CountNumbersInBoxes(box, array, size, array2);
-                for (uint num2 = 0U; num2 < size; num2 += 1U)
+                this.CountNumbersInBoxes(box, cells, size, counts);
+                for (uint i = 0U; i < size; i += 1U)
                 {
-                    if (array2[num2] != 1U)
+                    if (counts[i] != 1U)
                     {
                         return false;
                     }
@@ -236,18 +236,18 @@ namespace Fundoku
 
             protected bool CheckRow(uint row)
             {
-                FundokuCell[] array = this.table;
+                FundokuCell[] cells = this.table;
                 uint size = this.settings.size;
-                uint[] array2 = new uint[(int)size];
-                for (uint num = 0U; num < size; num += 1U)
+                uint[] counts = new uint[(int)size];
+                for (uint i = 0U; i < size; i += 1U)
                 {
-                    array2[num] = 0U;
+                    counts[i] = 0U;
                 }
-                uint num2 = 0U;
-                uint num3 = row * size;
-                while (num2 < size)
+                uint column = 0U;
+                uint index = row * size;
+                while (column < size)
                 {
-                    uint value = array[num3].Value;
+                    uint value = cells[index].Value;
                     // Zero means an empty cell, which fails the check and keeps value-1 from
                     // wrapping.
                     if (value == 0U)
@@ -255,13 +255,13 @@ namespace Fundoku
                         return false;
                     }
                     // Values above size would index past the counts array and throw.
-                    array2[value - 1U] += 1U;
-                    num2 += 1U;
-                    num3 += 1U;
+                    counts[value - 1U] += 1U;
+                    column += 1U;
+                    index += 1U;
                 }
-                for (uint num4 = 0U; num4 < size; num4 += 1U)
+                for (uint i = 0U; i < size; i += 1U)
                 {
-                    if (array2[num4] != 1U)
+                    if (counts[i] != 1U)
                     {
                         return false;
                     }
@@ -271,30 +271,30 @@ namespace Fundoku
 
             protected bool CheckColumn(uint column)
             {
-                FundokuCell[] array = this.table;
+                FundokuCell[] cells = this.table;
                 uint size = this.settings.size;
-                uint[] array2 = new uint[(int)size];
-                for (uint num = 0U; num < size; num += 1U)
+                uint[] counts = new uint[(int)size];
+                for (uint i = 0U; i < size; i += 1U)
                 {
-                    array2[num] = 0U;
+                    counts[i] = 0U;
                 }
-                uint num2 = 0U;
-                uint num3 = column;
-                while (num2 < size)
+                uint row = 0U;
+                uint index = column;
+                while (row < size)
                 {
-                    uint value = array[num3].Value;
+                    uint value = cells[index].Value;
                     if (value == 0U)
                     {
                         return false;
                     }
-                    array2[value - 1U] += 1U;
-                    num2 += 1U;
+                    counts[value - 1U] += 1U;
+                    row += 1U;
                     // Stepping by size walks down one column in the row-major table.
-                    num3 += size;
+                    index += size;
                 }
-                for (uint num4 = 0U; num4 < size; num4 += 1U)
+                for (uint i = 0U; i < size; i += 1U)
                 {
-                    if (array2[num4] != 1U)
+                    if (counts[i] != 1U)
                     {
                         return false;
                     }
@@ -335,28 +335,28 @@ namespace Fundoku
 
             protected override bool CountNumbersInBoxes(uint box, FundokuCell[] table, uint size, uint[] values)
             {
-                uint num = 0U;
+                uint visited = 0U;
                 // Box origin for a 2x2 layout: column offset (box%2)*size/2 plus row offset
                 // (box/2)*2 rows; for size 4, box 3 starts at 2+8=10.
-                uint num2 = box % 2U * (size / 2U) + box / 2U * size * 2U;
-                uint num3 = 0U;
-                while (num < size)
+                uint rowStart = box % 2U * (size / 2U) + box / 2U * size * 2U;
+                uint offset = 0U;
+                while (visited < size)
                 {
-                    uint value = table[num2 + num3].Value;
+                    uint value = table[rowStart + offset].Value;
                     if (value == 0U)
                     {
                         return false;
                     }
                     values[value - 1U] += 1U;
-                    num3 += 1U;
+                    offset += 1U;
                     // After size/2 cells, moves to the next row of the box, giving 10,11,14,15 for
                     // box 3.
-                    if (num3 >= size / 2U)
+                    if (offset >= size / 2U)
                     {
-                        num3 = 0U;
-                        num2 += size;
+                        offset = 0U;
+                        rowStart += size;
                     }
-                    num += 1U;
+                    visited += 1U;
                 }
                 return true;
             }
