@@ -62,44 +62,44 @@ public class GameBoxFactory : SingletonKTBehavior<GameBoxFactory>
 		Transform transform = model.Find(childName);
 		string translationKey = theme._translationPrefix + keySuffix;
 		string fontSettingName = theme.font;
-		TMPro.TextMeshPro component = transform.GetComponent<TMPro.TextMeshPro>();
-		component.color = color;
+		TMPro.TextMeshPro textMesh = transform.GetComponent<TMPro.TextMeshPro>();
+		textMesh.color = color;
 		// A new KTLocalize is added on every call, so each text child should receive this only
 		// once per box instance.
-		KTLocalize kTLocalize = transform.gameObject.AddComponent<KTLocalize>();
-		kTLocalize._fontSettingName = fontSettingName;
-		kTLocalize.ChangeKeyAndUpdate(translationKey, false);
-		TMPro.TextMeshPro component2 = transform.GetComponent<TMPro.TextMeshPro>();
+		KTLocalize localizer = transform.gameObject.AddComponent<KTLocalize>();
+		localizer._fontSettingName = fontSettingName;
+		localizer.ChangeKeyAndUpdate(translationKey, false);
+		TMPro.TextMeshPro localized = transform.GetComponent<TMPro.TextMeshPro>();
 		// Closing style tags are replaced with an opening tag of the box color, so text after a
 		// styled span returns to the base color rather than closing a tag.
-		string text = "<#" + ColorUtility.ToHtmlStringRGB(color) + ">";
-		string text2 = component2.text;
+		string baseColorTag = "<#" + ColorUtility.ToHtmlStringRGB(color) + ">";
+		string content = localized.text;
 		// Tags <s0> to <s3> in the translated text map to theme.s0 to s3; e.g. "<s1>Go</s1>" with
 		// s1 "#FF0000" becomes "<#FF0000>Go<#" plus the base color ">".
-		string[] array = new string[4] { theme.s0, theme.s1, theme.s2, theme.s3 };
-		string text3 = text2;
+		string[] styles = new string[4] { theme.s0, theme.s1, theme.s2, theme.s3 };
+		string stripped = content;
 		for (int i = 0; i < 4; i++)
 		{
-			string text4 = "<s" + i + ">";
-			string text5 = "</s" + i + ">";
+			string openTag = "<s" + i + ">";
+			string closeTag = "</s" + i + ">";
 			// Each opening tag is replaced once per pass, pairing it with the first closing tag
 			// still left, so nested or unpaired tags of the same index pair in order of
 			// appearance.
-			while (text2.Contains(text4))
+			while (content.Contains(openTag))
 			{
-				string text6 = "<" + array[i] + ">";
-				text2 = StringUtils.ReplaceFirst(text2, text4, text6);
-				if (text2.Contains(text5))
+				string styleTag = "<" + styles[i] + ">";
+				content = StringUtils.ReplaceFirst(content, openTag, styleTag);
+				if (content.Contains(closeTag))
 				{
-					text2 = StringUtils.ReplaceFirst(text2, text5, text);
+					content = StringUtils.ReplaceFirst(content, closeTag, baseColorTag);
 				}
 			}
-			// text3 is a tag-stripped copy that is never assigned back to the component.
-			text3 = text3.Replace(text4, string.Empty);
-			text3 = text3.Replace(text5, string.Empty);
+			// stripped is a tag-stripped copy that is never assigned back to the component.
+			stripped = stripped.Replace(openTag, string.Empty);
+			stripped = stripped.Replace(closeTag, string.Empty);
 		}
-		component2.text = text2;
-		component2.enableCulling = true;
+		localized.text = content;
+		localized.enableCulling = true;
 	}
 
 	/// <summary>
@@ -121,30 +121,30 @@ public class GameBoxFactory : SingletonKTBehavior<GameBoxFactory>
 			Debug.LogError("Couldn't find theme for game: " + game);
 			return null;
 		}
-		GameObject obj = Object.Instantiate(_boxPrefab);
-		obj.name = game + "_box";
-		Transform model = obj.transform.Find("Model");
+		GameObject box = Object.Instantiate(_boxPrefab);
+		box.name = game + "_box";
+		Transform model = box.transform.Find("Model");
 		// s0 serves both as the base tint hex and as the <s0> tag content, so it must be a hex
 		// color string.
 		Color color = ColorUtils.HexToRGB(boxTheme.s0);
 		Color textColorOnTitle = ColorUtils.HexToRGB(boxTheme.s1);
 		Color textColor = ColorUtils.HexToRGB(boxTheme.s2);
-		SpriteRenderer component = model.Find("Gamebox_cover").Find("frog_cover").GetComponent<SpriteRenderer>();
-		component.sprite = boxTheme._frontPic;
+		SpriteRenderer cover = model.Find("Gamebox_cover").Find("frog_cover").GetComponent<SpriteRenderer>();
+		cover.sprite = boxTheme._frontPic;
 		AddTranslatedText(model, "Gamebox_title", "_BOX_TITLE", boxTheme, textColorOnTitle);
 		AddTranslatedText(model, "Gamebox_spinetitle", "_BOX_TITLE", boxTheme, textColorOnTitle);
 		AddTranslatedText(model, "Gamebox_spinesubtitle", "_BOX_SUBTITLE_SIDE", boxTheme, textColor);
-		SpriteRenderer component2 = model.Find("Gamebox_back").Find("frog_back").GetComponent<SpriteRenderer>();
-		component2.sprite = boxTheme._backPic;
-		SpriteRenderer component3 = model.Find("Gamebox_introduction").Find("frog_pict1").GetComponent<SpriteRenderer>();
-		component3.sprite = boxTheme._gamePic1;
-		SpriteRenderer component4 = model.Find("Gamebox_introduction").Find("frog_pict2").GetComponent<SpriteRenderer>();
-		component4.sprite = boxTheme._gamePic2;
-		SpriteRenderer component5 = model.Find("Gamebox_introduction").Find("frog_pict3").GetComponent<SpriteRenderer>();
-		component5.sprite = boxTheme._gamePic3;
+		SpriteRenderer back = model.Find("Gamebox_back").Find("frog_back").GetComponent<SpriteRenderer>();
+		back.sprite = boxTheme._backPic;
+		SpriteRenderer picture1 = model.Find("Gamebox_introduction").Find("frog_pict1").GetComponent<SpriteRenderer>();
+		picture1.sprite = boxTheme._gamePic1;
+		SpriteRenderer picture2 = model.Find("Gamebox_introduction").Find("frog_pict2").GetComponent<SpriteRenderer>();
+		picture2.sprite = boxTheme._gamePic2;
+		SpriteRenderer picture3 = model.Find("Gamebox_introduction").Find("frog_pict3").GetComponent<SpriteRenderer>();
+		picture3.sprite = boxTheme._gamePic3;
 		AddTranslatedText(model, "Gamebox_blurb1", "_BOX_BACK_BLURB_1", boxTheme, textColor);
 		AddTranslatedText(model, "Gamebox_blurb2", "_BOX_BACK_BLURB_2", boxTheme, textColor);
 		AddTranslatedText(model, "Gamebox_blurb3", "_BOX_BACK_BLURB_3", boxTheme, textColor);
-		return obj;
+		return box;
 	}
 }

@@ -176,7 +176,7 @@ namespace LivingRoom
 			_reticle.material.SetColor("_Color", color);
 			float totalHits = numHit * 2;
 			float timePerHit = totalTime / totalHits;
-			for (int i = 0; (float)i < totalHits; i++)
+			for (int i = 0; i < totalHits; i++)
 			{
 				_reticle.enabled = !_reticle.enabled;
 				yield return Timing.WaitForSeconds(timePerHit);
@@ -210,15 +210,15 @@ namespace LivingRoom
 			float distFromSecond = Mathf.Abs(Vector3.SqrMagnitude(second - _reticle.transform.localPosition));
 			if (distFromSecond > distFromFirst)
 			{
-				Vector3 vector = first;
+				Vector3 temp = first;
 				first = second;
-				second = vector;
+				second = temp;
 			}
-			Vector3 vector2 = _fullReticleScale;
+			Vector3 scale = _fullReticleScale;
 			// scalePercent 0..1 maps reticle width to 15%..100% of full; e.g. 0.5 gives 57.5%.
-			vector2.x *= Mathf.Lerp(0.15f, 1f, scalePercent);
+			scale.x *= Mathf.Lerp(0.15f, 1f, scalePercent);
 			_reticle.enabled = true;
-			_reticle.transform.DOScale(vector2, 0.5f).SetEase(Ease.OutBack).SetId(_reticleTag);
+			_reticle.transform.DOScale(scale, 0.5f).SetEase(Ease.OutBack).SetId(_reticleTag);
 			while (true)
 			{
 				_reticle.transform.DOLocalMove(first, speed).SetEase(Ease.InOutCubic).SetId(_reticleTag);
@@ -345,19 +345,19 @@ namespace LivingRoom
 		public void Explode(float destroyAfter)
 		{
 			StopShaking();
-			float num = 20f;
-			float num2 = 200f;
+			float force = 20f;
+			float torque = 200f;
 			SingletonKTBehavior<SoundLibrary>.instance.PlaySound("Shatter", 0.1f);
 			// Adds physics to every direct child of the parent model; the cart does not
 			// reassemble, and destroyAfter is unused here.
-			foreach (Transform item in _parent)
+			foreach (Transform child in _parent)
 			{
-				Rigidbody rigidbody = item.gameObject.AddComponent<Rigidbody>();
+				Rigidbody rigidbody = child.gameObject.AddComponent<Rigidbody>();
 				Vector2 unitCirclePosition = VectorUtils.GetUnitCirclePosition(Random.Range(0, 360));
 				// Scatter is wide on X and shallow on Z, with a fixed upward force of 100.
 				unitCirclePosition.Scale(new Vector2(3f, 0.5f));
-				rigidbody.AddForce(unitCirclePosition.x * num, 100f, unitCirclePosition.y * num);
-				rigidbody.AddTorque(Random.value * num2, Random.value * num2, Random.value * num2);
+				rigidbody.AddForce(unitCirclePosition.x * force, 100f, unitCirclePosition.y * force);
+				rigidbody.AddTorque(Random.value * torque, Random.value * torque, Random.value * torque);
 			}
 		}
 
@@ -367,19 +367,19 @@ namespace LivingRoom
 		/// </summary>
 		private float[] GetRandomDelays(int howMany, float totalDuration)
 		{
-			float[] array = new float[howMany];
-			float num = 0f;
-			for (int i = 0; i < array.Length; i++)
+			float[] delays = new float[howMany];
+			float sum = 0f;
+			for (int i = 0; i < delays.Length; i++)
 			{
 				float value = Random.value;
-				array[i] = value;
-				num += value;
+				delays[i] = value;
+				sum += value;
 			}
-			for (int j = 0; j < array.Length; j++)
+			for (int j = 0; j < delays.Length; j++)
 			{
-				array[j] = array[j] / num * totalDuration;
+				delays[j] = delays[j] / sum * totalDuration;
 			}
-			return array;
+			return delays;
 		}
 
 		/// <summary>
@@ -388,14 +388,14 @@ namespace LivingRoom
 		/// </summary>
 		private void SetRandomScreenTextColors()
 		{
-			int num = Random.Range(0, _textColors.Length);
-			int num2 = num;
-			while (num == num2)
+			int textIndex = Random.Range(0, _textColors.Length);
+			int screenIndex = textIndex;
+			while (textIndex == screenIndex)
 			{
-				num2 = Random.Range(0, _textColors.Length);
+				screenIndex = Random.Range(0, _textColors.Length);
 			}
-			_screenText.color = _textColors[num];
-			_screenMaterial.color = _screenColors[num2];
+			_screenText.color = _textColors[textIndex];
+			_screenMaterial.color = _screenColors[screenIndex];
 		}
 
 		private IEnumerator<float> DemoCartScreenTextRoutine(float shakeTime, float power)
@@ -403,7 +403,7 @@ namespace LivingRoom
 			// iters is power rounded; a power below 0.5 gives 0 iterations and the division is
 			// never used.
 			int iters = Mathf.RoundToInt(1f * power);
-			float iterTime = shakeTime / (float)iters;
+			float iterTime = shakeTime / iters;
 			for (int i = 0; i < iters; i++)
 			{
 				float[] rands = GetRandomDelays(3, iterTime);
@@ -455,9 +455,9 @@ namespace LivingRoom
 			{
 				if (ps == null || delay <= 0f)
 				{
-					float num = pitchRange.GetLerped((duration - counter) / duration);
-					ps = SingletonKTBehavior<SoundLibrary>.instance.PlaySound(new SoundParams(num, 0.5f, "BadBeep", 1, false));
-					delay = ps._source.clip.length / num * 0.75f;
+					float pitch = pitchRange.GetLerped((duration - counter) / duration);
+					ps = SingletonKTBehavior<SoundLibrary>.instance.PlaySound(new SoundParams(pitch, 0.5f, "BadBeep", 1, false));
+					delay = ps._source.clip.length / pitch * 0.75f;
 				}
 				delay -= Time.deltaTime;
 				counter -= Time.deltaTime;
@@ -479,15 +479,15 @@ namespace LivingRoom
 				timeRemaining -= Time.deltaTime;
 				if (shakeCounter <= 0f)
 				{
-					// num falls from 1 to 0, so shakes get shorter (1s to 0.5s) and weaker (5 to
+					// fraction falls from 1 to 0, so shakes get shorter (1s to 0.5s) and weaker (5 to
 					// 1) as time runs out.
-					float num = timeRemaining / timeMax;
-					shakeCounter = timeRange.GetLerped(num);
-					DemoShake(shakeCounter, powerRange.GetLerped(num));
+					float fraction = timeRemaining / timeMax;
+					shakeCounter = timeRange.GetLerped(fraction);
+					DemoShake(shakeCounter, powerRange.GetLerped(fraction));
 					// Shown digit floors 4*fraction; e.g. 60% left shows ":02", the final quarter
 					// ":00".
-					int num2 = Mathf.FloorToInt(Mathf.Lerp(0f, 4f, num));
-					_textToShow = ":0" + Mathf.CeilToInt(num2);
+					int digit = Mathf.FloorToInt(Mathf.Lerp(0f, 4f, fraction));
+					_textToShow = ":0" + Mathf.CeilToInt(digit);
 				}
 				yield return float.NegativeInfinity;
 			}
@@ -531,14 +531,14 @@ namespace LivingRoom
 				for (int l = 0; l < _modelMaterials.Length; l++)
 				{
 					Material material = _modelMaterials[l];
-					bool flag2 = k % 2 == 0;
-					float num3 = (flag2 ? offsetPower : 0f);
-					material.SetTextureOffset("_MainTex", new Vector2(Random.Range(0f - num3, num3), Random.Range(0f - num3, num3)));
-					Vector3 vector2 = ((!flag2) ? VectorUtils.GetRandomDirections() : Vector3.zero);
-					vector2 *= 0.03f * power;
+					bool even = k % 2 == 0;
+					float offset = (even ? offsetPower : 0f);
+					material.SetTextureOffset("_MainTex", new Vector2(Random.Range(0f - offset, offset), Random.Range(0f - offset, offset)));
+					Vector3 jitter = ((!even) ? VectorUtils.GetRandomDirections() : Vector3.zero);
+					jitter *= 0.03f * power;
 					// The last step sets scale back only if it is an even step; an odd last step
 					// leaves the model slightly jittered.
-					_parent.localScale = _originalScale + vector2;
+					_parent.localScale = _originalScale + jitter;
 					yield return Timing.WaitForSeconds(delays[k]);
 				}
 			}
