@@ -35,13 +35,13 @@ public static class CollectionUtils
     {
         // Subtracting 0.0001 keeps the index below Length when Random.value is 1. E.g. Length 4
         // gives floor(3.9999) = 3. An empty array throws.
-        int index = Mathf.FloorToInt(((float)(array.Length - 0.0001f)) * UnityEngine.Random.value);
+        int index = Mathf.FloorToInt((array.Length - 0.0001f) * UnityEngine.Random.value);
         return array[index];
     }
 
     public static T GetRandom<T>(List<T> list)
     {
-        int index = Mathf.FloorToInt(((float)(list.Count - 0.0001f)) * UnityEngine.Random.value);
+        int index = Mathf.FloorToInt((list.Count - 0.0001f) * UnityEngine.Random.value);
         return list[index];
     }
 }

@@ -14,13 +14,13 @@ public static class LivingRoomUtils
 	/// </summary>
 	public static string GetCoinNumbers(int score)
 	{
-		string text = Mathf.RoundToInt(score).ToString();
-		string text2 = string.Empty;
-		for (int i = 0; i < text.Length; i++)
+		string digits = Mathf.RoundToInt(score).ToString();
+		string result = string.Empty;
+		for (int i = 0; i < digits.Length; i++)
 		{
-			text2 += "<sprite=" + text[i] + ">";
+			result += "<sprite=" + digits[i] + ">";
 		}
-		return text2;
+		return result;
 	}
 
 	/// <summary>
@@ -29,17 +29,17 @@ public static class LivingRoomUtils
 	/// </summary>
 	public static string GetCoinCounterSpriteText(int score, string coinPosition = "before")
 	{
-		string text = string.Empty;
+		string result = string.Empty;
 		if (coinPosition == "before")
 		{
-			text += "<sprite=31>";
+			result += "<sprite=31>";
 		}
-		text += GetCoinNumbers(score);
+		result += GetCoinNumbers(score);
 		if (coinPosition == "after")
 		{
-			text += "<sprite=31>";
+			result += "<sprite=31>";
 		}
-		return text;
+		return result;
 	}
 
 	public static string GetTutorialTranslationKey(AppTutorialStep step)
@@ -63,13 +63,13 @@ public static class LivingRoomUtils
 	/// </summary>
 	public static string GetFurnitureCounterSpriteText(int score)
 	{
-		string text = "<sprite=30>";
-		string text2 = Mathf.RoundToInt(score).ToString();
-		for (int i = 0; i < text2.Length; i++)
+		string result = "<sprite=30>";
+		string digits = Mathf.RoundToInt(score).ToString();
+		for (int i = 0; i < digits.Length; i++)
 		{
-			text += "<sprite=" + (int.Parse(text2[i].ToString()) + 10) + ">";
+			result += "<sprite=" + (int.Parse(digits[i].ToString()) + 10) + ">";
 		}
-		return text;
+		return result;
 	}
 
 	/// <summary>
@@ -78,39 +78,39 @@ public static class LivingRoomUtils
 	/// </summary>
 	public static List<List<OwnedItem>> SortOwnedItemsIntoCategories(List<OwnedItem> ownedItems)
 	{
-		List<List<OwnedItem>> list = new List<List<OwnedItem>>();
+		List<List<OwnedItem>> categories = new List<List<OwnedItem>>();
 		for (int i = 0; i < ownedItems.Count; i++)
 		{
 			string id = ownedItems[i]._id;
-			bool flag = false;
-			for (int j = 0; j < list.Count; j++)
+			bool found = false;
+			for (int j = 0; j < categories.Count; j++)
 			{
-				if (list[j][0]._id == id)
+				if (categories[j][0]._id == id)
 				{
-					flag = true;
-					list[j].Add(ownedItems[i]);
+					found = true;
+					categories[j].Add(ownedItems[i]);
 				}
 			}
-			if (!flag)
+			if (!found)
 			{
-				List<OwnedItem> list2 = new List<OwnedItem>();
-				list2.Add(ownedItems[i]);
-				list.Add(list2);
+				List<OwnedItem> category = new List<OwnedItem>();
+				category.Add(ownedItems[i]);
+				categories.Add(category);
 			}
 		}
-		return list;
+		return categories;
 	}
 
 	public static int GetFurnitureCount()
 	{
 		// An empty stored string deserializes to null, which counts as zero furniture.
 		string pref = DB.GetPref(DBKey.ROOM_STACK, string.Empty);
-		RoomStack obj = JsonConvert.DeserializeObject<RoomStack>(pref);
-		if (obj == null)
+		RoomStack stack = JsonConvert.DeserializeObject<RoomStack>(pref);
+		if (stack == null)
 		{
 			return 0;
 		}
-		List<OwnedItem> ownedItems = obj._ownedItems;
+		List<OwnedItem> ownedItems = stack._ownedItems;
 		if (ownedItems == null)
 		{
 			return 0;
@@ -130,8 +130,8 @@ public static class LivingRoomUtils
 	{
 		// Upper-casing reverses the lower-casing in GetIDFromLivingRoomGame so the text matches
 		// the enum name.
-		string text = id.Remove(0, Shop.IAPProducts._gameIDPrefix.Length).ToUpper();
-		return EnumUtils.Parse<LivingRoomGame>(text);
+		string name = id.Remove(0, Shop.IAPProducts._gameIDPrefix.Length).ToUpper();
+		return EnumUtils.Parse<LivingRoomGame>(name);
 	}
 
 	public static string GetIDFromFurnitureModel(string modelName)
@@ -223,32 +223,32 @@ public static class LivingRoomUtils
 	{
 		// Goal keys must contain an underscore with the scene code as the second segment; a key
 		// without one throws on the index.
-		string text = key.ToString().Split('_')[1];
-		if (text == "ROOM")
+		string prefix = key.ToString().Split('_')[1];
+		if (prefix == "ROOM")
 		{
 			return GameScene.LivingRoom;
 		}
-		if (text == "FJ")
+		if (prefix == "FJ")
 		{
 			return GameScene.FrogJump;
 		}
-		if (text == "MR")
+		if (prefix == "MR")
 		{
 			return GameScene.MoonRide;
 		}
-		if (text == "SU")
+		if (prefix == "SU")
 		{
 			return GameScene.Sudoku;
 		}
-		if (text == "DF")
+		if (prefix == "DF")
 		{
 			return GameScene.DinoFinder;
 		}
-		if (text == "TC")
+		if (prefix == "TC")
 		{
 			return GameScene.TroubleCat;
 		}
-		Debug.LogError("Don't know how to handle the prefix " + text + " from key " + key);
+		Debug.LogError("Don't know how to handle the prefix " + prefix + " from key " + key);
 		return GameScene.NONE;
 	}
 

@@ -64,20 +64,20 @@ public class LocalizationScreenshots : KTBehavior
 	/// </summary>
 	private void ScaleForScreen(GameObject furn)
 	{
-		float num = 0.3f;
-		float num2 = 0.3f;
-		MeshRenderer component = furn.GetComponent<MeshRenderer>();
-		Bounds bounds = component.bounds;
-		if (bounds.extents.y > num)
+		float maxHeight = 0.3f;
+		float maxSize = 0.3f;
+		MeshRenderer meshRenderer = furn.GetComponent<MeshRenderer>();
+		Bounds bounds = meshRenderer.bounds;
+		if (bounds.extents.y > maxHeight)
 		{
-			furn.transform.localScale *= num / bounds.extents.y;
+			furn.transform.localScale *= maxHeight / bounds.extents.y;
 			// Recursion re-reads bounds after scaling, since the magnitude check must use the new
 			// size.
 			ScaleForScreen(furn);
 		}
-		else if (bounds.extents.magnitude > num2)
+		else if (bounds.extents.magnitude > maxSize)
 		{
-			furn.transform.localScale *= num2 / bounds.extents.magnitude;
+			furn.transform.localScale *= maxSize / bounds.extents.magnitude;
 		}
 	}
 

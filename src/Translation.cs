@@ -59,15 +59,15 @@ public class Translation : SingletonMonoBehavior<Translation>
 
     public List<string> FindKeysStartingWith(string prefix)
     {
-        List<string> list = new List<string>();
+        List<string> keys = new List<string>();
         foreach(var kvp in _loadedLanguage)
         {
             if(kvp.Key.StartsWith(prefix))
             {
-                list.Add(kvp.Key);
+                keys.Add(kvp.Key);
             }
         }
-        return list;
+        return keys;
     }
 
     void LogWarning(object msg)

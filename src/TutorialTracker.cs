@@ -68,12 +68,12 @@ public class TutorialTracker : SingletonMonoBehavior<TutorialTracker>
 			UnityEngine.MonoBehaviour.print("Step: " + skipped + " was unskippable.");
 			return;
 		}
-		int num = (int)skipped;
-		UnityEngine.MonoBehaviour.print("SKIPPING: " + num);
+		int skippedValue = (int)skipped;
+		UnityEngine.MonoBehaviour.print("SKIPPING: " + skippedValue);
 		for (int i = 0; i < _roomSteps.Count; i++)
 		{
-			int num2 = (int)_roomSteps[i];
-			if (num >= num2 && CanConsume(_roomSteps[i]))
+			int stepValue = (int)_roomSteps[i];
+			if (skippedValue >= stepValue && CanConsume(_roomSteps[i]))
 			{
 				UnityEngine.MonoBehaviour.print("Skipping step: " + _roomSteps[i]);
 				CompletedStep(_roomSteps[i]);

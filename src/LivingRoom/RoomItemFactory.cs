@@ -70,15 +70,15 @@ namespace LivingRoom {
 
             // The prefix before the first underscore decides the type, e.g. "Table_Oak" is TABLE
             // and "Wall_Clock" is ATTACH_WALL.
-            var str = model.ToString().Split('_')[0].ToLower();
-            if(str == "table") {
+            var prefix = model.ToString().Split('_')[0].ToLower();
+            if(prefix == "table") {
                 return RoomItemAttachType.TABLE;
             }
-            if(str == "item") {
+            if(prefix == "item") {
                 return RoomItemAttachType.ATTACH_FLOOR;
             }
 
-            if(str == "wall") {
+            if(prefix == "wall") {
                 return RoomItemAttachType.ATTACH_WALL;
             }
 
@@ -87,7 +87,7 @@ namespace LivingRoom {
             }
 
             // Unknown names log an error and fall back to ATTACH_FLOOR rather than failing.
-            Debug.LogError("No roomattachtype for string " + str);
+            Debug.LogError("No roomattachtype for string " + prefix);
             return RoomItemAttachType.ATTACH_FLOOR;
         }
 
@@ -160,15 +160,15 @@ namespace LivingRoom {
                 InitLightSwitch(data);
             }
 
-            int rc = 0;
+            int occupiedCount = 0;
             foreach(bool b in item._occupiedPoints) {
                 if(b) {
-                    rc++;
+                    occupiedCount++;
                 }
             }
             
             if(ModuleModel.instance._debugFurniture) {
-                print("Recovered " + item._ownedItem.GetItemID() + ", occupied points: " + rc);
+                print("Recovered " + item._ownedItem.GetItemID() + ", occupied points: " + occupiedCount);
             }
             return item;
         }
@@ -284,9 +284,9 @@ namespace LivingRoom {
             foreach(GameObject p in _prefabs) {
                 if(p.name == modelName) {
                     p.SetActive(true);
-                    Bounds temp = TransformUtils.Get3DBounds(p.transform, true);
+                    Bounds bounds = TransformUtils.Get3DBounds(p.transform, true);
                     p.SetActive(false);
-                    return GetDimensionsForItem(rit, temp);
+                    return GetDimensionsForItem(rit, bounds);
                 }
             }
             Debug.LogError("Could not get dimensions for shop info for model: " + modelName + ", because no such prefab existed in the factory.");

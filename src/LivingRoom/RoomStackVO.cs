@@ -323,11 +323,11 @@ namespace LivingRoom {
 
 		public int GetQuantityOwned(OwnedItem ownedItem) {
 			List<List<OwnedItem>> itemCategories = LivingRoomUtils.SortOwnedItemsIntoCategories(RoomStackVO.instance._roomStack._ownedItems);
-			foreach (List<OwnedItem> list in itemCategories) {
-				// Assumes no category list is empty, since list[0] would throw.
-				string id = list[0]._id;
+			foreach (List<OwnedItem> category in itemCategories) {
+				// Assumes no category list is empty, since category[0] would throw.
+				string id = category[0]._id;
 				if (id == ownedItem._id) {
-					return list.Count;
+					return category.Count;
 				}
 			}
 			// An item not found in any category counts as one.
@@ -396,9 +396,9 @@ namespace LivingRoom {
 /// imply equal serials.
 /// </summary>
 class OwnedItemComparer : IEqualityComparer<LivingRoom.OwnedItem> {
-    public bool Equals(LivingRoom.OwnedItem b1, LivingRoom.OwnedItem b2)
+    public bool Equals(LivingRoom.OwnedItem x, LivingRoom.OwnedItem y)
     {
-        return b1.GetItemID() == b2.GetItemID();
+        return x.GetItemID() == y.GetItemID();
     }
 
     public int GetHashCode(LivingRoom.OwnedItem owned)
