@@ -128,17 +128,17 @@ public class KTAnalytics : SingletonMonoBehavior <KTAnalytics> {
 	public void Event(string category, string action, int? value = null) {
 		var living = SingletonMonoBehavior<App>.instance._currentScene.ToString();
 
-		LivingRoomGame? i2 = LivingRoomUtils.GetLivingRoomGame(SingletonMonoBehavior<App>.instance._currentScene, false);
+		LivingRoomGame? game = LivingRoomUtils.GetLivingRoomGame(SingletonMonoBehavior<App>.instance._currentScene, false);
 		if (LivingRoomUtils.IsGameScene(SingletonMonoBehavior<App>.instance._currentScene)) {
-			living = i2.ToString();
+			living = game.ToString();
 		}
 
 		Event(living, category, action, value);
 	}
 
 	public void Event_ReachLevel(int ndx) {
-		LivingRoomGame? i2 = LivingRoomUtils.GetLivingRoomGame(SingletonMonoBehavior<App>.instance._currentScene, false);
-		if (i2 == null) {
+		LivingRoomGame? game = LivingRoomUtils.GetLivingRoomGame(SingletonMonoBehavior<App>.instance._currentScene, false);
+		if (game == null) {
 			Debug.LogError("Could not use Reachlevel function when not in a game.");
 		}
 		var pad = StringUtils.ZFillNumber(ndx, "0", 3);

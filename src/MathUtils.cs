@@ -2,9 +2,9 @@ using UnityEngine;
 
 public static class MathUtils 
 {
-    public static float RoundTo(float num, float rounding)
+    public static float RoundTo(float value, float rounding)
     {
-        return Mathf.Round(num / rounding) * rounding;
+        return Mathf.Round(value / rounding) * rounding;
     }
     
     public static Vector2 RoundTo(Vector2 v, float rounding)

@@ -48,20 +48,20 @@ public class ModalManager : SingletonMonoBehavior<ModalManager> {
 	private List<AppModal.Response> interestingResponsesForAnalytics;
 	
 	public ModalManager() {
-		List<AppModal.Response> abc = new List<AppModal.Response>();
-		abc.Add(AppModal.Response.ERR_UNKNOWN_MODAL_TYPE);
-		abc.Add(AppModal.Response.REPLAY);
-		abc.Add(AppModal.Response.CONTACTING_NETWORK);
-		abc.Add(AppModal.Response.INELIGIBLE);
-		abc.Add(AppModal.Response.YES);
-		abc.Add(AppModal.Response.NO);
-		abc.Add(AppModal.Response.SETTINGS_NEXT_LANGUAGE);
-		abc.Add(AppModal.Response.SETTINGS_GAMES_RESET);
-		abc.Add(AppModal.Response.SETTINGS_MAKE_SIGNATURES);
-		abc.Add(AppModal.Response.SETTINGS_CREDITS);
-		abc.Add(AppModal.Response.SETTINGS_TOGGLE_MUSIC);
-		abc.Add(AppModal.Response.SETTINGS_RATING);
-		interestingResponsesForAnalytics = abc;
+		List<AppModal.Response> responses = new List<AppModal.Response>();
+		responses.Add(AppModal.Response.ERR_UNKNOWN_MODAL_TYPE);
+		responses.Add(AppModal.Response.REPLAY);
+		responses.Add(AppModal.Response.CONTACTING_NETWORK);
+		responses.Add(AppModal.Response.INELIGIBLE);
+		responses.Add(AppModal.Response.YES);
+		responses.Add(AppModal.Response.NO);
+		responses.Add(AppModal.Response.SETTINGS_NEXT_LANGUAGE);
+		responses.Add(AppModal.Response.SETTINGS_GAMES_RESET);
+		responses.Add(AppModal.Response.SETTINGS_MAKE_SIGNATURES);
+		responses.Add(AppModal.Response.SETTINGS_CREDITS);
+		responses.Add(AppModal.Response.SETTINGS_TOGGLE_MUSIC);
+		responses.Add(AppModal.Response.SETTINGS_RATING);
+		interestingResponsesForAnalytics = responses;
 	}
 	
 	public void Init(List<object> parms) {

@@ -27,9 +27,9 @@ namespace DinoFinder
             GameObject.Find("Title").GetComponent<DinoTitleDrop>().Init();
             // Both tracks loop and start together so they stay in step as layers of one song.
             SoundParams music = new SoundParams(1f, 0.5f, "DinoDrums", -1, true); 
-            SoundParams music2 = new SoundParams(1f, 0.5f, "DinoCongas", -1, true);
+            SoundParams congas = new SoundParams(1f, 0.5f, "DinoCongas", -1, true);
             SingletonKTBehavior<SoundLibrary>.instance.PlaySound(music);
-            SingletonKTBehavior<SoundLibrary>.instance.PlaySound(music2);
+            SingletonKTBehavior<SoundLibrary>.instance.PlaySound(congas);
             SetUpLevel();
             Timing.RunCoroutine(WaitForMouse(), _tag);
             Timing.RunCoroutine(TimeUtils.DoUpdate(OnEveryFrame, this), _tag);

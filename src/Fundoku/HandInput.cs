@@ -34,20 +34,20 @@ namespace Fundoku
             Vector2 mouseWorldPos = GetMouseWorldPos();
             // A zero-length ray with zero direction acts as a point test, so it only hits
             // colliders under the pointer.
-            RaycastHit2D raycastHit2D = Physics2D.Raycast(mouseWorldPos, Vector2.zero, 0f);
-            if (raycastHit2D.transform == null)
+            RaycastHit2D hit = Physics2D.Raycast(mouseWorldPos, Vector2.zero, 0f);
+            if (hit.transform == null)
             {
                 return;
             }
             // Assigned before the read-only check, so a read-only piece stays referenced and gets
             // MoveTowards each frame until release, without OnGrab.
-            this._grabbed = raycastHit2D.transform.GetComponent<Grabbable>();
+            this._grabbed = hit.transform.GetComponent<Grabbable>();
             if (this._grabbed != null && !this._grabbed._isReadOnly)
             {
                 this._grabbed.OnGrab(false);
                 return;
             }
-            if (raycastHit2D.transform.name == "ResetIcon")
+            if (hit.transform.name == "ResetIcon")
             {
                 SUController.instance.OnHitResetButton();
             }

@@ -145,10 +145,10 @@ namespace LivingRoom
             // Higher difficulty lowers the roll; at difficulty 0.6 the value is 0.4 * random *
             // 2.5, so at most 1, and at difficulty 0 it is clamped to 1 whenever random exceeds
             // 0.4.
-            float val = Mathf.Clamp01( ( 1f - difficulty ) * UnityEngine.Random.value * 2.5f);
+            float roll = Mathf.Clamp01( ( 1f - difficulty ) * UnityEngine.Random.value * 2.5f);
             // Damage is taken from the first mote's life range, so the list must not be empty and
             // every mote takes the same damage.
-            int damage = Mathf.RoundToInt( behs[0]._lifeRange.GetLerped( val ) );
+            int damage = Mathf.RoundToInt( behs[0]._lifeRange.GetLerped( roll ) );
 
             Bounds bounds = cart._reticle.bounds;
 

@@ -449,9 +449,9 @@ namespace LivingRoom {
             } else if (response == AppModal.Response.SETTINGS_RATING) {
                 Promote.OnRateApp(true);
             } else if (response == AppModal.Response.SETTINGS_TOGGLE_MUSIC) {
-                bool val = DB.GetPref<bool>(DBKey.SETTINGS_MUSIC_ON, true);
-                val = !val;
-                DB.SetPref<bool>(DBKey.SETTINGS_MUSIC_ON, val);
+                bool musicOn = DB.GetPref<bool>(DBKey.SETTINGS_MUSIC_ON, true);
+                musicOn = !musicOn;
+                DB.SetPref<bool>(DBKey.SETTINGS_MUSIC_ON, musicOn);
             } else if (response == AppModal.Response.COMPLETE) {
                 // The cast assumes only the settings modal sends COMPLETE to this callback.
                 Modal_Settings m = (Modal_Settings)modal;

@@ -37,7 +37,7 @@ public class CloudFactory : SingletonKTBehavior<CloudFactory> {
 
 	public GameObject PrepareCloud(Deck<GameObject> deck) {
 		var og = deck.Get();
-		var ch = GameObject.Instantiate(og, Vector3.zero, og.transform.rotation) as GameObject;
+		var ch = GameObject.Instantiate(og, Vector3.zero, og.transform.rotation);
 		ch.transform.parent = _cloudParent;
 		// About half the clouds are mirrored by flipping the x scale.
 		if (Random.value > 0.5f) {
@@ -47,9 +47,9 @@ public class CloudFactory : SingletonKTBehavior<CloudFactory> {
 		// Only renderers on the root and its direct children are collected, so deeper children get
 		// no lit component.
 		var spriteRenderers = new List<SpriteRenderer>();
-		var type1 = ch.GetComponent<SpriteRenderer>();
-		if (type1 != null) {
-			spriteRenderers.Add(type1);
+		var rootRenderer = ch.GetComponent<SpriteRenderer>();
+		if (rootRenderer != null) {
+			spriteRenderers.Add(rootRenderer);
 		}
 		
 		for (int i=0; i<ch.transform.childCount; i++) {
@@ -69,17 +69,17 @@ public class CloudFactory : SingletonKTBehavior<CloudFactory> {
 
 		ch.AddComponent<DestroyWhenOffscreenBehavior>().Init(MRVO.instance._mainCamera);
 		// Drift speed is 0 to 0.05 units per second; only prefabs that carry a CloudMover drift.
-		var moverObj = Random.Range(0f, 0.05f);
+		var speed = Random.Range(0f, 0.05f);
 
 		var mover = ch.GetComponent<CloudMover>();
 		if (mover != null) {
-			mover.Init(moverObj);
+			mover.Init(speed);
 		}
 		return ch;
 	}
 
 	public RespawnClouds MakeRespawnClouds() {
-		var obj = GameObject.Instantiate(_respawnCloudPrefab, Vector3.zero, _respawnCloudPrefab.transform.rotation) as GameObject;
+		var obj = GameObject.Instantiate(_respawnCloudPrefab, Vector3.zero, _respawnCloudPrefab.transform.rotation);
 		// Spawns at the marker's x and a fixed height of 0.25.
 		obj.transform.position = new Vector3(_respawnPositionMarker.position.x, 0.25f, 0);
 		var r = obj.GetComponent<RespawnClouds>();

@@ -114,7 +114,7 @@ namespace MoonRider {
 				return PrepareLevel(returned);
 			}
 
-			MoonRideLevel returned2 = new MoonRideLevel();
+			MoonRideLevel level = new MoonRideLevel();
 			bool descripted = false;
 
 			List<MRObjectType> sides = GetSideDishes();
@@ -126,77 +126,77 @@ namespace MoonRider {
 			desserts = CollectionUtils.Shuffle<MRObjectType>(desserts);
 			sides = CollectionUtils.Shuffle<MRObjectType>(sides);
 
-			returned2._objTypesToUse = new List<MRObjectType>();
+			level._objTypesToUse = new List<MRObjectType>();
 
 			// The first two generated levels are fixed; later ones drift from _previousLevel,
 			// which must have been set by an earlier PrepareLevel call.
 			if (_levelNDX == 0) {
-				returned2._timeLength = 15f;
-				returned2._carSpeed = 1f;
-				returned2._starIntensity = 0.85f;
-				returned2._objectsGrabbedFromBank = 0;
+				level._timeLength = 15f;
+				level._carSpeed = 1f;
+				level._starIntensity = 0.85f;
+				level._objectsGrabbedFromBank = 0;
 
 				descripted = true;
 
 				// Use less
 				mains.Remove(MRObjectType.HOUSE);
-				returned2._objTypesToUse.Add(MRObjectType.HOUSE);
+				level._objTypesToUse.Add(MRObjectType.HOUSE);
 				sides.Remove(MRObjectType.CLOUD);
-				returned2._objTypesToUse.Add(MRObjectType.CLOUD);
+				level._objTypesToUse.Add(MRObjectType.CLOUD);
 
-				returned2._objTypesToUse.Add(MRObjectType.STAR);
+				level._objTypesToUse.Add(MRObjectType.STAR);
 			}
 			else if (_levelNDX == 1) {
-				returned2._timeLength = 30f;
-				returned2._carSpeed = 1f;
-				returned2._starIntensity = 0.8f;
+				level._timeLength = 30f;
+				level._carSpeed = 1f;
+				level._starIntensity = 0.8f;
 
-				returned2._objTypesToUse.Add(MRObjectType.STAR);
+				level._objTypesToUse.Add(MRObjectType.STAR);
 
-				returned2._objectsGrabbedFromBank = 3;
+				level._objectsGrabbedFromBank = 3;
 			}
 			else {
 				if (Random.value < _chanceToHaveStars) {
-					returned2._objTypesToUse.Add(MRObjectType.STAR);
+					level._objTypesToUse.Add(MRObjectType.STAR);
 				}
 
 				// Roll weights 0.35/0.2/0.3 give roughly 41% increase, 24% decrease and 35% same,
 				// then the result is clamped to 1..5.
-				returned2._objectsGrabbedFromBank = _previousLevel._objectsGrabbedFromBank;
+				level._objectsGrabbedFromBank = _previousLevel._objectsGrabbedFromBank;
 
 				string objectChange = _objectIncrease.Roll().Key;
 				if (objectChange == "increase")
-					returned2._objectsGrabbedFromBank++;
+					level._objectsGrabbedFromBank++;
 				else if (objectChange == "decrease")
-					returned2._objectsGrabbedFromBank--;
+					level._objectsGrabbedFromBank--;
 
-				returned2._objectsGrabbedFromBank = Mathf.Clamp(returned2._objectsGrabbedFromBank, 1, _objLimit);
+				level._objectsGrabbedFromBank = Mathf.Clamp(level._objectsGrabbedFromBank, 1, _objLimit);
 
 				// Example: a previous speed of 1.0 plus a roll of 0.2 gives 1.2, and it never goes
 				// past the 0.75..3 clamp.
-				returned2._carSpeed = _previousLevel._carSpeed + _carSpeedIncrease.GetRandom();
-				returned2._carSpeed = _carSpeedIncreaseLimit.Clamp(returned2._carSpeed);
+				level._carSpeed = _previousLevel._carSpeed + _carSpeedIncrease.GetRandom();
+				level._carSpeed = _carSpeedIncreaseLimit.Clamp(level._carSpeed);
 
-				returned2._starIntensity = _previousLevel._starIntensity + _starIncrease.GetRandom();
-				returned2._starIntensity = _starRange.Clamp(returned2._starIntensity);
+				level._starIntensity = _previousLevel._starIntensity + _starIncrease.GetRandom();
+				level._starIntensity = _starRange.Clamp(level._starIntensity);
 
-				returned2._timeLength = _previousLevel._timeLength + _timeIncrease.GetRandom();
-				returned2._timeLength = _timeIncreaseLimit.Clamp(returned2._timeLength);
+				level._timeLength = _previousLevel._timeLength + _timeIncrease.GetRandom();
+				level._timeLength = _timeIncreaseLimit.Clamp(level._timeLength);
 			}
 
-			returned2._objTypesToUse.Add(MRObjectType.FLOOR);
+			level._objTypesToUse.Add(MRObjectType.FLOOR);
 
-			returned2._name = returned2._name + "L" + _levelNDX;
-			returned2._ndx = _levelNDX;
+			level._name = level._name + "L" + _levelNDX;
+			level._ndx = _levelNDX;
 
-			int temp = returned2._objectsGrabbedFromBank;
+			int temp = level._objectsGrabbedFromBank;
 
-			string debugString = "Picking level objects for level: " + returned2._ndx;
+			string debugString = "Picking level objects for level: " + level._ndx;
 
 			// Non-scripted levels always get exactly one main, which uses one of the picks.
 			if (descripted == false) {
-				returned2._objTypesToUse.Add(mains[0]); mains.RemoveAt(0); temp--;
-				debugString += "\n" + "ADDED A MAIN... " + returned2._objTypesToUse[returned2._objTypesToUse.Count - 1] + " ... " + temp + " picks left.";
+				level._objTypesToUse.Add(mains[0]); mains.RemoveAt(0); temp--;
+				debugString += "\n" + "ADDED A MAIN... " + level._objTypesToUse[level._objTypesToUse.Count - 1] + " ... " + temp + " picks left.";
 			}
 
 			// Sides and desserts are taken alternately, so a bank count above the five sides and
@@ -204,11 +204,11 @@ namespace MoonRider {
 			while (temp > 0) {
 
 				if (temp > 0 && sides.Count > 0) {
-					returned2._objTypesToUse.Add(sides[0]); sides.RemoveAt(0); temp--; debugString += "\n" + "ADDED A SIDE... " + returned2._objTypesToUse[returned2._objTypesToUse.Count - 1] + " ... " + temp + " picks left.";
+					level._objTypesToUse.Add(sides[0]); sides.RemoveAt(0); temp--; debugString += "\n" + "ADDED A SIDE... " + level._objTypesToUse[level._objTypesToUse.Count - 1] + " ... " + temp + " picks left.";
 				}
 
 				if (temp > 0 && desserts.Count > 0) {
-					returned2._objTypesToUse.Add(desserts[0]); desserts.RemoveAt(0); temp--; debugString += "\n" + "ADDED A DESSERT... " + returned2._objTypesToUse[returned2._objTypesToUse.Count - 1] + " ... " + temp + " picks left.";
+					level._objTypesToUse.Add(desserts[0]); desserts.RemoveAt(0); temp--; debugString += "\n" + "ADDED A DESSERT... " + level._objTypesToUse[level._objTypesToUse.Count - 1] + " ... " + temp + " picks left.";
 				}
 
 				if (desserts.Count + sides.Count <= 0) {
@@ -218,7 +218,7 @@ namespace MoonRider {
 			}
 
 			print(debugString);
-			return PrepareLevel(returned2);
+			return PrepareLevel(level);
 		}
 
 		/// <summary>

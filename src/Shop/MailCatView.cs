@@ -110,14 +110,14 @@ namespace Shop
 			return total;
 		}
 
-		public IEnumerator<float> ShowHops(int num, float timePer)
+		public IEnumerator<float> ShowHops(int hops, float timePer)
 		{
 			Sprite[] hopAnim = _model.GetSprites(MailcatAnim.hop);
 
 
 			// The fps is chosen so a single hop's frames fill exactly one hop duration.
 			float animFPS = hopAnim.Length / _hopTime;
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < hops; i++)
 			{
 				_animatedSprite.Play(hopAnim,1, animFPS);
 
