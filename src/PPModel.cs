@@ -262,9 +262,6 @@ public class PPModel : SingletonKTBehavior<PPModel> {
 		for (int i = 0; i < unityTouches.Length; i++) {
 			PPTouch newTouch = new PPTouch(unityTouches[i]);
 			bool addTouch = true;
-			// This is computed before the side is overwritten from the previous frame, so it uses
-			// the half the finger is on now.
-			bool canThisPlayerHit = CanPlayerHit(newTouch);
 			foreach (PPTouch previousTouch in _previousTouchesInProgress) {
 				if (previousTouch._fingerID == newTouch._fingerID) {
 					// A finger keeps the side it started on, even when dragged across the middle.
@@ -272,6 +269,8 @@ public class PPModel : SingletonKTBehavior<PPModel> {
 					newTouch._movementThisFrame = newTouch._mousePosition - previousTouch._mousePosition;
 				}
 			}
+			// Computed after the side is carried over, so it judges the player who owns the paddle.
+			bool canThisPlayerHit = CanPlayerHit(newTouch);
 			foreach (PPTouch previouslyCreatedTouch in touchesNow) {
 				if (newTouch._side == previouslyCreatedTouch._side) {
 					// There already was another finger with that same side.

@@ -382,7 +382,7 @@ public class SmallGamesTests
     }
 
     [Fact]
-    public void PingPongPointResults_OwnSideNetOutAndWinner()
+    public void PingPongPointResults_OwnSideNetOutAndWinner_AndADraggedPaddleHitsForItsOwnSide()
     {
         MainCamera();
         var world = new GameObject("World").transform;
@@ -415,6 +415,23 @@ public class SmallGamesTests
         Is(PointState.OUT_OF_BOUNDS, PlayerSide.LEFT, Point(PlayerSide.RIGHT, 1, new Vector3(-5, 0, 0)));
         Is(PointState.ACE, PlayerSide.RIGHT, Point(PlayerSide.RIGHT, 1, new Vector3(-5, 0, 0), farBounces: 1));
         Is(PointState.WINNER, PlayerSide.RIGHT, Point(PlayerSide.RIGHT, 3, new Vector3(-5, 0, 0), farBounces: 1));
+
+        // LEFT presses on its half with the ball there after RIGHT's hit, drags across the middle
+        // and releases: the paddle stays LEFT's, and LEFT may hit.
+        m._isServing = false;
+        m._lastPlayerToHit = PlayerSide.RIGHT;
+        ball.position = new Vector3(-1, 0, 0);
+        m._previousTouchesInProgress = new List<PPTouch>();
+        PPTouch Finger(TouchPhase phase, float x)
+        {
+            Input.SetTouches(new Touch { fingerId = 7, phase = phase, position = new Vector2(x, 0) });
+            return m.GetTouches().Single();
+        }
+        Finger(TouchPhase.Began, 100);
+        Finger(TouchPhase.Moved, UnityEngine.Screen.width - 100);
+        PPTouch release = Finger(TouchPhase.Ended, UnityEngine.Screen.width - 100);
+        Assert.Equal(PlayerSide.LEFT, release._side);
+        Assert.Equal(PPTouchState.UP, release._state);
 
         // Three points win the game.
         for (int i = 0; i < 3; i++) m.AwardPoints(new PointResult(PointState.WINNER, PlayerSide.RIGHT));

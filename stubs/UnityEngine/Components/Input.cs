@@ -47,6 +47,7 @@ namespace UnityEngine
             mouseHeld = down;
         }
         public static void SetAcceleration(Vector3 value) => acceleration = value;
+        public static void SetTouches(params Touch[] value) => touchList = value;
 
         internal static void Clear()
         {
