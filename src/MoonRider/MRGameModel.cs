@@ -58,6 +58,7 @@ namespace MoonRider
         private bool _canShowQMarkHand = true;
         public List<Collider2D> _collidersThatCanKillMoon;
         private List<Vector3> _killerExtents;
+        private List<Vector3> _killerLocalCenters;
         private MinMax _cameraLocalXRange;
         private AverageFilter _moonCoverageFilter;
         private Vector3 _lastMoonPos;
@@ -68,6 +69,7 @@ namespace MoonRider
         {
             _collidersThatCanKillMoon = new List<Collider2D>();
             _killerExtents = new List<Vector3>();
+            _killerLocalCenters = new List<Vector3>();
 
             // MRVO must be initialised first, because its camera and moon are read later in this
             // method and by the rest of the model.
@@ -243,15 +245,16 @@ namespace MoonRider
 
         public void CleanColliderList()
         {
-            // _collidersThatCanKillMoon and _killerExtents are parallel lists. Every add and
-            // remove must touch both at the same index, or EnableCloseColliders will pair a
-            // collider with another collider's extents.
+            // _collidersThatCanKillMoon, _killerExtents and _killerLocalCenters are parallel lists.
+            // Every add and remove must touch all three at the same index, or EnableCloseColliders
+            // will pair a collider with another collider's extents and centre.
             for (var i = _collidersThatCanKillMoon.Count - 1; i >= 0; i--)
             {
                 if (_collidersThatCanKillMoon[i] == null)
                 {
                     _collidersThatCanKillMoon.RemoveAt(i);
                     _killerExtents.RemoveAt(i);
+                    _killerLocalCenters.RemoveAt(i);
                 }
             }
         }
@@ -268,9 +271,11 @@ namespace MoonRider
             foreach (var collider in colliders)
             {
                 _collidersThatCanKillMoon.Add(collider);
-                // Extents are cached when the collider is registered and reused later, so edges
-                // can still be computed after EnableCloseColliders has switched the collider off.
+                // Extents and the centre in the collider's own space are cached when the collider
+                // is registered and reused later, so edges can still be computed after
+                // EnableCloseColliders has switched the collider off.
                 _killerExtents.Add(collider.bounds.extents);
+                _killerLocalCenters.Add(collider.transform.InverseTransformPoint(collider.bounds.center));
             }
 
             // Recurse so colliders on every descendant are registered, not only those on the root.
@@ -284,16 +289,18 @@ namespace MoonRider
         {
             _collidersThatCanKillMoon.Add(collider);
             _killerExtents.Add(collider.bounds.extents);
+            _killerLocalCenters.Add(collider.transform.InverseTransformPoint(collider.bounds.center));
         }
 
         public void RemoveOneCollider(Collider2D collider)
         {
-            // Remove from both lists at the one index found, keeping them aligned. An unknown
+            // Remove from the parallel lists at the one index found, keeping them aligned. An unknown
             // collider is ignored.
             var index = _collidersThatCanKillMoon.IndexOf(collider);
             if (index < 0) { return; }
             _collidersThatCanKillMoon.RemoveAt(index);
             _killerExtents.RemoveAt(index);
+            _killerLocalCenters.RemoveAt(index);
         }
 
         public void OnStarCollected(StarBehavior b)
@@ -350,8 +357,9 @@ namespace MoonRider
             for (var i = 0; i < _collidersThatCanKillMoon.Count; i++)
             {
                 var collider = _collidersThatCanKillMoon[i];
-                var leftEdge = collider.bounds.center.x - _killerExtents[i].x;
-                var rightEdge = collider.bounds.center.x + _killerExtents[i].x;
+                var centerX = collider.transform.TransformPoint(_killerLocalCenters[i]).x;
+                var leftEdge = centerX - _killerExtents[i].x;
+                var rightEdge = centerX + _killerExtents[i].x;
                 collider.enabled = moonXPos > leftEdge && moonXPos < rightEdge;
             }
         }

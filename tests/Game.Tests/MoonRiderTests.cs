@@ -88,7 +88,7 @@ public class MoonRiderTests
     }
 
     [Fact]
-    public void LevelObjectsArePlacedAtTheirSpacingUntilTwoScreensAhead()
+    public void LevelObjectsArePlacedAtTheirSpacingUntilTwoScreensAhead_OnlyThoseUnderTheMoonCanKillIt()
     {
         var floorPrefab = new GameObject("FloorPrefab");
         floorPrefab.AddComponent<SpriteRenderer>();
@@ -110,6 +110,16 @@ public class MoonRiderTests
         Assert.Equal(1, _v.TryToBuildLevel());
         Assert.Equal(0, _v.TryToBuildLevel());
         Assert.Equal(xs.Last() - 1, _m._collidersThatCanKillMoon.Last().transform.position.x);
+
+        // Only the floor under the moon keeps its collider on; one switched off comes back on
+        // once the moon reaches it.
+        Collider2D first = _m._collidersThatCanKillMoon[0], third = _m._collidersThatCanKillMoon[2];
+        _moon.transform.position = new Vector3(.3f, 0, 0);
+        _m.EnableCloseColliders();
+        Assert.Equal(new[] { first }, _m._collidersThatCanKillMoon.Where(col => col.enabled));
+        _moon.transform.position = new Vector3(-1.3f, 0, 0);
+        _m.EnableCloseColliders();
+        Assert.Equal(new[] { third }, _m._collidersThatCanKillMoon.Where(col => col.enabled));
     }
 
     StarBehavior Star(float x)

@@ -101,10 +101,12 @@ namespace UnityEngine
         // Shape corners in local space; the world bounds are their box after the transform.
         internal abstract Vector2[] LocalOutline();
 
+        // As in Unity, a disabled collider (or one on an inactive object) has empty bounds at the origin.
         public Bounds bounds
         {
             get
             {
+                if (!isActiveAndEnabled) return new Bounds(Vector3.zero, Vector3.zero);
                 var pts = LocalOutline().Select(p => transform.TransformPoint(p)).ToArray();
                 if (pts.Length == 0) return new Bounds(transform.position, Vector3.zero);
                 var b = new Bounds(pts[0], Vector3.zero);
