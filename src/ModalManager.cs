@@ -240,9 +240,12 @@ public class ModalManager : SingletonMonoBehavior<ModalManager> {
 		for (int i = _modalsMade.Count - 1; i >= 0; i--) {
 			Destroy(_modalsMade[i].gameObject);
 		}
-		// Overlays are left in place and _overlaysMade is not cleared, so the two lists no longer
-		// line up afterwards.
+		// The overlays go too, so both lists start empty and line up again.
+		foreach (AppOverlay overlay in _overlaysMade.Where(x => x != null)) {
+			Destroy(overlay.gameObject);
+		}
 		_modalsMade = new List<AppModal>();
+		_overlaysMade = new List<AppOverlay>();
 	}
 	
 	public void ListenerForAllModals(AppModal.Response response, AppModal modal) {

@@ -163,7 +163,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void DebugMenuPerformsAButtonOfTheScene()
+    public void DebugMenuPerformsAButtonOfTheScene_AJumpToAGameClearsTheModalsWithTheirOverlays()
     {
         App app = Boot();
         List<DebugMenu.DebugButton> buttons = CustomDebugMenuSets.GetButtonsForScene(app._currentScene);
@@ -174,6 +174,23 @@ public class ServicesTests
         Assert.Contains(app._menu._buttons, b => b._text == "Sound: off"); // redrawn with the new label
         app._menu.Perform("No such button"); // logged, nothing runs
         Assert.True(app._mute);
+
+        new GameObject("Sounds", typeof(SoundLibrary));
+        ModalManager modals = ModalManager.instance;
+        modals._modal_room_tutorial_yes_no = Child(app.transform.Find("Prefabs"), "YesNo", typeof(RectTransform), typeof(Modal_YesNo));
+        int Overlays() => modals.transform.Cast<Transform>().Count(t => t.name.StartsWith("Overlay_"));
+        modals.ShowModal(ModalType.ROOM_TUTORIAL_YES_NO);
+        modals.ShowModal(ModalType.ROOM_TUTORIAL_YES_NO);
+        new GameObject("MVC", typeof(LivingRoom.ModuleModel)); // the room's buttons read its model
+        app._menu.DrawMenu(CustomDebugMenuSets.GetButtonsForScene(GameScene.LivingRoom), GameScene.LivingRoom);
+        app._menu.Perform("Chicken");
+        Engine.Step();
+        Assert.Equal(0, Overlays());
+
+        modals.ShowModal(ModalType.ROOM_TUTORIAL_YES_NO);
+        modals.KillModals();
+        Engine.Step();
+        Assert.Equal(0, Overlays());
     }
 
     [Fact]
